@@ -185,7 +185,7 @@ namespace AppPlugin
 				}
 				catch (Exception e)
 				{
-					GFILog.LogEntry(GFILogType.error, e.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
 					return null;
 				}
 			}
@@ -222,7 +222,7 @@ namespace AppPlugin
       try {
 				m_browserPlugin = new GeneralInfoPlugin(m_plugin.TemplatesFolder);
 			} catch (Exception e) {
-            GFILog.LogEntry(GFILogType.error, e.Message);
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
       }
 		}
 
@@ -255,7 +255,7 @@ namespace AppPlugin
             //check if plugin was already cached. if so, show it.
             if (m_hGeneratedReportPlugins.Contains(sSelectedPluginId))
             {
-                GFILog.LogEntry(GFILogType.flow, "Getting " + sSelectedPluginId + " report from cache...");
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Getting " + sSelectedPluginId + " report from cache...");
 
                 // This placeholder is returned if the cached entry cannot be cast, so callers get
                 // an empty control rather than null.
@@ -267,7 +267,7 @@ namespace AppPlugin
                 }
                 catch (System.Exception e)
                 {
-                    GFILog.LogEntry(GFILogType.error, e.Message);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
                 }
 
                 return UserCtrl;
@@ -275,7 +275,7 @@ namespace AppPlugin
 
 
             //browser plugin was not cached. generate new instance.
-            GFILog.LogEntry(GFILogType.flow, "Generating " + sSelectedPluginId + " browser plugin...");
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Generating " + sSelectedPluginId + " browser plugin...");
 
             m_browserPlugin.Framework = this.Framework;
 
@@ -291,7 +291,7 @@ namespace AppPlugin
             return m_browserPlugin.PluginControl;
       }
       catch (Exception e) {
-         GFILog.LogEntry(GFILogType.error, e.Message);
+         LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
          return null;
       }
 		}
@@ -434,7 +434,7 @@ namespace AppPlugin
 			}
 			catch (Exception exc)
 			{
-				GFILog.LogEntry(GFILogType.error, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 			}
 			// Reached when the service is not running or the check threw. Only the not-running
 			// case shows a message.
@@ -529,7 +529,7 @@ namespace AppPlugin
 
                if (!pluginFound)
                {
-                  GFILog.LogEntry(GFILogType.error, "Failed to load the pluginPath {0}" , pluginPath);
+                  LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Failed to load the pluginPath {0}" , pluginPath);
                }
             }
          }
@@ -571,7 +571,7 @@ namespace AppPlugin
          }
          catch( System.Exception exc )
          {
-            GFILog.LogEntry(GFILogType.error, "AppPlugin.GetParametersArray - An exception has occured: {0}", exc.Message);
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "AppPlugin.GetParametersArray - An exception has occured: {0}", exc.Message);
             return null;
          }
 		}
@@ -592,7 +592,7 @@ namespace AppPlugin
 
 				if (!scheduleData.MoveToReport(m_strItemId))
 				{
-               GFILog.LogEntry(GFILogType.error, "Unable to find scheduled report {0}.", m_strItemId);
+               LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report {0}.", m_strItemId);
 					return null;
 				}
 
@@ -632,7 +632,7 @@ namespace AppPlugin
          }
          catch( System.Exception exc )
          {
-            GFILog.LogEntry(GFILogType.error, "AppPlugin.GetParametersArray - An exception has occured: {0}", exc.Message);
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "AppPlugin.GetParametersArray - An exception has occured: {0}", exc.Message);
             return null;
          }
 
@@ -714,7 +714,7 @@ namespace AppPlugin
 
 							if (!pluginFound)
 							{
-								GFILog.LogEntry(GFILogType.error, "Failed to load the pluginPath {0}" , pluginPath);
+								LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Failed to load the pluginPath {0}" , pluginPath);
 							}
 						}
 					}
@@ -723,7 +723,7 @@ namespace AppPlugin
 			}
 			catch(System.Exception exc)
 			{
-				GFILog.LogEntry(GFILogType.error, "AppPlugin.GetParamList - An exception has occured: {0}", exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "AppPlugin.GetParamList - An exception has occured: {0}", exc.Message);
 				return null;
 			}
 		}//getparamlist
@@ -758,7 +758,7 @@ namespace AppPlugin
 			}
 			catch(System.Exception e)
 			{
-				GFILog.LogEntry(GFILogType.error, "AppPlugin.GetParamList - An exception has occured: {0}", e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "AppPlugin.GetParamList - An exception has occured: {0}", e.Message);
 				return null;
 			}
 		}//getparamlist
@@ -776,7 +776,7 @@ namespace AppPlugin
 		// loads the sub nodes for all report packs
 		public void LoadSubNodes(string p_strXMLFileName, string sMainPluginId, string sImagesFolder)
 		{
-			GFILog.LogEntry(GFILogType.flow, "PlugInClass.LoadSubNodes >>");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "PlugInClass.LoadSubNodes >>");
 
 			string sImagePath;
 
@@ -853,7 +853,7 @@ namespace AppPlugin
 				_Framework.SendRequest(this, "MainApp", "EndUpdateDefault");
 			}
 
-			GFILog.LogEntry(GFILogType.flow, "PlugInClass.LoadSubNodes <<");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "PlugInClass.LoadSubNodes <<");
 		}
 
 
@@ -1017,7 +1017,7 @@ namespace AppPlugin
 					string sQueryString = GetSqlString(sQueryId, saParams);
 					progress.StepTo(30);
 
-					GFILog.LogEntry(GFILogType.flow, "SQL string =" + sQueryString);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "SQL string =" + sQueryString);
 
 					//get report parameters
 					string[,] fxParams = GetParametersArray();
@@ -1033,7 +1033,7 @@ namespace AppPlugin
 					rpPlugIn.ConfigureViewer(m_frameStrings, progress, objRPOptions);
 
 
-					GFILog.LogEntry(GFILogType.flow, "Generating report <" + t_sReportID + ">...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Generating report <" + t_sReportID + ">...");
 					int nReportGenerated = rpPlugIn.LoadReport(sReportFile, sConnectionStr, sQueryString, saParams, this, m_sMainPluginId, fxParams);
 
 					// determine whether caching facility has been turned on. default value in config settings is false
@@ -1041,7 +1041,7 @@ namespace AppPlugin
 
 					if (bEnableCaching)
 					{
-						GFILog.LogEntry(GFILogType.flow, "Adding generated report <" + t_sReportID + "> to report cache...");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding generated report <" + t_sReportID + "> to report cache...");
 						this.AddPluginCache(t_sReportID, rpPlugIn, nReportGenerated);
 					}
 					else
@@ -1068,15 +1068,15 @@ namespace AppPlugin
 			}
 			catch (ThreadAbortException abortException) 
 			{
-				GFILog.LogEntry(GFILogType.error, abortException.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, abortException.Message);
 			}//catch
 			catch(ThreadInterruptedException interruptException)
 			{
-				GFILog.LogEntry(GFILogType.error, interruptException.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, interruptException.Message);
 			}
 			catch(Exception e)
 			{
-				GFILog.LogEntry(GFILogType.error, e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
 			}
 			finally
 			{
@@ -1110,7 +1110,7 @@ namespace AppPlugin
 			int iReportCount = 1;
 			try  //get cache size valus
 			{
-				GFILog.LogEntry(GFILogType.flow, "Getting the cache size");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Getting the cache size");
 				FrameworkSettings settings = new reporterTORLETRA.FrameworkSettings("CacheSize");
 				sReportCount = settings.GetValue(0);
 
@@ -1118,7 +1118,7 @@ namespace AppPlugin
 			}
 			catch(System.Exception) 
 			{
-				GFILog.LogEntry(GFILogType.warning, "Could not convert value to string");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Could not convert value to string");
 				// default to 10 if we can't get the value
 				iReportCount = 10;
 			}
@@ -1131,7 +1131,7 @@ namespace AppPlugin
 				reportGenIds = new System.Collections.ArrayList(iReportCount);
 			}
 
-			GFILog.LogEntry(GFILogType.warning, "Start adding report to cache");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Start adding report to cache");
 			// remove one if the limit has been reached
 			if (reportGenIds.Count == iReportCount && !this.m_hGeneratedReportPlugins.Contains(id))
 			{
@@ -1147,7 +1147,7 @@ namespace AppPlugin
 				}
 				catch (Exception e)
 				{
-					GFILog.LogEntry(GFILogType.flow, "1 "+e.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "1 "+e.Message);
 				}
 			}
 
@@ -1169,7 +1169,7 @@ namespace AppPlugin
 					}
 					catch (Exception e)
 					{
-						GFILog.LogEntry(GFILogType.flow, "2 "+e.Message);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "2 "+e.Message);
 					}
 				}
 				else
@@ -1183,7 +1183,7 @@ namespace AppPlugin
 					}
 					catch (Exception e)
 					{
-						GFILog.LogEntry(GFILogType.flow, "3 "+e.Message);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "3 "+e.Message);
 					}
 				}
 			}
@@ -1196,7 +1196,7 @@ namespace AppPlugin
 				}
 				catch (Exception e)
 				{
-					GFILog.LogEntry(GFILogType.flow, "4 "+e.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "4 "+e.Message);
 				}
 			}
 		}//AddPluginCache
@@ -1223,9 +1223,9 @@ namespace AppPlugin
 				configFwk.SetXMLFileName (m_strConfigFile);
 				FxTool configTool = null;
             
-				GFILog.LogEntry(GFILogType.flow,"Using scheduler xml file name: " + reporterTORLETRA.Config.ScheduledReportsFile + ", filter xml file name: " + m_strFilterFile + ", config xml file name:" + m_strConfigFile);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation,"Using scheduler xml file name: " + reporterTORLETRA.Config.ScheduledReportsFile + ", filter xml file name: " + m_strFilterFile + ", config xml file name:" + m_strConfigFile);
 
-				GFILog.LogEntry(GFILogType.flow, "Attempting to create mutex.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Attempting to create mutex.");
 
 				//wait until the global mutex is not locked by other threads
 				mutex = new MutexClass();
@@ -1237,7 +1237,7 @@ namespace AppPlugin
 				// Any createMutex result other than 1 stops the run before waiting.
 				if (mutex.createMutex(false, sLockMutex) != 1) //mutex does not exist
 				{
-					GFILog.LogEntry(GFILogType.flow, "Error or locked mutex");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Error or locked mutex");
 					return "Error or locked mutex";
 				}
 
@@ -1248,17 +1248,17 @@ namespace AppPlugin
 
 				if (!bMutexLocked)
 				{
-					GFILog.LogEntry(GFILogType.flow, "Aborting synchronization process ...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Aborting synchronization process ...");
 					return "Aborting synchronization process ...";
 				}
 
-				GFILog.LogEntry(GFILogType.flow, "Having mutex.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Having mutex.");
 
 				Framework fwkScheduling = new Framework(); //main framework for access to the scheduling xml file
 				fwkScheduling.SetXMLFileName (reporterTORLETRA.Config.ScheduledReportsFile);//"ReporterScheduling.xml"
 				ScheduleSettings scheduleData = fwkScheduling.ScheduleReports;
 
-				GFILog.LogEntry(GFILogType.flow, "Default ReportID=" + sReportID);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Default ReportID=" + sReportID);
 
 				string sQueryId = "";
 				
@@ -1268,7 +1268,7 @@ namespace AppPlugin
 					//check 'parentId' node for
 					string sParentID = scheduleData.GetProperty ("parentID");
 					
-					GFILog.LogEntry(GFILogType.flow, "Parent report ID=" + sParentID);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Parent report ID=" + sParentID);
 
 					// The lock guards only the read of the scheduled report entry. It is released
 					// as soon as the parent id is known, so report generation runs without holding
@@ -1277,7 +1277,7 @@ namespace AppPlugin
 					{
 						mutex.releaseMutex();
 						bMutexLocked = false;
-						GFILog.LogEntry(GFILogType.flow, "Released the mutex.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex.");
 					}
 
 					Filter defaultFilter = null;
@@ -1294,13 +1294,13 @@ namespace AppPlugin
 
 						if ((configTool == null) || (defaultFilter == null))
 						{
-							GFILog.LogEntry(GFILogType.error, "Failed to focus on parent report");
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Failed to focus on parent report");
 							AddSchedMessage("error", res.GetFormatedString("IDS_InternalProblem", sReportID));
 							return "Parent report could not be found";
 						}
 						else
 						{
-							GFILog.LogEntry(GFILogType.flow, "Parent report found");
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Parent report found");
 						}
 					}
 					else //look for the child filter
@@ -1309,13 +1309,13 @@ namespace AppPlugin
 						defaultFilter = data.FindFilter(sParentID);
 						if (defaultFilter == null)
 						{
-							GFILog.LogEntry(GFILogType.error, "Failed to focus on parent report");
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Failed to focus on parent report");
 							AddSchedMessage("error", res.GetFormatedString("IDS_InternalProblem", sReportID));
 							return "Parent report could not be found";
 						}
 						else
 						{
-							GFILog.LogEntry(GFILogType.flow, "Parent report found");
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Parent report found");
 						}
 					}
 
@@ -1328,7 +1328,7 @@ namespace AppPlugin
 						sQueryId = defaultFilter.GetProperty ("queryId", false);
 					}
 
-					GFILog.LogEntry(GFILogType.flow, "Retreived query id: " + sQueryId);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Retreived query id: " + sQueryId);
 
 					string sReportFile;
 					// Same report file rule as LoadReportThread: Access uses reportFile, other
@@ -1367,11 +1367,11 @@ namespace AppPlugin
 					if(sReportFile != null && sReportFile.Length > 0)
 					{
 						string sReportFilePath = m_plugin.ReportsFolder + "\\" + sReportFile;
-						GFILog.LogEntry(GFILogType.flow, "Report File=" + sReportFilePath);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Report File=" + sReportFilePath);
 
 						string[] saParams = null;
 						saParams = GetScheduledParamList(null, m_sConnectionString, m_sDatabaseType, defaultFilter);
-						GFILog.LogEntry(GFILogType.flow, "The SQl query parameter list was obtained.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The SQl query parameter list was obtained.");
 
 						if (saParams[0] == null)
 						{
@@ -1379,12 +1379,12 @@ namespace AppPlugin
 						}                        
 						
 						string sQueryString = GetSqlString(sQueryId, saParams);
-						GFILog.LogEntry(GFILogType.flow, "The complete SQL query was obtained.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The complete SQL query was obtained.");
 
 						string[,] rpParameters = GetScheduledParametersArray(defaultFilter);
 
 						Parameters sqlParams = _Parameters;
-						GFILog.LogEntry(GFILogType.flow, "The parameters array was obtained.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The parameters array was obtained.");
 
 						ReportPlugInClass rpPlugin = new ReportPlugInClass();
 						rpPlugin.LanguageId = reporterTORLETRA.Config.GetReportPackLanguage(this.m_sMainPluginId );
@@ -1394,19 +1394,19 @@ namespace AppPlugin
 						//scheduleID is the shedule_tool_id, and schedulefile is the whole path of the ReporterScheduling.xml file
 						//the order of parameters is reportPlugIn, sFile, queryString, saParams, this, rpParameters
 						string rpReturnVal = rpPlugin.LoadScheduledReport(sReportFilePath, m_sConnectionString, sQueryString, saParams, this, rpParameters, m_strScheduleID, m_strScheduleFile);
-						GFILog.LogEntry(GFILogType.flow, "Loadreport done, returnval = " + rpReturnVal);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Loadreport done, returnval = " + rpReturnVal);
 						return rpReturnVal;
 					}
 				}
 
 				// Reached when the scheduled entry is missing or has no report file.
-				GFILog.LogEntry(GFILogType.error, "DefaultID {0} could not be found in {1} file.", sReportID, m_sConfigFile);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "DefaultID {0} could not be found in {1} file.", sReportID, m_sConfigFile);
 				AddSchedMessage("error", res.GetFormatedString("IDS_InternalProblem", sReportID));
 				return "Problem";
 			}
 			catch (Exception e)
 			{
-				GFILog.LogEntry(GFILogType.error, e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
 				AddSchedMessage("error", res.GetFormatedString("IDS_InternalProblem", sReportID));
 				return e.Message;
 			}
@@ -1415,7 +1415,7 @@ namespace AppPlugin
 				if (bMutexLocked)
 				{
 					mutex.releaseMutex();
-					GFILog.LogEntry(GFILogType.flow, "Released the mutex.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex.");
 				}
 			}
 		}//LoadScheduledReport
@@ -1470,16 +1470,16 @@ namespace AppPlugin
 					// [4] resource strings, [5] filter file, [6] config file.
 					IPlugin schedulingPlugin = (IPlugin)list[3];
 					ResStrings schedStrings = (ResStrings)list[4];
-					GFILog.LogEntry(GFILogType.flow, "Entering generate scheduled report 2...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Entering generate scheduled report 2...");
 					// The scheduling plug-in is expected to answer with
 					// "ReplySchedulingInformation", which sets the connection string checked next.
 					schedulingPlugin.OnRequest(this, "RequestSchedulingInformation");
 					if (m_sConnectionString == null || m_sConnectionString == "")
 					{
-						GFILog.LogEntry(GFILogType.error, "Unable to get the connection string.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to get the connection string.");
 						return -1;
 					}
-					GFILog.LogEntry(GFILogType.flow, "The connection string was obtained.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The connection string was obtained.");
 					string sResult = LoadScheduledReport(m_strItemId, list[0].ToString(), list[1].ToString(), schedStrings, list[5].ToString(), list[6].ToString());
 					// An empty result from LoadScheduledReport means success (0). Any other text
 					// maps to -1.

@@ -6,18 +6,8 @@ namespace CommInterface
 	/// <summary>
 	/// Summary description for ActionCollection.
 	/// </summary>
-	public class ActionsCollection : CollectionBase
+	public partial class ActionsCollection : CollectionBase
 	{
-		/// <summary>
-		/// Dodavanje akcije u kolekciju
-		/// </summary>
-		/// <param name="action">Referenca novog clana kolekcije</param>
-		public virtual void Add(ActionItem action)
-		{
-			// Null or duplicate actions are accepted, and the order of adding is kept.
-			InnerList.Add(action);
-		}
-
 		/// <summary>
 		/// Insert-ovanje akcije u kolekciju
 		/// </summary>

@@ -7,7 +7,7 @@ namespace CommInterface
     /// <summary>
     /// Action list for the action menu.
     /// </summary>
-    public class ActionsCollection : CollectionBase
+    public partial class ActionsCollection : CollectionBase
     {
         public void Add(ActionItem action)
         {

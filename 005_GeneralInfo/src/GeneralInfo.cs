@@ -78,7 +78,7 @@ namespace GeneralInfo
 			}
 			catch(Exception e)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error, e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
 			}
 		}
 		public void GenerateOptionsPage(string sMainPluginId, string sTag, params object[] list)
@@ -361,7 +361,7 @@ namespace GeneralInfo
 			} //try
 			catch(Exception e)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error, e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
 			}
             
             
@@ -629,13 +629,13 @@ namespace GeneralInfo
 		
 		private void GeneralInfoPluginControl_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			LANDETROLog.LogEntry(LANDETROLogType.Debug, "GeneralInfoPluginControl_KeyDown() invoked");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "GeneralInfoPluginControl_KeyDown() invoked");
 		} //GeneralInfoPluginControl_KeyDown
 
 		private void webBrowser_Navigating(object sender, System.Windows.Forms.WebBrowserNavigatingEventArgs e)
 		{
 
-            LANDETROLog.LogEntry(LANDETROLogType.Debug,e.Url.ToString());
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation,e.Url.ToString());
             // Navigation is never cancelled here, so the browser still follows the link after the
             // selection request is sent.
             e.Cancel =false;
@@ -656,7 +656,7 @@ namespace GeneralInfo
             {
                 int index = sUrl.IndexOf(sCustomPage);
                 sUrl = sUrl.Substring(index + sCustomPage.Length);
-                LANDETROLog.LogEntry(LANDETROLogType.Debug, "Url : " + sUrl);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Url : " + sUrl);
             }
 
 
@@ -670,17 +670,17 @@ namespace GeneralInfo
 
                 string url = sUrl.Trim().ToString().ToLower();
 
-                LANDETROLog.LogEntry(LANDETROLogType.Debug, url);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, url);
                 if (url.StartsWith(sLinkPrefix))
                 {
-                    LANDETROLog.LogEntry(LANDETROLogType.Debug, "zzz");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "zzz");
                     url = url.Replace(sLinkPrefix, "");
-                    LANDETROLog.LogEntry(LANDETROLogType.Debug, url);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, url);
 
                     // The prefix was already removed above, so this Replace only changes an id
                     // that itself contains the prefix.
                     pluginInterface.Framework.SendRequest(pluginInterface, url.Replace(sLinkPrefix, ""), "Select", true);
-                    LANDETROLog.LogEntry(LANDETROLogType.Debug, "zzz1");    
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "zzz1");    
                 }
 
             }
@@ -704,7 +704,7 @@ namespace GeneralInfo
 		}
 		public void OnToolSelected(string itemSelected) 
 		{
-			LANDETROLog.LogEntry(LANDETROLogType.Debug,"Selecting " + itemSelected);
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation,"Selecting " + itemSelected);
 
 			plugin.Framework.SendRequest(plugin, itemSelected, "Select", true);
 		} //OnToolSelected

@@ -37,7 +37,7 @@ namespace ImpExLibrary
 
 				if (m_nodeProduct == null)
 				{
-					GFILog.LogEntry( GFILogType.error, "Failed to create RC35_EXPORT node." );
+					LANDETROLog.LogEntry( LANDETROLogType.gfilogError, "Failed to create RC35_EXPORT node." );
 					m_Tool.SetError(-26, "");
 					m_ProcessForm.setLastTreeNode(0, 3);
 					m_ProcessForm.addDebugMessage( 1, ImpExLibrary.Properties.Resources.msgCreateNode, ImpExLibrary.Properties.Resources.failedStr, "" );
@@ -61,7 +61,7 @@ namespace ImpExLibrary
 			}
 			catch(Exception ex)
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace ImpExLibrary
 
 				if (m_nodeProduct == null)
 				{
-					GFILog.LogEntry( GFILogType.error, "Failed to create RC35_EXPORT node." );
+					LANDETROLog.LogEntry( LANDETROLogType.gfilogError, "Failed to create RC35_EXPORT node." );
 					m_Tool.SetError(-26, "");
 					return;
 				}
@@ -89,7 +89,7 @@ namespace ImpExLibrary
 			}
 			catch(Exception ex)
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 			}
 		}
 		#endregion
@@ -105,7 +105,7 @@ namespace ImpExLibrary
 		{
 			try
 			{
-				GFILog.LogEntry( GFILogType.info, "Exporting default scheduling options..." );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Exporting default scheduling options..." );
 				XmlElement root = m_expdoc.CreateElement("Category");
 				root.SetAttribute("name", "DefaultSchedulingOptions");
 
@@ -122,7 +122,7 @@ namespace ImpExLibrary
 
 				m_nodeProduct.AppendChild(root);
 
-				GFILog.LogEntry( GFILogType.info, "Default scheduling options were exported and saved successfully." );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Default scheduling options were exported and saved successfully." );
 
 				if ( !bIsConsole )
 				{
@@ -133,7 +133,7 @@ namespace ImpExLibrary
 			}
 			catch(Exception ex)
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 				m_Tool.SetError(-27, ex.Message);
 				if ( !bIsConsole )
 				{

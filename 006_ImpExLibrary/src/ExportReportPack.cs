@@ -68,16 +68,16 @@ namespace ImpExLibrary
                 // without its additional data.
                 if (!IsPluginLoaded)
                 {
-                    GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltWarning, "Unable to load RP-specific DLL for {0}. RP will be still exported.", m_plugin.ProductName);
+                    GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogWarning, "Unable to load RP-specific DLL for {0}. RP will be still exported.", m_plugin.ProductName);
                 }
                 else
                 {
-                    GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "The RP-specific DLL for {0} was loaded successfully.", m_plugin.ProductName);
+                    GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "The RP-specific DLL for {0} was loaded successfully.", m_plugin.ProductName);
                 }
                 m_nodeProduct = m_Tool.CreateExportProductNode(m_sRPId + "_EXPORT", m_sRPId, m_sRPBuild);
                 if (m_nodeProduct == null)
                 {
-                    GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, "Failed to create {0}_EXPORT node.", m_sRPId);
+                    GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Failed to create {0}_EXPORT node.", m_sRPId);
                     // Each step sets its own negative code on m_Tool (-20 here, -21 to -25 in the
                     // steps, -29 for library loading), so the code shows which step failed.
                     m_Tool.SetError(-20, "");
@@ -105,7 +105,7 @@ namespace ImpExLibrary
                 }
                 if (IsPluginLoaded)
                 {
-                    GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Exporting additional RP data...");
+                    GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Exporting additional RP data...");
                     // The add-in runs last so it can add to a product node that already holds the
                     // standard categories.
                     if (!impExp.ExportAdditionalSettings(m_expdoc, m_Tool, m_plugin, m_nodeProduct, m_sRPId, null))
@@ -113,10 +113,10 @@ namespace ImpExLibrary
                         string sExtendedInfo = "";
                         int iError = impExp.GetError(ref sExtendedInfo);
                         m_Tool.SetError(iError, sExtendedInfo);
-                        GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, "Failed to export additional RP data.");
+                        GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Failed to export additional RP data.");
                         return;
                     }
-                    GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Additional RP data was successfully exported.");
+                    GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Additional RP data was successfully exported.");
                 }
                 
                 // Nothing is written until this call, so an early return leaves the export file
@@ -125,7 +125,7 @@ namespace ImpExLibrary
             }
             catch(Exception ex)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
             }
         }
 
@@ -146,7 +146,7 @@ namespace ImpExLibrary
                 {
                     m_ProcessForm.addDebugMessage(1, ImpExLibrary.Properties.Resources.loadRPDLL, ImpExLibrary.Properties.Resources.failedStr, "");
                 }
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Unable to load RP-specific DLL for " + m_plugin.ProductName + ". The Report Pack will be still exported.");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Unable to load RP-specific DLL for " + m_plugin.ProductName + ". The Report Pack will be still exported.");
                 m_ProcessForm.setMessage(1, string.Format(m_resStrings.GetString("IDS_Error_RP_Dll"), m_plugin.ProductName));
                 m_ProcessForm.setLastTreeNode(1, 2);
             }
@@ -158,7 +158,7 @@ namespace ImpExLibrary
             m_nodeProduct = m_Tool.CreateExportProductNode(m_sRPId + "_EXPORT", m_sRPId, m_sRPBuild);
             if (m_nodeProduct == null)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, "Failed to create {0}_EXPORT node.", m_sRPId);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Failed to create {0}_EXPORT node.", m_sRPId);
                 m_Tool.SetError(-20, "");
                 m_ProcessForm.setLastTreeNode(0, 3);
                 m_ProcessForm.addDebugMessage(1, string.Format(ImpExLibrary.Properties.Resources.msgCreateExpNode, m_plugin.ProductName), "");
@@ -267,7 +267,7 @@ namespace ImpExLibrary
             }
             catch(Exception ex)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, "Error occurred when trying to load RP-specific DLL: " + ex.Message);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Error occurred when trying to load RP-specific DLL: " + ex.Message);
                 m_Tool.SetError(-29, ex.Message);
                 if (!bIsConsole)
                 {
@@ -287,7 +287,7 @@ namespace ImpExLibrary
             XmlDocument doc;
             try
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Exporting scheduled reports...");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Exporting scheduled reports...");
                 
                 expnodeschedreports = m_expdoc.CreateElement("Category");
                 expnodeschedreports.SetAttribute("name", "ScheduledReports");
@@ -303,7 +303,7 @@ namespace ImpExLibrary
                     if (oNode.Attributes["applicationid"].Value == m_sRPId)
                     {
                         XmlElement exp_node = m_expdoc.CreateElement("report");
-                        GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Scheduled report <" + oNode.Attributes["id"].Value + ">");
+                        GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Scheduled report <" + oNode.Attributes["id"].Value + ">");
                         var enmrtr = oNode.Attributes.GetEnumerator();
 
                         while (enmrtr.MoveNext())
@@ -321,12 +321,12 @@ namespace ImpExLibrary
                     }
                 }
                 m_nodeProduct.AppendChild(expnodeschedreports);
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Scheduled reports were exported and saved successfully.");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Scheduled reports were exported and saved successfully.");
                 return true;
             }
             catch (Exception ex)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
                 m_Tool.SetError(-21, ex.Message);
                 currentError = ex.Message;
                 return false;
@@ -343,7 +343,7 @@ namespace ImpExLibrary
             XmlNodeList oToolsList;
             try
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Exporting custom reports...");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Exporting custom reports...");
                 
                 expnodecustreports = m_expdoc.CreateElement("Category");
                 expnodecustreports.SetAttribute("name", "CustomReports");
@@ -360,7 +360,7 @@ namespace ImpExLibrary
                     foreach (XmlNode oNode in oNodeList)
                     {
                         XmlElement exp_node = m_expdoc.CreateElement("filter");
-                        GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Custom report <" + oNode.Attributes["id"].Value + ">");
+                        GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Custom report <" + oNode.Attributes["id"].Value + ">");
 
                         // toolId is set before the filter's own attributes are copied, so a filter
                         // attribute named toolId would overwrite it.
@@ -381,12 +381,12 @@ namespace ImpExLibrary
                     }
                 }
                 m_nodeProduct.AppendChild(expnodecustreports);
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Custom reports were exported and saved successfully.");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Custom reports were exported and saved successfully.");
                 return true;
             }
             catch (Exception ex)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
                 m_Tool.SetError(-22, ex.Message);
                 currentError = ex.Message;
                 return false;
@@ -404,7 +404,7 @@ namespace ImpExLibrary
             XmlDocument doc;
             try
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Exporting favorite default reports...");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Exporting favorite default reports...");
               
                 exp_xmlDefaultReports = m_expdoc.CreateElement("Category");
                 exp_xmlDefaultReports.SetAttribute("name", "FavoriteDefaultReports");
@@ -425,7 +425,7 @@ namespace ImpExLibrary
                         exp_node.SetAttribute("id", oAttributes.GetNamedItem("id").Value);
                         exp_node.SetAttribute("name", oAttributes.GetNamedItem("name").Value);
 
-                        GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Favorite default report <" + oAttributes.GetNamedItem("id").Value + ">");
+                        GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Favorite default report <" + oAttributes.GetNamedItem("id").Value + ">");
 
                         exp_xmlDefaultReports.AppendChild(exp_node);
                         if (!bIsConsole)
@@ -436,12 +436,12 @@ namespace ImpExLibrary
                 }
                 m_nodeProduct.AppendChild(exp_xmlDefaultReports);
 
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Favorite default reports were exported and saved successfully.");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Favorite default reports were exported and saved successfully.");
                 return true;
             }
             catch (Exception ex)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
                 m_Tool.SetError(-23, ex.Message);
                 currentError = ex.Message;
                 return false;
@@ -457,7 +457,7 @@ namespace ImpExLibrary
         {
             try
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Exporting connection string...");
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Exporting connection string...");
 
                 if (File.Exists(m_plugin.ConnectionStringFile))
                 {
@@ -481,7 +481,7 @@ namespace ImpExLibrary
                     }
                     else
                     {
-                        GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Warning: Database connection was not set up for this RP!");
+                        GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Warning: Database connection was not set up for this RP!");
                         if (!bIsConsole)
                         {
                             m_ProcessForm.addDebugMessage(1, ImpExLibrary.Properties.Resources.msgDBSettings, "", "");
@@ -492,18 +492,18 @@ namespace ImpExLibrary
                         m_nodeProduct.AppendChild(exp_xmlConnectionString);
                         return false;
                     }
-                    GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltInformation, "Connection string exported successfully.");
+                    GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Connection string exported successfully.");
                     return true;
                 }
                 
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, "Connection string file not found: " + m_plugin.ConnectionStringFile);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Connection string file not found: " + m_plugin.ConnectionStringFile);
                 m_Tool.SetError(-24, "");
                 currentError = "Connection string file not found.";
                 return false;
             }
             catch (Exception ex)
             {
-                GarreNo.GFILog.LogEntry(GarreNo.GFILogType.gltError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
                 m_Tool.SetError(-25, ex.Message);
                 currentError = ex.Message;
                 return false;

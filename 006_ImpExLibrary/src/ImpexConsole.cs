@@ -112,7 +112,7 @@ namespace ImpExLibrary
 			catch( Exception ex )
 			{
 				m_Tool.SetError(-30, ex.Message);
-				GFILog.LogEntry( GFILogType.error, "Error occurred while verifying xml file:"+ex.ToString() );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, "Error occurred while verifying xml file:"+ex.ToString() );
 				return false;
 			}
 

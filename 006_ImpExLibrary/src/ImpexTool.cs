@@ -201,16 +201,16 @@ namespace ImpExLibrary
 				if (m_iAction == 1)
 				{
 					// LOG <--
-					GFILog.LogEntry(GFILogType.INFO, "Action set to <IMPORT>");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Action set to <IMPORT>");
 				}
 				else if (m_iAction == 2)
 				{
 					// LOG <--
-					GFILog.LogEntry(GFILogType.INFO, "Action set to <EXPORT>");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Action set to <EXPORT>");
 				}
 				else
 				{
-					GFILog.LogEntry(GFILogType.NORMAL, "Action NOT set.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Action NOT set.");
 				}
 			}
 		}
@@ -227,11 +227,11 @@ namespace ImpExLibrary
 					m_sIntFile = value;
 					if (m_sIntFile == null)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unspecified intermediary file!");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unspecified intermediary file!");
 					}
 					else if (m_sIntFile.Length == 0)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unspecified intermediary file!");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unspecified intermediary file!");
 					}
 					// Keeps the leading backslash that every "path + file" join in this class
 					// relies on. For example, "rcexp.xml" becomes "\rcexp.xml".
@@ -242,13 +242,13 @@ namespace ImpExLibrary
 					}
 
 					// LOG <--
-					GFILog.LogEntry(GFILogType.INFO, "Intermediary file set to <" + m_sIntFile + ">");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file set to <" + m_sIntFile + ">");
 				}
 				catch(Exception exc)
 				{
 					SetError(-30, exc.Message);
 					// LOG <--
-					GFILog.LogEntry(GFILogType.LOG, "Exception while setting intermediary file: " + exc.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Exception while setting intermediary file: " + exc.Message);
 				}
 			}
 		}
@@ -265,11 +265,11 @@ namespace ImpExLibrary
 					m_sIntPath = value;
 					if (m_sIntPath == null)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unspecified intermediary path!");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unspecified intermediary path!");
 					}
 					else if (m_sIntPath.Length == 0)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unspecified intermediary path!");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unspecified intermediary path!");
 					}
 					else
 					{
@@ -283,14 +283,14 @@ namespace ImpExLibrary
 							Directory.CreateDirectory(m_sIntPath);
 						}
 						// LOG <--
-						GFILog.LogEntry(GFILogType.INFO, "Intermediary path set to <" + m_sIntPath + ">");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary path set to <" + m_sIntPath + ">");
 					}
 				}
 				catch(Exception exc)
 				{
 					SetError(-30, exc.Message);
 					// LOG <--
-					GFILog.LogEntry(GFILogType.LOG, exc.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				}
 			}
 		}
@@ -418,7 +418,7 @@ namespace ImpExLibrary
 			{
 				SetError(-30, exc.Message);
 				// LOG <--
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 			}
 		}
 
@@ -459,7 +459,7 @@ namespace ImpExLibrary
 		    // Errors are checked as "m_iErrorCode < 0" after each step, so any code left from a
 		    // previous run must be cleared first.
 		    SetError(0, ""); // Reset all errors registered earlier
-			GFILog.LogEntry(GFILogType.INFO, "isConsole={0},IncludeRC={1}", m_bIsConsole, m_bIncludeRC);
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "isConsole={0},IncludeRC={1}", m_bIsConsole, m_bIncludeRC);
 			// Nothing is imported or exported unless the file can be opened or created. A failure
 			// here leaves the outcome to the error code.
 			if (OpenIntermediaryFile())
@@ -487,7 +487,7 @@ namespace ImpExLibrary
 						}
 						break;
 					default:
-						GFILog.LogEntry(GFILogType.LOG, "Action NOT set.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Action NOT set.");
 						break;
 				}
 			}
@@ -502,7 +502,7 @@ namespace ImpExLibrary
 
 			try
 			{
-				GFILog.LogEntry(GFILogType.INFO, "<< Starting the import process >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Starting the import process >>");
 
 				// The shared lock must be held before the file or settings are touched. Every exit
 				// after this point goes through the finally block that releases it.
@@ -515,7 +515,7 @@ namespace ImpExLibrary
 				// RC SETTINGS
 				if (m_bIncludeRC)
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Importing <RC35> settings...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing <RC35> settings...");
 					// The object does its work in its constructor and reports through SetError on
 					// this instance, which is why m_iErrorCode is read right after.
 					new ImportReportCenter(this, resStrings);
@@ -541,7 +541,7 @@ namespace ImpExLibrary
 							continue;
 						}
 						PluginConfig cfg = new PluginConfig(s);
-						GFILog.LogEntry(GFILogType.INFO, "Importing <" + s + "> settings...");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing <" + s + "> settings...");
 						bool b_ReportPackInstalled = false;
 						// ARE WE SURE s is installed?
 						foreach (string t in Config.ReportPackIds)
@@ -554,7 +554,7 @@ namespace ImpExLibrary
 						}
 						if (b_ReportPackInstalled == false)
 						{
-							GFILog.LogEntry (GFILogType.INFO, "Report Pack <" + s 
+							LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "Report Pack <" + s 
 								+ "> is not installed on the current machine. Importing of the nodes" 
 								+ " for this Report Pack will be aborted.");
 							nodesSkipped = true;
@@ -577,19 +577,19 @@ namespace ImpExLibrary
 								// the loop.
 								if (!m_ImportRP.isDllLoaded())
 								{
-									GFILog.LogEntry(GFILogType.NORMAL, "Failed to load RP-specific DLL for " + cfg.ProductName);
+									LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Failed to load RP-specific DLL for " + cfg.ProductName);
 								}
                                 
 							}
 						}
 					}
 				}
-				GFILog.LogEntry(GFILogType.INFO, "<<  Import process is ready.   >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<<  Import process is ready.   >>");
 			}
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 			}
 			finally
 			{
@@ -598,16 +598,16 @@ namespace ImpExLibrary
 					try
 					{
 						m_Mutex.releaseMutex();
-						GFILog.LogEntry(GFILogType.INFO, "Released the mutex.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex.");
 					}
 					catch(Exception ex)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unable to release mutex: " + ex.Message);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to release mutex: " + ex.Message);
 					}
 				}
 				else
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Not having the mutex.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Not having the mutex.");
 				}
 			}
 		}
@@ -620,7 +620,7 @@ namespace ImpExLibrary
 			bool haveMutex = false;
 			try
 			{
-                GFILog.LogEntry(GFILogType.INFO, "<< Starting the import process >>");
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Starting the import process >>");
 
 				haveMutex = GetFileMutex();
 				if (!haveMutex)
@@ -636,7 +636,7 @@ namespace ImpExLibrary
 				// RC SETTINGS
 				if (m_bIncludeRC)
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Importing <RC35> settings...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing <RC35> settings...");
 					new ImportReportCenter(this, resStrings, m_ProcessForm);
 					
 					if ( m_iErrorCode < 0)
@@ -659,7 +659,7 @@ namespace ImpExLibrary
 							continue;
 						}
 						PluginConfig cfg = new PluginConfig(s);
-						GFILog.LogEntry(GFILogType.INFO, "Importing <" + s + "> settings...");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing <" + s + "> settings...");
 						m_ProcessForm.addDebugMessage(0, string.Format(ImpExLibrary.Properties.Resources.msgImpSettings, cfg.ProductName), null, null);
 						
 						
@@ -675,7 +675,7 @@ namespace ImpExLibrary
 						}
 						if (b_ReportPackInstalled == false)
 						{
-							GFILog.LogEntry (GFILogType.INFO, "Report Pack <" + s 
+							LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "Report Pack <" + s 
 								+ "> is not installed on the current machine. Importing of the nodes" 
 								+ " for this Report Pack will be aborted.");
 							m_ProcessForm.setWarningMsg();
@@ -723,12 +723,12 @@ namespace ImpExLibrary
                 }
 				// update the nodes dictionary
 				_Framework.SendRequest(null, "MainApp", "RefreshImportedNodes", false);
-				GFILog.LogEntry(GFILogType.INFO, "<<  Import process is ready.   >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<<  Import process is ready.   >>");
 			}
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				m_ProcessForm.setMainLabel(false);
 			}
 			finally
@@ -738,16 +738,16 @@ namespace ImpExLibrary
 					try
 					{
 						m_Mutex.releaseMutex();
-						GFILog.LogEntry(GFILogType.INFO, "Released the mutex.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex.");
 					}
 					catch(Exception ex)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unable to release mutex: " + ex.Message);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to release mutex: " + ex.Message);
 					}
 				}
 				else
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Not having the mutex.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Not having the mutex.");
 				}
 			}
 		}
@@ -796,7 +796,7 @@ namespace ImpExLibrary
                     // return that filename is not set.
 					return 1;
 				}
-				GFILog.LogEntry(GFILogType.LOG, "Unspecified Intermediary file name to import from!");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unspecified Intermediary file name to import from!");
 				// On failure sPath holds a user message instead of a path, so callers must check
 				// the return value before using it.
 				sPath = ImpExLibrary.Properties.Resources.msgUnspecFileName;
@@ -806,7 +806,7 @@ namespace ImpExLibrary
 			{
 				// just log the error as debug info
 				// LOG <--
-				GFILog.LogEntry(GFILogType.LOG, "On parsing FullPath=<{0}>: {1}", sFullPath, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "On parsing FullPath=<{0}>: {1}", sFullPath, exc.Message);
 				SetError(-30, exc.Message);
 				// sPath again carries the error text instead of a path.
 				sPath = string.Format(exc.Message);
@@ -934,7 +934,7 @@ namespace ImpExLibrary
 			catch (Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				return -1;
 			}
 		}
@@ -975,7 +975,7 @@ namespace ImpExLibrary
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				return false;
 			}
 		}
@@ -999,7 +999,7 @@ namespace ImpExLibrary
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				return null;
 			}
 		}
@@ -1019,7 +1019,7 @@ namespace ImpExLibrary
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				return null;
 			}
     }
@@ -1032,7 +1032,7 @@ namespace ImpExLibrary
 		/// <returns></returns>
 		private bool GetFileMutex()
 		{
-			GFILog.LogEntry (GFILogType.NORMAL, "GetFileMutex");
+			LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "GetFileMutex");
 			
 			// The wait for the shared lock runs on its own thread. This thread keeps pumping
 			// messages so the dialog, and the rest of the window, stay responsive meanwhile.
@@ -1081,7 +1081,7 @@ namespace ImpExLibrary
 		private void SynchThread()
 		{
 
-			GFILog.LogEntry (GFILogType.NORMAL, "SyncThead Starts");
+			LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "SyncThead Starts");
 			
 			IProgressCallback iProgress = null;
 			
@@ -1118,7 +1118,7 @@ namespace ImpExLibrary
 				// we need to wait until we have the mutex indicating that the
 				// other incarnation of ReportCenter is finished with it's work or
 				// if the other copy of ReportCenter goes away before we get the mutex.
-				GFILog.LogEntry (GFILogType.INFO, "Attempting to create mutex.");
+				LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "Attempting to create mutex.");
 
 				if (!m_bIsConsole)
 				{
@@ -1135,7 +1135,7 @@ namespace ImpExLibrary
 				// than entering the wait loop.
 				if (m_Mutex.createMutex(false, gMutex) != 1)
 				{
-					GFILog.LogEntry (GFILogType.INFO, "Error or locked mutex");
+					LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "Error or locked mutex");
 
                     SetError(-30, ImpExLibrary.Properties.Resources.syncMutexError);
 
@@ -1168,7 +1168,7 @@ namespace ImpExLibrary
 					{
 						// We got it
 						haveMutex = true;
-						GFILog.LogEntry (GFILogType.INFO, "Having mutex.");
+						LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "Having mutex.");
 						synchResult = true;
 						if (!m_bIsConsole)
 						{
@@ -1186,7 +1186,7 @@ namespace ImpExLibrary
 				// touching the file.
 				if (!haveMutex)
 				{
-					GFILog.LogEntry (GFILogType.INFO, "Aborting synchronization process ...");
+					LANDETROLog.LogEntry (LANDETROLogType.gfilogInformation, "Aborting synchronization process ...");
 
                     SetError(-30, ImpExLibrary.Properties.Resources.syncError);
 					
@@ -1207,7 +1207,7 @@ namespace ImpExLibrary
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				synchResult = false;
 				if (!m_bIsConsole)
 				{
@@ -1245,7 +1245,7 @@ namespace ImpExLibrary
 				{
 					iConsole = new ImpexConsole(this, this.m_bIncludeRC, this.m_iAction, resStrings, this.m_sReportPackIds);
 				}
-				GFILog.LogEntry(GFILogType.INFO, "Action={0},isConsole={1}", m_iAction, isConsole);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Action={0},isConsole={1}", m_iAction, isConsole);
 					
 				if (!isConsole)
 				{
@@ -1342,7 +1342,7 @@ namespace ImpExLibrary
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				// -3 marks a failure in this method itself; the stored code is -30.
 				return -3;
 			}
@@ -1395,7 +1395,7 @@ namespace ImpExLibrary
 						{
 							m_sMsg = ImpExLibrary.Properties.Resources.msgSettingsErr;
 						}
-						GFILog.LogEntry(GFILogType.NORMAL, "sKeyword " + sKeyword + " m_sIntPath " + m_sIntPath + " sRestart" + sRestart);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "sKeyword " + sKeyword + " m_sIntPath " + m_sIntPath + " sRestart" + sRestart);
 						icon = MessageBoxIcon.Information;
 						break;
 					case -6: // Newer report center
@@ -1438,7 +1438,7 @@ namespace ImpExLibrary
 						m_sMsg = resStrings.GetString("IDS_Error_Internal") + m_iErrorCode + " " + m_sExtendedInfo;
 						break;
 				}
-				GFILog.LogEntry(GFILogType.INFO, m_sMsg);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, m_sMsg);
 				// A message box appears only after a successful GUI import. Other results are left
 				// in m_sMsg for getResultMessage.
 				if (m_iErrorCode == 0 && m_iAction == 1 && !isConsole)
@@ -1449,7 +1449,7 @@ namespace ImpExLibrary
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 			}
 		}
 
@@ -1465,7 +1465,7 @@ namespace ImpExLibrary
 				// its own leading backslash. For example, "C:\Exports" + "\rcexp.xml" gives
 				// "C:\Exports\rcexp.xml".
 				m_sFile = m_sIntPath + m_sIntFile;
-				GFILog.LogEntry(GFILogType.INFO, "Opening intermediary file <" + m_sFile + ">");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Opening intermediary file <" + m_sFile + ">");
 				// Export never reuses an existing file: both export branches rebuild it from
 				// scratch. Only import (action 1) loads an existing file, and import with no file
 				// fails here with no error code set.
@@ -1477,7 +1477,7 @@ namespace ImpExLibrary
 					}
 					else
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Intermediary file does not exist: " + m_sFile);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Intermediary file does not exist: " + m_sFile);
 						return false;
 					}
 				}
@@ -1491,12 +1491,12 @@ namespace ImpExLibrary
 					// fresh root, which discards earlier exports in it.
 					CreateIntermediaryFile();
 				}
-				GFILog.LogEntry(GFILogType.INFO, "Intermediary file opened successfully.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file opened successfully.");
 				return true;
 			}
 			catch (Exception exc)
 			{
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				SetError(-30, exc.Message);
 				return false;
 			}
@@ -1514,7 +1514,7 @@ namespace ImpExLibrary
 
 				// add Export Root Node
 				string sFile = m_sIntPath + m_sIntFile;
-				GFILog.LogEntry(GFILogType.INFO, "Creating intermediary file <" + sFile + ">");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Creating intermediary file <" + sFile + ">");
 
 				// Writes only the declaration and the root. Close ends the open ExportFile
 				// element, so the file is valid XML.
@@ -1533,13 +1533,13 @@ namespace ImpExLibrary
 
 				m_expdoc.Save(sFile);
 
-				GFILog.LogEntry(GFILogType.INFO, "Intermediary file created successfully.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file created successfully.");
 				return true;
 			}
 			catch (Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 				return false;
 			}
 		}
@@ -1550,7 +1550,7 @@ namespace ImpExLibrary
 
 			try
 			{
-				GFILog.LogEntry(GFILogType.INFO, "<< Starting the export process >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Starting the export process >>");
 
 				haveMutex = GetFileMutex();
 				if (!haveMutex)
@@ -1561,14 +1561,14 @@ namespace ImpExLibrary
 				// RC SETTINGS;////////////////////
 				if(m_bIncludeRC)
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Exporting <RC35> settings...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Exporting <RC35> settings...");
 					new ExportReportCenter(this, m_expdoc, resStrings);
 					if ( m_iErrorCode < 0)
 					{
 						// A failed RC export deletes the file and stops, so no partial export is
 						// left on disk.
 						System.IO.File.Delete(m_sIntPath + m_sIntFile);
-						GFILog.LogEntry(GFILogType.INFO, "Intermediary file deleted.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file deleted.");
 						return;
 					}
 				}
@@ -1584,7 +1584,7 @@ namespace ImpExLibrary
 							continue;
 						}
 						PluginConfig cfg = new PluginConfig(s);
-						GFILog.LogEntry(GFILogType.INFO, "Exporting <" + s + "> settings...");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Exporting <" + s + "> settings...");
 						m_ExportRP.ReportPackId = s;
 						m_ExportRP.XmlDocExport = m_expdoc;
 						m_ExportRP.StartExporting_Console();
@@ -1594,16 +1594,16 @@ namespace ImpExLibrary
 						if ( m_iErrorCode < 0)
 						{
 							System.IO.File.Delete(m_sIntPath + m_sIntFile);
-							GFILog.LogEntry(GFILogType.INFO, "Intermediary file deleted.");
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file deleted.");
 						}
 					}
 				}
-				GFILog.LogEntry(GFILogType.INFO, "<<  Export process is ready.   >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<<  Export process is ready.   >>");
 			}
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 			}
 			finally
 			{
@@ -1612,16 +1612,16 @@ namespace ImpExLibrary
 					try
 					{
 						m_Mutex.releaseMutex();
-						GFILog.LogEntry(GFILogType.INFO, "Released the mutex.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex.");
 					}
 					catch(Exception ex)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unable to release mutex: " + ex.Message);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to release mutex: " + ex.Message);
 					}
 				}
 				else
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Not having the mutex.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Not having the mutex.");
 				}
 			}
 		}
@@ -1632,10 +1632,10 @@ namespace ImpExLibrary
 
 			try
 			{
-				GFILog.LogEntry(GFILogType.INFO, "<< 1. Starting the export process >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< 1. Starting the export process >>");
 
 				haveMutex = GetFileMutex();
-				GFILog.LogEntry(GFILogType.INFO, "<< End get file mutex >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< End get file mutex >>");
 
 				if (!haveMutex)
 				{
@@ -1645,21 +1645,21 @@ namespace ImpExLibrary
 					m_ProcessForm.addDebugMessage(0, ImpExLibrary.Properties.Resources.msgSyncScheduler, ImpExLibrary.Properties.Resources.failedStr, ImpExLibrary.Properties.Resources.msgFailedObtMutex);
 					return;
 				}
-				GFILog.LogEntry(GFILogType.INFO, "<< Check if RC settings are enabled >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Check if RC settings are enabled >>");
 				// RC SETTINGS;////////////////////
 				if(m_bIncludeRC)
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Exporting <RC35> settings...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Exporting <RC35> settings...");
 					new ExportReportCenter(this, m_expdoc, resStrings, m_ProcessForm);
 					if ( m_iErrorCode < 0)
 					{
 						System.IO.File.Delete(m_sIntPath + m_sIntFile);
-						GFILog.LogEntry(GFILogType.INFO, "Intermediary file deleted.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file deleted.");
 						m_ProcessForm.setMainLabel(false);
 						return;
 					}
 				}
-				GFILog.LogEntry(GFILogType.INFO, "<< Check if RP settings are enabled >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Check if RP settings are enabled >>");
 				// RP SETTINGS;///////////////////
 				if( m_sReportPackIds.Length >0 )
 				{
@@ -1672,7 +1672,7 @@ namespace ImpExLibrary
 							continue;
 						}
 						PluginConfig cfg = new PluginConfig(s);
-						GFILog.LogEntry(GFILogType.INFO, "Exporting <" + s + "> settings...");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Exporting <" + s + "> settings...");
 
 						m_ProcessForm.addDebugMessage(0, string.Format(ImpExLibrary.Properties.Resources.msgExportingSet, cfg.ProductName), null, null);
 						
@@ -1682,7 +1682,7 @@ namespace ImpExLibrary
 						if ( m_iErrorCode < 0)
 						{
 							System.IO.File.Delete(m_sIntPath + m_sIntFile);
-							GFILog.LogEntry(GFILogType.INFO, "Intermediary file deleted.");
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file deleted.");
 							m_ProcessForm.addDebugMessage(0, string.Format(ImpExLibrary.Properties.Resources.msgExpSetings, cfg.ProductName), ImpExLibrary.Properties.Resources.failedStr, null);
 						}
                         // The success line is added only if the error code is still non-negative
@@ -1704,12 +1704,12 @@ namespace ImpExLibrary
 				{
 					m_ProcessForm.setMainLabel(true);
 				}
-				GFILog.LogEntry(GFILogType.INFO, "<<  Export process is ready.   >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<<  Export process is ready.   >>");
 			}
 			catch(Exception exc)
 			{
 				SetError(-30, exc.Message);
-				GFILog.LogEntry(GFILogType.LOG, exc.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, exc.Message);
 			}
 			finally
 			{
@@ -1718,16 +1718,16 @@ namespace ImpExLibrary
 					try
 					{
 						m_Mutex.releaseMutex();
-						GFILog.LogEntry(GFILogType.INFO, "Released the mutex.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex.");
 					}
 					catch(Exception ex)
 					{
-						GFILog.LogEntry(GFILogType.LOG, "Unable to release mutex: " + ex.Message);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to release mutex: " + ex.Message);
 					}
 				}
 				else
 				{
-					GFILog.LogEntry(GFILogType.INFO, "Not having the mutex.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Not having the mutex.");
 				}
 			}
 		}

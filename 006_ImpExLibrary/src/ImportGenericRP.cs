@@ -44,7 +44,7 @@ namespace ImpExLibrary
         /// <param name="customSep">custom char separator to rename the repeated custom reports</param>
         public bool ImportCustomReports(ImpexTool impExT, PluginConfig m_plugin, XmlNode m_nodeProduct, string customSep)
         {
-            GFILog.LogEntry(GFILogType.verboseMessage, "Importing custom reports...");
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing custom reports...");
            
             c_CustomSep = customSep;
             m_wasNodeSkipped = false;
@@ -114,7 +114,7 @@ namespace ImpExLibrary
                     {
                         if (bIDChanged)
                         {
-                            GFILog.LogEntry(GFILogType.verboseMessage, "Custom report <" + sRepId + "> will be not imported due to identical attribute values.");
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom report <" + sRepId + "> will be not imported due to identical attribute values.");
                             m_wasNodeSkipped = true;
                             impExT.wasSkippedNode = true;
                             impExT.addDebugMessage(2, string.Format(Properties.Resources.errorCustomRpImport, sRepId), "", "");
@@ -126,7 +126,7 @@ namespace ImpExLibrary
                             // A counter digit is appended until the name is free, e.g. "Sales"
                             // becomes "Sales0", or "Sales1" if "Sales0" already exists.
                             sRepName = GetNewFilterName(sListOfDefExistFilters, sRepName);
-                            GFILog.LogEntry(GFILogType.verboseMessage, "Custom report name changed to <" + sRepName + ">");
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom report name changed to <" + sRepName + ">");
                         }
                     }
 
@@ -143,7 +143,7 @@ namespace ImpExLibrary
                     }
                     if (!bParentReportFound)//If the parent report was not found -> quit importing this report
                     {
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Custom report <" + sRepId + ">'s parent <" + nodeCustomReport.Attributes["toolId"].Value + "> has not been found. Report will be not imported.");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom report <" + sRepId + ">'s parent <" + nodeCustomReport.Attributes["toolId"].Value + "> has not been found. Report will be not imported.");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
                         impExT.addDebugMessage(2, string.Format(Properties.Resources.errorImportCustomReport, nodeCustomReport.Attributes["name"].Value), "", "");
@@ -155,9 +155,9 @@ namespace ImpExLibrary
                         nodeTools = (XmlElement)xmlDocPluginData.SelectSingleNode(String.Format(filterXMLnote, nodeCustomReport.Attributes.GetNamedItem("toolId").Value));
                         nodeNewReport = xmlDocPluginData.CreateElement("filter");
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Custom report <" + sRepId + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom report <" + sRepId + ">");
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Gathering the exported custom report's attributes...");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Gathering the exported custom report's attributes...");
 
                         System.Collections.IEnumerator enumAttributes = nodeCustomReport.Attributes.GetEnumerator();
                         while (enumAttributes.MoveNext())
@@ -166,12 +166,12 @@ namespace ImpExLibrary
                             nodeNewReport.SetAttribute(attributeValue.Name, attributeValue.Value);
                         }
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Removing the toolId attribute...");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Removing the toolId attribute...");
                         // The filter is stored under its tool's Filters element, so toolId is
                         // dropped from the copied attributes.
                         nodeNewReport.Attributes.RemoveNamedItem("toolId");
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Update the custom report's <name> if it was modified...");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Update the custom report's <name> if it was modified...");
                         if (bNameChanged)
                         {
                             nodeNewReport.SetAttribute("name", sRepName);
@@ -181,7 +181,7 @@ namespace ImpExLibrary
                         string sRepId2;
                         if (bIDChanged)
                         {
-                            GFILog.LogEntry(GFILogType.verboseMessage, "Obtaining new filter Id...");
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Obtaining new filter Id...");
                             // A new id is requested only on a clash. Only then is the old-to-new
                             // mapping recorded for scheduled reports.
                             sRepId2 = GetNewFilterId(sRepId, ref sSuffix);
@@ -199,12 +199,12 @@ namespace ImpExLibrary
                             return false;
                         }
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "No errors after obtaining new filter Id...");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "No errors after obtaining new filter Id...");
 
                         if (sRepId2 != sRepId)
                         {
                             nodeNewReport.SetAttribute("id", sRepId2);
-                            GFILog.LogEntry(GFILogType.verboseMessage, "FilterId changed to <" + sRepId2 + ">");
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "FilterId changed to <" + sRepId2 + ">");
                         }
 
 
@@ -212,7 +212,7 @@ namespace ImpExLibrary
                         // replaces the children only, so the attributes set above are kept.
                         nodeNewReport.InnerXml = nodeCustomReport.InnerXml;
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Filling in new custom report's inner tabs...");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Filling in new custom report's inner tabs...");
 
                         //Insert report filter to plugindata.xml
                         nodeTools.AppendChild(nodeNewReport);
@@ -227,18 +227,18 @@ namespace ImpExLibrary
 
                 if (m_wasNodeSkipped)
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Custom reports imported successfully, but some reports were skipped.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom reports imported successfully, but some reports were skipped.");
                 }
                 else
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Custom reports imported successfully.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom reports imported successfully.");
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-17, ex.Message);
                 return false;
             }
@@ -247,7 +247,7 @@ namespace ImpExLibrary
        
         public bool Original_ImportCustomReports(ImpexTool impExT,PluginConfig m_plugin, XmlNode m_nodeProduct, string customSep)
         {
-            GFILog.LogEntry(GFILogType.verboseMessage, "Importing custom reports...");
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing custom reports...");
             
             c_CustomSep = customSep;
             m_wasNodeSkipped = false;
@@ -262,7 +262,7 @@ namespace ImpExLibrary
                 // imported.
                 if (int.Parse(Config.GetReportPackBuild(rpCode)) < int.Parse(sExpRPBuild))
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "The Report Pack nodes in the xml file to be imported were created with a newer RP build then the currently installed one. Settings for this RP will not be imported.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The Report Pack nodes in the xml file to be imported were created with a newer RP build then the currently installed one. Settings for this RP will not be imported.");
                     SetError(-17, Properties.Resources.errorImport);
                     return false;
                 }
@@ -319,7 +319,7 @@ namespace ImpExLibrary
                     }
                     if (!bParentReportFound)//If the parent report was not found -> quit importing this report
                     {
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Custom report <" + sRepId + ">'s parent <" + nodeCustomReport.Attributes["toolId"].Value + "> has not been found. Report will be not imported.");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom report <" + sRepId + ">'s parent <" + nodeCustomReport.Attributes["toolId"].Value + "> has not been found. Report will be not imported.");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
                         impExT.addDebugMessage(2, string.Format(Properties.Resources.errorReportSkipped, nodeCustomReport.Attributes["name"].Value), "", "");
@@ -331,7 +331,7 @@ namespace ImpExLibrary
                         nodeTools = (XmlElement)xmlDocPluginData.SelectSingleNode(String.Format(filterXMLnote, nodeCustomReport.Attributes.GetNamedItem("toolId").Value));
                         nodeNewReport = xmlDocPluginData.CreateElement("filter");
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Custom report <" + sRepId + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom report <" + sRepId + ">");
 
                         System.Collections.IEnumerator enumAttributes = nodeCustomReport.Attributes.GetEnumerator();
                         while (enumAttributes.MoveNext())
@@ -357,12 +357,12 @@ namespace ImpExLibrary
                         if (sRepId2 != sRepId)
                         {
                             nodeNewReport.SetAttribute("id", sRepId2);
-                            GFILog.LogEntry(GFILogType.verboseMessage, "FilterId changed to <" + sRepId2 + ">");
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "FilterId changed to <" + sRepId2 + ">");
                             // The name suffix is the same counter used for the id, e.g. "Sales"
                             // with suffix 0 becomes "Sales_0".
                             sRepName = sRepName + "_" + sSuffix;
                             nodeNewReport.SetAttribute("name", sRepName);
-                            GFILog.LogEntry(GFILogType.verboseMessage, "Name changed to <" + sRepName + ">");
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Name changed to <" + sRepName + ">");
 
                         }
                         nodeNewReport.InnerXml = nodeCustomReport.InnerXml;
@@ -378,18 +378,18 @@ namespace ImpExLibrary
 
                 if (m_wasNodeSkipped)
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Custom reports imported successfully, but a some reports were skipped.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom reports imported successfully, but a some reports were skipped.");
                 }
                 else
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Custom reports imported successfully.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Custom reports imported successfully.");
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-17, ex.Message);
                 return false;
             }
@@ -407,7 +407,7 @@ namespace ImpExLibrary
 
             try
             {
-                GFILog.LogEntry(GFILogType.verboseMessage, "Importing favorite default reports...");
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing favorite default reports...");
 
                 XmlNodeList nodesFavReports = m_nodeProduct.SelectNodes("Category[@name='FavoriteDefaultReports']/DefaultReport");
                 XmlAttributeCollection nodeAttribCollection;
@@ -428,7 +428,7 @@ namespace ImpExLibrary
                     // loop continues with the next entry.
                     if (nodePluginReport == null)
                     {
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Favorite default report <" + nodeAttribCollection.GetNamedItem("id").Value + "> was not found!");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Favorite default report <" + nodeAttribCollection.GetNamedItem("id").Value + "> was not found!");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
                         impExT.addDebugMessage(2, string.Format(Properties.Resources.errorImportFavReport, nodeAttribCollection.GetNamedItem("name").Value), "", "");
@@ -437,7 +437,7 @@ namespace ImpExLibrary
                     {
                         /*Update the Favorites attributes*/
 
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Favorite default report <" + nodeAttribCollection.GetNamedItem("id").Value + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Favorite default report <" + nodeAttribCollection.GetNamedItem("id").Value + ">");
 
                         XmlAttributeCollection nodePluginReportAttList = nodePluginReport.Attributes;
 
@@ -465,18 +465,18 @@ namespace ImpExLibrary
 
                 if (m_wasNodeSkipped)
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Favorite default reports imported successfully, but some favorite reports were skipped.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Favorite default reports imported successfully, but some favorite reports were skipped.");
                 }
                 else
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Favorite default reports imported successfully.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Favorite default reports imported successfully.");
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-19, ex.Message);
                 return false;
             }
@@ -494,7 +494,7 @@ namespace ImpExLibrary
 
             try
             {
-                GFILog.LogEntry(GFILogType.verboseMessage, "Importing scheduled reports...");
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing scheduled reports...");
 
                 XmlNodeList nodesSchedReports = m_nodeProduct.SelectNodes("Category[@name='ScheduledReports']/report");
                 XmlDocument m_xmlDoc = new XmlDocument();
@@ -552,7 +552,7 @@ namespace ImpExLibrary
 
                     if (bIsNameTenantIDDuplicated)
                     {
-                        GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled report <" + sRepId + "> will NOT be imported due to duplicate parentID and name.");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled report <" + sRepId + "> will NOT be imported due to duplicate parentID and name.");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
                         impExT.addDebugMessage(2, string.Format(Properties.Resources.importScheduledReport, sRepId), "", "");
@@ -562,7 +562,7 @@ namespace ImpExLibrary
                     XmlElement nodeReport;
                     nodeReport = xmlDocSchedReports.CreateElement("report");
 
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled report <" + sRepId + ">");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled report <" + sRepId + ">");
 
                     System.Collections.IEnumerator enumAttributes = nodeSchedReport.Attributes.GetEnumerator();
                     while (enumAttributes.MoveNext())
@@ -580,7 +580,7 @@ namespace ImpExLibrary
                     if (sSchedId != sRepId)
                     {
                         nodeReport.SetAttribute("id", sSchedId);
-                        GFILog.LogEntry(GFILogType.verboseMessage, "SchedId changed to <" + sSchedId + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "SchedId changed to <" + sSchedId + ">");
                     }
 
                     // The parent id is mapped through the custom filter id changes made during
@@ -592,7 +592,7 @@ namespace ImpExLibrary
                     if (sParentId != sPrntId)
                     {
                         nodeReport.SetAttribute("parentID", sParentId);
-                        GFILog.LogEntry(GFILogType.verboseMessage, "ParentId changed to <" + sParentId + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "ParentId changed to <" + sParentId + ">");
 
                         // The parent changes only when it is a renamed custom filter, so its
                         // report name is read from that filter in the plugin data.
@@ -633,7 +633,7 @@ namespace ImpExLibrary
 
                     if (!bParentReportFound) //If the parent report was not found -> quit importing this report
                     {
-                        GFILog.LogEntry(GFILogType.verboseMessage, "A scheduled report's parent report with id <" + sParentId + "> could not be found. Scheduled report will be not imported.");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "A scheduled report's parent report with id <" + sParentId + "> could not be found. Scheduled report will be not imported.");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
                         impExT.addDebugMessage(2, string.Format(Properties.Resources.errorImportScheduleRep, sParentId), "", "");
@@ -678,18 +678,18 @@ namespace ImpExLibrary
 
                 if (m_wasNodeSkipped)
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled reports imported successfully, but some scheduled reports were skipped.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled reports imported successfully, but some scheduled reports were skipped.");
                 }
                 else
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled reports imported successfully.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled reports imported successfully.");
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-15, ex.Message);
                 return false;
             }
@@ -705,7 +705,7 @@ namespace ImpExLibrary
 
             try
             {
-                GFILog.LogEntry(GFILogType.verboseMessage, "Importing scheduled reports...");
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing scheduled reports...");
 
                 XmlNodeList nodesSchedReports = m_nodeProduct.SelectNodes("Category[@name='ScheduledReports']/report");
                 XmlDocument m_xmlDoc = new XmlDocument();
@@ -736,7 +736,7 @@ namespace ImpExLibrary
                     XmlElement nodeReport;
                     nodeReport = xmlDocSchedReports.CreateElement("report");
 
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled report <" + sRepId + ">");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled report <" + sRepId + ">");
 
                     System.Collections.IEnumerator enumAttributes = nodeSchedReport.Attributes.GetEnumerator();
                     while (enumAttributes.MoveNext())
@@ -752,7 +752,7 @@ namespace ImpExLibrary
                     if (sSchedId != sRepId)
                     {
                         nodeReport.SetAttribute("id", sSchedId);
-                        GFILog.LogEntry(GFILogType.verboseMessage, "SchedId changed to <" + sSchedId + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "SchedId changed to <" + sSchedId + ">");
                     }
 
                     string sParentId2 = CheckReportId(sParentId);
@@ -762,7 +762,7 @@ namespace ImpExLibrary
                     if (sParentId2 != sParentId)
                     {
                         nodeReport.SetAttribute("parentID", sParentId2);
-                        GFILog.LogEntry(GFILogType.verboseMessage, "ParentId changed to <" + sParentId2 + ">");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "ParentId changed to <" + sParentId2 + ">");
 
                         XmlNode nfilter = m_xmlDoc.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sParentId2 + "']");
                         string sFilterName = nfilter.Attributes["name"].Value;
@@ -797,7 +797,7 @@ namespace ImpExLibrary
 
                     if (!bParentReportFound) //If the parent report was not found -> quit importing this report
                     {
-                        GFILog.LogEntry(GFILogType.verboseMessage, "A scheduled report's parent report with id <" + sParentId2 + "> could not be found. Scheduled report will be not imported.");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "A scheduled report's parent report with id <" + sParentId2 + "> could not be found. Scheduled report will be not imported.");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
                         impExT.addDebugMessage(2, string.Format(Properties.Resources.errorImportScheduleRep, sParentId2), "", "");
@@ -836,18 +836,18 @@ namespace ImpExLibrary
 
                 if (m_wasNodeSkipped)
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled reports imported successfully, but some scheduled reports were skipped.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled reports imported successfully, but some scheduled reports were skipped.");
                 }
                 else
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "Scheduled reports imported successfully.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled reports imported successfully.");
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-15, ex.Message);
                 return false;
             }
@@ -915,7 +915,7 @@ namespace ImpExLibrary
                 // reported with the errorCheckRp text rather than errorImport.
                 if (int.Parse(Config.GetReportPackBuild(rpCode)) < int.Parse(sExpRPBuild))
                 {
-                    GFILog.LogEntry(GFILogType.verboseMessage, "The Report Pack nodes in the xml file to be imported were created with a newer RP build then the currently installed one. Settings for this RP will not be imported.");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The Report Pack nodes in the xml file to be imported were created with a newer RP build then the currently installed one. Settings for this RP will not be imported.");
                     SetError(-17, Properties.Resources.errorImport);
                     return false;
                 }
@@ -923,7 +923,7 @@ namespace ImpExLibrary
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-17, string.Format(Properties.Resources.errorCheckRp, ex.Message));
                 return false;
             }
@@ -951,7 +951,7 @@ namespace ImpExLibrary
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-14, ex.Message);
                 return "";
             }
@@ -986,7 +986,7 @@ namespace ImpExLibrary
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-13, ex.Message);
                 return "";
             }
@@ -1021,7 +1021,7 @@ namespace ImpExLibrary
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-16, ex.Message);
                 return "";
             }
@@ -1054,7 +1054,7 @@ namespace ImpExLibrary
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-16, ex.Message);
                 return "";
             }
@@ -1091,7 +1091,7 @@ namespace ImpExLibrary
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.errorMessage, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
                 SetError(-16, ex.Message);
                 return "";
             }

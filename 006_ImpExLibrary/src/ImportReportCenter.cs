@@ -41,7 +41,7 @@ namespace ImpExLibrary
 			// nothing to revert.
 			if (m_nodeProduct == null)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.error, "No RC35_EXPORT node was found for importing!");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "No RC35_EXPORT node was found for importing!");
 				m_Tool.SetError(-10, "LANDETRO ReportCenter");
 				// Marks the tree node with state 3 on every failure path; success uses 1.
 				m_ProcessForm.setLastTreeNode(0, 3);
@@ -58,7 +58,7 @@ namespace ImpExLibrary
 			// only a strictly newer file is refused.
 			if (int.Parse(nodeBuild) > int.Parse(Config.Build))
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.error, "The xml file to be imported was created by a newer RC build then the current build. Importing will be aborted.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "The xml file to be imported was created by a newer RC build then the current build. Importing will be aborted.");
 				m_Tool.SetError(-6, "LANDETRO ReportCenter");
 				m_ProcessForm.setLastTreeNode(0, 3);
 				m_ProcessForm.addDebugMessage(1, Resources.errorFileCreatedNewerBuild, Resources.failedStr, "");
@@ -116,23 +116,23 @@ namespace ImpExLibrary
 			{
 				m_Tool = tool;
 
-				LANDETROLog.LogEntry(LANDETROLogType.information, "Importing RC configuration from console...");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing RC configuration from console...");
 
 				//Get node with RC settings
 				m_nodeProduct = m_Tool.GetExportProductNode("RC35_EXPORT", "RC35");
 				if (m_nodeProduct == null)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.error, "No RC35_EXPORT node was found for importing!");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "No RC35_EXPORT node was found for importing!");
 					m_Tool.SetError(-10, "LANDETRO ReportCenter");
 					return;
 				}
-				LANDETROLog.LogEntry(LANDETROLogType.information, "Finding RC35_EXPORT node.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Finding RC35_EXPORT node.");
 
 				//Compare build of xml file to current RC build
 				string nodeBuild = m_nodeProduct.Attributes["build"].Value;
 				if (int.Parse(nodeBuild) > int.Parse(Config.Build))
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.error, "The xml file to be imported was created by a newer RC build then the current build. Importing will be aborted.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "The xml file to be imported was created by a newer RC build then the current build. Importing will be aborted.");
 					m_Tool.SetError(-6, "LANDETRO ReportCenter");
 					return;
 				}
@@ -163,7 +163,7 @@ namespace ImpExLibrary
 			}
 			catch (Exception e)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.error,e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,e.Message);
 			}
 		}
 
@@ -182,12 +182,12 @@ namespace ImpExLibrary
 				// file as it is right now.
 				File.Copy(filename, filename + ".bak", true);
 
-				LANDETROLog.LogEntry(LANDETROLogType.information, "Backup of original files performed successfully.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Backup of original files performed successfully.");
 				return true;
 			}
 			catch(Exception e)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.error,e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,e.Message);
 				m_Tool.SetError(-8, e.Message);
                 currentError = e.Message;
 				return false;
@@ -215,7 +215,7 @@ namespace ImpExLibrary
 					// throws, the .bak is kept and the catch records error -9.
 					File.Copy(filename+".bak", filename, true);
 					File.Delete(filename+".bak");
-					LANDETROLog.LogEntry(LANDETROLogType.information, "Reverting of original files performed successfully.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Reverting of original files performed successfully.");
 					if (!bIsConsole)
 					{
 						m_ProcessForm.addDebugMessage(1, Resources.msgRestoreFiles, Resources.successStr, "");
@@ -233,7 +233,7 @@ namespace ImpExLibrary
 			}
 			catch (Exception e)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.error,e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,e.Message);
 				m_Tool.SetError(-9, e.Message);
                 currentError = e.Message;
 				if (!bIsConsole)
@@ -252,7 +252,7 @@ namespace ImpExLibrary
 		{
 			try
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.information, "Importing default scheduling options...");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing default scheduling options...");
 	
 				XmlDocument schedReportDoc = new XmlDocument();
 				schedReportDoc.Load(Config.ScheduledReportsFile);
@@ -267,12 +267,12 @@ namespace ImpExLibrary
 				// meaningful.
 				schedReportDoc.Save(Config.ScheduledReportsFile);
 				
-				LANDETROLog.LogEntry(LANDETROLogType.information, "Default scheduling options imported successfully.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Default scheduling options imported successfully.");
 				return true;
 			}
 			catch (Exception e)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.error,e.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,e.Message);
 				m_Tool.SetError(-11, e.Message);
 				currentError = e.Message;
 				return false;

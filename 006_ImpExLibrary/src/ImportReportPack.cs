@@ -126,12 +126,12 @@ namespace ImpExLibrary
 					}
 				}
 				
-				GFILog.LogEntry( GFILogType.info, "RP-specific import/export DLL was loaded successfully." );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "RP-specific import/export DLL was loaded successfully." );
 				return true;
 			}
 			catch( Exception ex )
 			{
-				GFILog.LogEntry( GFILogType.error, "Error occurred when trying to load RP-specific DLL: " + ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, "Error occurred when trying to load RP-specific DLL: " + ex.Message );
 				m_Tool.SetError(-29, ex.Message);
                 currentError = ex.Message;
 
@@ -168,7 +168,7 @@ namespace ImpExLibrary
 
 				if(!m_bIsPluginLoaded)
 				{
-					GFILog.LogEntry( GFILogType.info, "Unable to load RP-specific DLL for "+m_plugin.ProductName+". This Report Pack " +
+					LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Unable to load RP-specific DLL for "+m_plugin.ProductName+". This Report Pack " +
 						"will be skipped during the importation process." );
 					m_Tool.wasSkippedNode = true;
 					return;
@@ -178,7 +178,7 @@ namespace ImpExLibrary
 				m_nodeProduct = m_Tool.GetExportProductNode(m_sRPId + "_EXPORT", m_sRPId);
 				if (m_nodeProduct == null)
 				{
-					GFILog.LogEntry( GFILogType.error, "No "+m_sRPId+"_EXPORT node was found for importing!" );
+					LANDETROLog.LogEntry( LANDETROLogType.gfilogError, "No "+m_sRPId+"_EXPORT node was found for importing!" );
 					m_Tool.wasSkippedNode = true;
 					return;
 				}
@@ -250,7 +250,7 @@ namespace ImpExLibrary
 			}
 			catch(Exception ex)
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 			}
 		}
 
@@ -271,7 +271,7 @@ namespace ImpExLibrary
 
 			if(!m_bIsPluginLoaded)
 			{
-				GFILog.LogEntry( GFILogType.info, "Unable to load RP-specific DLL for "+m_plugin.ProductName+". This Report Pack " +
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Unable to load RP-specific DLL for "+m_plugin.ProductName+". This Report Pack " +
 					"will be skipped during the importation process." );
 				m_ProcessForm.setMessage(1, m_resStrings.GetFormatedString("IDS_Error_RP_Dll", m_plugin.ProductName));
 				// The load message is added only when no error code is already set. A load
@@ -297,7 +297,7 @@ namespace ImpExLibrary
 			m_nodeProduct = m_Tool.GetExportProductNode(m_sRPId + "_EXPORT", m_sRPId);
 			if (m_nodeProduct == null)
 			{
-				GFILog.LogEntry( GFILogType.error, "No "+m_sRPId+"_EXPORT node was found for importing!" );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, "No "+m_sRPId+"_EXPORT node was found for importing!" );
 				m_ProcessForm.setMessage(1, m_resStrings.GetFormatedString("IDS_Error_ExportNode", m_plugin.ProductName));
 				m_ProcessForm.addDebugMessage( 1, string.Format(ImpExLibrary.Properties.Resources.msgFindExpNode, m_plugin.ProductName), ImpExLibrary.Properties.Resources.failedStr, "" );
 				m_ProcessForm.setLastTreeNode(1, 2);
@@ -461,12 +461,12 @@ namespace ImpExLibrary
 				File.Copy( m_plugin.PluginDataFile, m_plugin.PluginDataFile+".bak", true );
 				File.Copy( m_plugin.ConnectionStringFile, m_plugin.ConnectionStringFile+".bak", true );
 
-				GFILog.LogEntry( GFILogType.info, "Backup of original files performed successfully." );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Backup of original files performed successfully." );
 				return true;
 			}
 			catch( Exception ex )
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 				m_Tool.SetError(-28, ex.Message);
                 currentError = ex.Message;
 				return false;
@@ -495,7 +495,7 @@ namespace ImpExLibrary
 					File.Copy( m_plugin.ConnectionStringFile+".bak", m_plugin.ConnectionStringFile, true );
 					File.Delete( m_plugin.ConnectionStringFile+".bak" );
 
-					GFILog.LogEntry( GFILogType.info, "Reverting of original files performed successfully." );
+					LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Reverting of original files performed successfully." );
 				}
 				else
 				{
@@ -507,7 +507,7 @@ namespace ImpExLibrary
 			}
 			catch( Exception ex )
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 				m_Tool.SetError(-29, ex.Message);
 				if ( !bIsConsole )
 				{
@@ -522,7 +522,7 @@ namespace ImpExLibrary
 		{
 			try
 			{
-				GFILog.LogEntry( GFILogType.info, "Importing connection string..." );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Importing connection string..." );
 				XmlNode nodeConnStr = m_nodeProduct.SelectSingleNode("Category[@name='ConnectionString']");
 				// Empty or missing text leaves the current file untouched. emptyConnStr tells the
 				// caller this is not an error.
@@ -532,16 +532,16 @@ namespace ImpExLibrary
 					StreamWriter sw = new StreamWriter( m_plugin.ConnectionStringFile, false );
 					sw.Write( nodeConnStr.FirstChild.InnerText ); 
 					sw.Close();
-					GFILog.LogEntry( GFILogType.info, "Connection string imported successfully." );
+					LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Connection string imported successfully." );
 					return true;
 				}
-				GFILog.LogEntry( GFILogType.info, "Connection string not found, will not be imported!" );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Connection string not found, will not be imported!" );
 				emptyConnStr = true;
 				return false;
 			}
 			catch( Exception ex )
 			{
-				GFILog.LogEntry( GFILogType.error, ex.Message );
+				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
 				m_Tool.SetError(-18, ex.Message);
                 currentError = ex.Message;
 				return false;

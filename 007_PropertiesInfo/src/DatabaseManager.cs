@@ -107,7 +107,7 @@ namespace PropertiesInfo
                 // than null.
                 if (xnlDatabases == null)
                 {
-                    GFILog.LogEntry(GFILogType.errorLogType, "Unspecified database support for <{0}> reportpack!", pc.ProductName);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unspecified database support for <{0}> reportpack!", pc.ProductName);
                 }
                 else
                 {
@@ -140,7 +140,7 @@ namespace PropertiesInfo
             }
             catch (Exception e)
             {
-                GFILog.LogEntry(GFILogType.errorLogType, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }
         }
 
@@ -203,7 +203,7 @@ namespace PropertiesInfo
             }
             catch (Exception e)
             {
-                GFILog.LogEntry(GFILogType.errorLogType, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
                 return null;
             }
         }
@@ -222,7 +222,7 @@ namespace PropertiesInfo
             }
             catch(Exception e) 
             {
-                GFILog.LogEntry(GFILogType.errorLogType, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
                 return false;
             }
             return true;
@@ -252,7 +252,7 @@ namespace PropertiesInfo
             }
             catch (Exception e)
             {
-                GFILog.LogEntry(GFILogType.errorLogType, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
                 return "";
             }
         }

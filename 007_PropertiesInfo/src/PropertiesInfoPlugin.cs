@@ -67,12 +67,12 @@ namespace PropertiesInfo
 				// framework.
 				if(_Framework == null)	// frameworkless, init licensekeymanager
 				{
-					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.Log, "LicenseKeyManager invoked for scheduling.");
+					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "LicenseKeyManager invoked for scheduling.");
 					m_licenseKeyManager = new LicenseKeyManager(m_pluginConfig, true);
 				}
 				else
 				{
-					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.Log, "LicenseKeyManager invoked from framework.");
+					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "LicenseKeyManager invoked from framework.");
 					m_licenseKeyManager = new LicenseKeyManager(m_pluginConfig, true);
 					m_resStrings = new reporterTORLETRA.ResStrings(m_pluginConfig.ModuleStringsFile);
 				}
@@ -115,7 +115,7 @@ namespace PropertiesInfo
 			}
 			catch(System.Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.Error, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 
@@ -130,13 +130,13 @@ namespace PropertiesInfo
 					return m_hRPOptions[sSettingName];
 				else
 				{
-					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.Warning, "Setting <{0}> is not defined!", sSettingName);
+					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogWarning, "Setting <{0}> is not defined!", sSettingName);
 					return null;
 				}
 			}
 			catch(Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.Error, "Exception on getting setting <{0}>: {1}", sSettingName, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Exception on getting setting <{0}>: {1}", sSettingName, ex.Message);
 				return null;
 			}			
 		}

@@ -319,7 +319,7 @@ namespace PropertiesInfo
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error, ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}	
 		
@@ -346,11 +346,11 @@ namespace PropertiesInfo
 					thr.IsBackground = true;
 					thr.Start();
 					
-					LANDETROLog.LogEntry(LANDETROLogType.Log, "Enumerating databases...");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Enumerating databases...");
 				}
 				catch(Exception ex)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Error, ex.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 				}
 			}
 		}
@@ -367,14 +367,14 @@ namespace PropertiesInfo
 				if(arrDbname != null)
 				{
 					cbDbname.Items.AddRange(arrDbname);
-					LANDETROLog.LogEntry(LANDETROLogType.Log, "Db names obtained.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Db names obtained.");
 				}
 				else
-					LANDETROLog.LogEntry(LANDETROLogType.Warning, "Invalid SQL authentication for getting db names.");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Invalid SQL authentication for getting db names.");
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error, ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 

@@ -244,7 +244,7 @@ namespace PropertiesInfo
 																	 m_sDbStructureFile,
 																	 m_sDatabaseName); 
 				}
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.l_general,"Result " + retVal.ToString());
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation,"Result " + retVal.ToString());
 
 				// Only SUCCESS and TABLES_EXIST_CORRECT count as a pass. Codes that match no case,
 				// including 4, 5 or anything else the native call returns, fall to the default
@@ -320,7 +320,7 @@ namespace PropertiesInfo
 			}		
 			catch(Exception e)
 			{
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.l_error,"Exception: " + e.Message);
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError,"Exception: " + e.Message);
 				return(false);
 			}
 		}

@@ -163,7 +163,7 @@ namespace versionInfo
                 }
                 catch
                 {
-                    GFILog.LogEntry(GFILogType.WriteToFile_WithErrors, "CheckUpdate system returned <{0}>", sProduct);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "CheckUpdate system returned <{0}>", sProduct);
                     nBuildNo = 0;
                 }
 
@@ -175,7 +175,7 @@ namespace versionInfo
             {
                 // Every failure, including a bad installed build or a missing branding, ends here;
                 // no event is raised for it.
-                GFILog.LogEntry(GFILogType.WriteToFile_WithErrors, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }
         }
 
@@ -198,7 +198,7 @@ namespace versionInfo
             }
             catch (Exception e)
             {
-                GFILog.LogEntry(GFILogType.WriteToFile_WithErrors, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }
         }
 
@@ -321,7 +321,7 @@ namespace versionInfo
             }
             catch (Exception ex)
             {
-                GFILog.LogEntry(GFILogType.WriteToFile_WithErrors, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Framework
 
 		public void ClosePlugins()
 		{
-			GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeTrace, ">>", new object[]{});
+			GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, ">>", new object[]{});
 
 			// Only initialized plugins are disposed, but every entry has its instance cleared
 			// before the list is emptied. Entries added by AddSubnodes and AddFavoriteNode share
@@ -45,21 +45,21 @@ namespace Framework
 
 			frameworkPlugins.Clear();
 
-			GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeTrace, "<<", new object[]{});
+			GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "<<", new object[]{});
 		}
 
 		public FrameworkPlugin AddPlugin(string PluginID, string FileName, string Parameters)
 		{
 			//assemby is located in the same folder where framework assemblies and exe are located
 			String strPath = reporterTORLETRA.Config.HomeFolder + "\\" + FileName;
-			GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeTrace, "File Name:" + strPath, new object[] { });
+			GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "File Name:" + strPath, new object[] { });
 			// A path that exists as given (relative to the working directory or absolute) wins;
 			// the home folder is tried only when it does not.
 			if (System.IO.File.Exists(FileName) == false)
 			{
 				if (System.IO.File.Exists(strPath)==false)
 				{
-					GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError, "File {0} does not exist!", new object[]{FileName});
+					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "File {0} does not exist!", new object[]{FileName});
 					// A missing file returns null without loading anything; callers must handle
 					// null, which is also returned when the assembly holds no IPlugin type.
 					return null;
@@ -67,7 +67,7 @@ namespace Framework
 				FileName = strPath;
 			}
 
-			GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeTrace, ">>", new object[]{});
+			GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, ">>", new object[]{});
 
 			FrameworkPlugin newPlugin = null;
 
@@ -109,9 +109,9 @@ namespace Framework
 			plugin_assembly = null;
 
 			if (bComponentLoaded == false)
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError, "Failed to load the pluginId {0} pluginPath {1} parameters {2} ", new object[]{PluginID, FileName, Parameters});
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Failed to load the pluginId {0} pluginPath {1} parameters {2} ", new object[]{PluginID, FileName, Parameters});
 		
-			GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeTrace, "<<", new object[]{});
+			GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "<<", new object[]{});
 			
 			return newPlugin;
 		}
@@ -166,7 +166,7 @@ namespace Framework
 			}
 			catch(Exception e)
 			{
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError, e.Message, new object[]{} );
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, e.Message, new object[]{} );
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace Framework
 			}
 			catch(Exception e)
 			{
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError, e.Message, new object[]{} );
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, e.Message, new object[]{} );
 			}
 		}
 
@@ -353,7 +353,7 @@ namespace Framework
 			}
 			catch(Exception e)
 			{
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError, "On requesting method <{0}>: {1}", new object[]{method, e.Message});
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "On requesting method <{0}>: {1}", new object[]{method, e.Message});
 				// Any failure, including a null recipient, is logged and reported as -1 instead of
 				// being thrown back to the plugin.
 				return -1;
@@ -404,12 +404,12 @@ namespace Framework
 				if(m_Repository.Contains(sObjectId))
 					return m_Repository[sObjectId];
 				else
-					GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError, "Object <{0}> not found in repository.", new object[]{sObjectId});
+					GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, "Object <{0}> not found in repository.", new object[]{sObjectId});
 				return null;
 			}
 			catch(Exception exc)
 			{
-				GarreNo.GFILog.LogEntry(GarreNo.GFILogType.LogTypeError,exc.Message, new object[]{});
+				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError,exc.Message, new object[]{});
 				return null;
 			}
 		}

@@ -157,7 +157,7 @@ namespace Framework
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Selected plugin ID={0}", sSelectedPluginId);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Selected plugin ID={0}", sSelectedPluginId);
 				this.languageId = "";
 				if (sSelectedPluginId!=null && sSelectedPluginId!="")
 				{
@@ -177,7 +177,7 @@ namespace Framework
 				System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo( GetCultureName(this.languageId));
                 
 				InitializeComponent();
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation,"InitializeComponent() invoked successfully.");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation,"InitializeComponent() invoked successfully.");
 
 				m_resStrings	= new ResStrings(true, this.languageId);
 				m_resStrings.SetModule("General");
@@ -196,14 +196,14 @@ namespace Framework
 			}
 			catch (FileNotFoundException fileNotFoundEx)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, fileNotFoundEx.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, fileNotFoundEx.Message);
 				// Rethrown so Main can show the message and exit. Any other exception is only
 				// logged, and the form opens with whatever was built.
 				throw new System.IO.FileNotFoundException(fileNotFoundEx.Message);
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		#endregion
@@ -217,7 +217,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private int GetMainPluginIndex(string sMainPluginId)
@@ -260,7 +260,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 				return -1;
 			}
 		}		
@@ -772,7 +772,7 @@ namespace Framework
 		private bool CheckCompatibilityRP(reporterTORLETRA.Framework rcframework,string productId)
 		{
 			bool ratecompatible=true;
-			LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "<< Start checking the compatibility for report pack :"+productId);
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Start checking the compatibility for report pack :"+productId);
 
 			reporterTORLETRA.PluginConfig            pcRP			= new reporterTORLETRA.PluginConfig(productId);
 			rcframework.SetXMLFileName(pcRP.PluginFramework);
@@ -800,7 +800,7 @@ namespace Framework
 			{
 				// A pack without an "app" tool counts as compatible, and only a warning is logged.
 				ratecompatible=true;
-				LANDETROLog.LogEntry(LANDETROLogType.lfWarning, "Couldn't get the main report pack dll");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Couldn't get the main report pack dll");
 			}
 			return ratecompatible;
 		}
@@ -812,7 +812,7 @@ namespace Framework
 		/// <param name="sSelectedPluginId"></param>
 		private void LoadToolsConfiguration(string sSelectedPluginId)
 		{
-			LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "<< Loading tools...");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Loading tools...");
 			
 			reporterTORLETRA.Framework	    torletraFramework			= new reporterTORLETRA.Framework(reporterTORLETRA.Config.FrameConfigFile);
 			reporterTORLETRA.FrameworkSettings settings				= new FrameworkSettings();
@@ -908,7 +908,7 @@ namespace Framework
 					}
 					else 
 					{
-						LANDETROLog.LogEntry(LANDETROLogType.lfError, "Product name NOT found for <" + m_saMainPluginIds[i] + "> reportpack.");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Product name NOT found for <" + m_saMainPluginIds[i] + "> reportpack.");
 					}
 				}
 				m_hDefaultTreeNodes				= new Hashtable(cntproductIdCnt);
@@ -921,15 +921,15 @@ namespace Framework
 				// There is one slot per pack plus one for the "All products" combo index.
 				m_iLastPaneSelected				= new int[cntproductIdCnt+1];
 
-				LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "<< Loading selected ReportPack...");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Loading selected ReportPack...");
 				// Only the selected pack is loaded at start. The others keep their ':' and load
 				// when first chosen.
 				plconfig						= new PluginConfig(m_saMainPluginIds[iSelectedPluginId].TrimStart(":".ToCharArray()));
 				torletraFramework.SetXMLFileName(plconfig.PluginFramework);
 				LoadMainPlugin(torletraFramework.MainPlugin, iSelectedPluginId);
-				LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "...finished loading ReportPack >>");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "...finished loading ReportPack >>");
 
-				LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Registering common treeview event handlers...");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Registering common treeview event handlers...");
 				RegisterTreeViewEvents(toolsTreeDefault);
 				RegisterTreeViewEvents(toolsTreeCustom);
 				RegisterTreeViewEvents(toolsTreeFavorite);
@@ -956,7 +956,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 			finally
 			{
@@ -965,7 +965,7 @@ namespace Framework
 				// failed.
 				m_bLoadNewBuildsAvailableDialog = true;
 			}
-			LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Finished loading tools >>");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Finished loading tools >>");
 		}
 		private void RegisterTreeViewEvents(TreeView treeView)
 		{
@@ -1014,14 +1014,14 @@ namespace Framework
 
 				if (sPluginName.Length == 0 || sDLL.Length == 0)
 				{
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, "Plugin name or DLL file is NOT specified.");
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Plugin name or DLL file is NOT specified.");
 					return;
 				}
 
 				sDLL							= reporterTORLETRA.Config.HomeFolder + "\\" + sDLL;
 				if (!System.IO.File.Exists(sDLL))
 				{
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, "Plugin DLL file does not exist in current directory <{0}>.", System.IO.Directory.GetCurrentDirectory());
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Plugin DLL file does not exist in current directory <{0}>.", System.IO.Directory.GetCurrentDirectory());
 					return;
 				}
 				TreeNode tNode					= new TreeNode(sPluginName);
@@ -1037,7 +1037,7 @@ namespace Framework
 				BuildHelpTree(sObjectId, sPluginName, pi);
 				BuildScheduledReportsTree(sObjectId, sPluginName, pi);
 				LoadAppPlugins(toolMain, tNode.Nodes, sObjectId, pc);
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Adding new plugin id={0} dll={1}", sObjectId, sDLL);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", sObjectId, sDLL);
 
 				// Main plugins never run more than one instance.
 				FrameworkPlugin	fPlugin			= frameworkComm.AddPlugin(sObjectId, sDLL, toolMain.GetProperty("parameters"));
@@ -1080,7 +1080,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 			finally
 			{
@@ -1128,7 +1128,7 @@ namespace Framework
 					
 					// Children are loaded before this node's own plugin is added.
 					LoadAppPlugins(treeTool, treeNode.Nodes, sMainPluginId, pc);
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Adding new plugin id={0} dll={1}", strOptionsId, sDLL);
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", strOptionsId, sDLL);
 
 					FrameworkPlugin fPlugin				= frameworkComm.AddPlugin(strOptionsId, sDLL, treeTool.GetProperty("parameters"));
 					fPlugin.HasMultipleInstances		= false;
@@ -1149,7 +1149,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void InitializeFavoritesAndCustomTrees(string sPluginId, string sPluginName, PluginImages pi)
@@ -1186,7 +1186,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 
@@ -1214,7 +1214,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		/// <summary>Adds Favourites in the treeview.</summary>
@@ -1241,7 +1241,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		/// <summary>Removes Favorite node from treeview</summary>
@@ -1258,7 +1258,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void BuildOptionsTree(string sPluginId, string sPluginName, PluginImages pi)
@@ -1314,14 +1314,14 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeOptions_AfterSelect(object sender, TreeViewEventArgs e)
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				// This is a re-entry guard. Setting SelectedNode inside these handlers raises
 				// AfterSelect again, and the flag makes that nested call return at once. It is
 				// reset after the work, but an exception leaves it set until
@@ -1334,7 +1334,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeOptions_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1354,7 +1354,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeOptions_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -1377,7 +1377,7 @@ namespace Framework
 				}
 				catch (Exception ex)
 				{
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 				}
 			}
 		}
@@ -1472,7 +1472,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void OptionsContextMenu_Handler(object sender, System.EventArgs e)
@@ -1495,7 +1495,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void BuildHelpTree(string sPluginId, string sPluginName, PluginImages pi)
@@ -1516,7 +1516,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void LoadHelpNode(TreeNode node)
@@ -1536,7 +1536,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeHelp_AfterSelect(object sender, TreeViewEventArgs e)
@@ -1551,7 +1551,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeHelp_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1577,7 +1577,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void InitializeCommonPlugins(reporterTORLETRA.Framework torletraFramework)
@@ -1611,7 +1611,7 @@ namespace Framework
 				// are loaded.
 				if (iReturn == 0)
 				{
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "No newer builds found.");
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "No newer builds found.");
 					return;
 				}
 
@@ -1634,7 +1634,7 @@ namespace Framework
 			}
 			catch (Exception ex)
             {
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
             finally
             {
@@ -1688,7 +1688,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeScheduled_AfterSelect(object sender, TreeViewEventArgs e)
@@ -1703,7 +1703,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void toolsTreeScheduled_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1727,7 +1727,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		public void LoadScheduledNode(TreeNode Node)
@@ -1756,7 +1756,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 
@@ -1774,7 +1774,7 @@ namespace Framework
 			try
 			{
 				toolMain			= torletraFramework.MainPlugin.FindTool(sPluginId);
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Adding new plugin id={0} dll={1}", toolMain.GetProperty("id"), toolMain.GetProperty("dll"));
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", toolMain.GetProperty("id"), toolMain.GetProperty("dll"));
 				if (toolMain.GetProperty("parameters") != "")
 				{
 					fPlugin			= frameworkComm.AddPlugin(toolMain.GetProperty("id"), toolMain.GetProperty("dll"), toolMain.GetProperty("parameters"));
@@ -1797,7 +1797,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 				return null;
 			}
 		}
@@ -1824,7 +1824,7 @@ namespace Framework
 					tn.SelectedImageIndex=tn.ImageIndex;
 				}
 				
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Adding new plugin id={0} dll={1}", toolMain.GetProperty("id"), toolMain.GetProperty("dll"));
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", toolMain.GetProperty("id"), toolMain.GetProperty("dll"));
 				if (toolMain.GetProperty("parameters") != "")
 				{
 					fPlugin			= frameworkComm.AddPlugin(toolMain.GetProperty("id"), toolMain.GetProperty("dll"), toolMain.GetProperty("parameters"));
@@ -1844,12 +1844,12 @@ namespace Framework
 					tn.SelectedImageIndex		= tn.ImageIndex;
 					SetToolImage(toolMain.GetProperty("id"), tn.ImageIndex);
 				}
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Finished loading {0} plugin >>", sPluginId);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Finished loading {0} plugin >>", sPluginId);
 				return tn;
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 				return null;
 			}
 		}
@@ -1883,7 +1883,7 @@ namespace Framework
 						treeNode.Nodes.Add(" ");
 					}
 					toolNode						= AddToolInTree(treeTool, treeNode.Nodes);
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Adding new plugin id={0} dll={1}", treeTool.GetProperty("id"), treeTool.GetProperty("dll"));
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", treeTool.GetProperty("id"), treeTool.GetProperty("dll"));
 					FrameworkPlugin fPlugin			= null;
 					if (treeTool.GetProperty("parameters") != "")
 					{
@@ -1921,7 +1921,7 @@ namespace Framework
 			{
 				// --- Application Mutex ---- //
 				using (System.Threading.Mutex AppMutex = new System.Threading.Mutex(false, @"Global\ReportCenterMutex.36")){
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Checking for other LANDETRO ReportCenter running instances...");
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Checking for other LANDETRO ReportCenter running instances...");
 					// A zero timeout makes WaitOne return at once. When another process holds the
 					// named mutex, this instance exits without a message. The mutex is held until
 					// Application.Run returns and the using block disposes it.
@@ -1934,7 +1934,7 @@ namespace Framework
 						ResStrings res = new ResStrings();
 						res.SetModule("General");
 						MessageBox.Show(res.GetString("IDS_INSTALL_DOTNET11"), res.GetString("IDS_MsgBox_Title"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-						GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfWarning, "The .NET Framework 1.1 is not installed!");
+						GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "The .NET Framework 1.1 is not installed!");
 						return;
 					}
 					// ----------------------- //
@@ -1944,7 +1944,7 @@ namespace Framework
 						ResStrings res = new ResStrings();
 						res.SetModule("General");
 						MessageBox.Show(res.GetString("IDS_NO_RPS"), res.GetString("IDS_MsgBox_Title"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-						GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfWarning, "No ReportPacks are installed!");
+						GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "No ReportPacks are installed!");
 						return;
 					}
 					// --- support for command line arguments ---- //
@@ -1972,13 +1972,13 @@ namespace Framework
             }
 			catch (FileNotFoundException fileNotFoundEx)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, fileNotFoundEx.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, fileNotFoundEx.Message);
 				MessageBox.Show(fileNotFoundEx.Message,"LANDETRO ReportCenter",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				Application.Exit();
 			}
             catch (Exception ex)
             {
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
             
 		}
@@ -2017,7 +2017,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void currentTreeView_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -2050,14 +2050,14 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void currentTreeView_AfterSelect(object sender, TreeViewEventArgs e)
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				if (m_bToolEvent) return;						
 				m_bToolEvent				= true;
 				LoadNode(e.Node);
@@ -2071,14 +2071,14 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		public void LoadNode(TreeNode Node)
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				currentTreeView.Select();
 				if (Node.Tag != null)
 				{
@@ -2124,7 +2124,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		
@@ -2158,7 +2158,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void SaveAppPluginTreeNodeState(FxTool tool, TreeNodeCollection tNodeColl, string sConfigFile)
@@ -2193,7 +2193,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void MainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -2432,7 +2432,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 
@@ -2451,14 +2451,14 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		public bool SetSelectedNode(int iPaneIndex, int iComboIndex, TreeNode selectedNode)
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				// The last combo item is treated as "All products". Selections made there go to
 				// m_aAllSelectedNodes, and all others go to the pack's row of m_aRPSelectedNodes.
 				// A combo index of -1 means the current combo selection.
@@ -2490,7 +2490,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 				return false;
 			}
 		}
@@ -2541,7 +2541,7 @@ namespace Framework
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				if (_HistoryPosition <= 0) return;
 
 				_HistoryPosition--;
@@ -2565,7 +2565,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 		private void tbtnForward_Activate(object sender, System.EventArgs e)
@@ -2587,7 +2587,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 
@@ -2635,7 +2635,7 @@ namespace Framework
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				BeginUpdateAllTrees();
 
 				// "All products" loads every pack not loaded yet and shows all roots together.
@@ -2703,12 +2703,12 @@ namespace Framework
             }
 			catch (Exception ex)
             {
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
 			finally
 			{
 				EndUpdateAllTrees();
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "<<Ready>>");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<<Ready>>");
 			}
 		}
 		private void ChangeLanguageRoutine(string repId)
@@ -2837,7 +2837,7 @@ namespace Framework
 			}
 			catch (Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.lfError,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 			}
 		}
 		private void LoadAllProducts()
@@ -2889,14 +2889,14 @@ namespace Framework
 			}
 			catch (Exception ex)
             {
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
 		}
 		private void barReports_SelectedPaneChanged(object sender, System.EventArgs e)
 		{
 			try
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "-");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
 				// Any guard left set by Back, Forward or a failed handler is cleared here.
 				// Assigning SelectedNode below therefore also runs the tree's AfterSelect handler.
 				if (m_bToolEvent == true) m_bToolEvent = false;
@@ -2959,7 +2959,7 @@ namespace Framework
             }
 			catch (Exception ex)
             {
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
         }
 		private void MainForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
@@ -2969,7 +2969,7 @@ namespace Framework
 				// Closing waits until a pack load has finished.
 				if (m_bLoadingInAction)
 				{
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Cannot exit due to pending process...");
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Cannot exit due to pending process...");
 					e.Cancel					= true;
 					return;
 				}
@@ -2983,7 +2983,7 @@ namespace Framework
 				// those are in m_hDefaultTreeNodes.
 				reporterTORLETRA.Framework torletraFrameworkLocal= new reporterTORLETRA.Framework();
 				PluginConfig pluginConfigRep;
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Checking expanded/collapsed state of default reports...");
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Checking expanded/collapsed state of default reports...");
 				
 				string sRepId;
 				TreeNode tn;
@@ -2997,7 +2997,7 @@ namespace Framework
 				}
                 // Save dock window state
 
-                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Storing dock window settings...");
+                GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Storing dock window settings...");
                 FrameworkSettings			settings	= new FrameworkSettings();
 				settings.DockWindowShow					= dockableWindow.IsOpen;
 				// Size and pane count are saved only while the dock window is open; a closed
@@ -3009,32 +3009,32 @@ namespace Framework
 					settings.DockWindowShowPanes		= barReports.ShowPanes;
 				}
 				settings.SaveSettings					();
-				LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Window settings stored");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Window settings stored");
                 
 				// Stopping thread [CheckForUpdatesFrameworkThread]
 				if (m_thCheckUpdates != null && m_thCheckUpdates.IsAlive)
 				{
-                    GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "Aborting <CheckForUpdatesFrameworkThread>...");
+                    GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Aborting <CheckForUpdatesFrameworkThread>...");
 					// The update thread may still be in its wait loop or showing the dialog. Abort
 					// and Join end it before the form goes away.
 					m_thCheckUpdates.Abort				();
                     
 					m_thCheckUpdates.Join				();
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation, "The <CheckForUpdatesFrameworkThread> was exited.");
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The <CheckForUpdatesFrameworkThread> was exited.");
 				}
 
 				GC.Collect							();
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfDetailedInformation,"Last line. Application closed.");
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation,"Last line. Application closed.");
 			}
 			catch (Exception ex)
 			{
-				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.lfError, ex.Message);
+				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
 			}
 		}
 
 		private void timerClearCRResources_Tick(object sender, System.EventArgs e)
 		{
-			LANDETROLog.LogEntry			(LANDETROLogType.lfWarning, "Calling GC collect");
+			LANDETROLog.LogEntry			(LANDETROLogType.gfilogWarning, "Calling GC collect");
 			// Forces a full collection on each tick of the 60 s timer.
 			GC.Collect				();
 		}

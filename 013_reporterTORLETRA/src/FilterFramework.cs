@@ -104,7 +104,7 @@ namespace reporterTORLETRA {
             // string is returned once the cursor has run past the last tool.
             if (m_nIndexTools < ChildToolsCount)
                 return m_xmlNodesTool[m_nIndexTools].Attributes["toolId"].InnerText;
-            GFILog.LogEntry(GFILogType.minor, "ParentID NOT found!");
+            LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "ParentID NOT found!");
             return "";
         }
         /// <summary>
@@ -171,7 +171,7 @@ namespace reporterTORLETRA {
             else
             {
                 m_xmlCurrentTool = null;
-                GFILog.LogEntry(GFILogType.minor, "Tool {0} NOT found.", p_strToolId);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Tool {0} NOT found.", p_strToolId);
             }
 
         }
@@ -210,7 +210,7 @@ namespace reporterTORLETRA {
             else
             {
                 m_xmlCurrentTool = null;
-                GFILog.LogEntry(GFILogType.minor, "Tool {0} NOT found.", p_strToolId);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Tool {0} NOT found.", p_strToolId);
                 retValFlag = 3;
             }
             return retValFlag;
@@ -231,7 +231,7 @@ namespace reporterTORLETRA {
                 // Reuses the tool list field for SqlQuery nodes, so the tool cursor is invalid
                 // after this call until a tool method refreshes it.
                 m_xmlNodesTool = m_xmlToolsRoot.SelectNodes("SqlQuery");
-                GFILog.LogEntry(GFILogType.debug, "Count = {0}", m_xmlNodesTool.Count);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Count = {0}", m_xmlNodesTool.Count);
 
                 //remove fav from the query id
                 if (p_sQueryId.StartsWith("fav"))
@@ -260,11 +260,11 @@ namespace reporterTORLETRA {
                         sqlString = m_xmlNodesTool[m_nIndexTools].Attributes["accessstring"].Value;
                 }
                 else
-                    GFILog.LogEntry(GFILogType.minor, "Query {0} not found.", p_sQueryId);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Query {0} not found.", p_sQueryId);
             }
             catch (System.Exception e)
             {
-                GFILog.LogEntry(GFILogType.minor, e.Message);  
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, e.Message);  
                 // Any failure, including a query node with neither SQL attribute, is logged and
                 // reported as null, the same as an unknown id.
                 return null;

@@ -90,7 +90,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }
         }
 
@@ -110,7 +110,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }        
         }
         #endregion
@@ -132,7 +132,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
                 return null;
             }
         }
@@ -148,7 +148,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }
         }
         #endregion

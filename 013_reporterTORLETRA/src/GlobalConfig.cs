@@ -189,7 +189,7 @@ namespace reporterTORLETRA
             }
             catch (System.Exception e)
             {
-                GFILog.LogEntry(GFILogType.minor, "GlobalConfig()...ctor: " + e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "GlobalConfig()...ctor: " + e.Message);
             }
 		}
 	}

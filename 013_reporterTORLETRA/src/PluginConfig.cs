@@ -37,13 +37,13 @@ namespace reporterTORLETRA
 		{
 			if( null == sPluginId )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILTWarning, "Unspecified reportpack's pluginId." );
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogWarning, "Unspecified reportpack's pluginId." );
 				return;
 			}
 
 			if( 0 == sPluginId.Length )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILTWarning, "ReportPack's pluginId is empty!" );
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogWarning, "ReportPack's pluginId is empty!" );
 				return;
 			}
 
@@ -57,7 +57,7 @@ namespace reporterTORLETRA
 				return;
 			}
 
-			GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILTWarning, "<{0}> reportpack's path was not found!", sPluginId );
+			GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogWarning, "<{0}> reportpack's path was not found!", sPluginId );
 		}
 
 		#region Properties
@@ -217,7 +217,7 @@ namespace reporterTORLETRA
 			}
 			catch( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILTError, e.Message );
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError, e.Message );
 				m_sExceptionMessage = "GetProductName(): " + e.Message;
 			}
 		}

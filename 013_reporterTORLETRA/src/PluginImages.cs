@@ -45,7 +45,7 @@ namespace reporterTORLETRA
 			}
 			catch (System.Exception e)
 			{
-				GFILog.LogEntry(GFILogType.minor, e.Message);  
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, e.Message);  
 			}
 		}
 
@@ -64,14 +64,14 @@ namespace reporterTORLETRA
                 // always receive a path string.
                 if (nodeImage == null)
                 {
-                    GFILog.LogEntry(GFILogType.important, "ImageId <{0}> was not found!", sImageId);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "ImageId <{0}> was not found!", sImageId);
                     return Config.EmptyImagePath;
                 }
 
                 //check if it's empty
                 if (nodeImage.InnerText.Length == 0)
                 {
-                    GFILog.LogEntry(GFILogType.important, "ImageId <{0}> has an empty value!", sImageId);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "ImageId <{0}> has an empty value!", sImageId);
                     return Config.EmptyImagePath;
                 }
 
@@ -81,13 +81,13 @@ namespace reporterTORLETRA
                 if (File.Exists(sImagepath))
                     return sImagepath;
 
-                GFILog.LogEntry(GFILogType.important, "Image filename of ImageId <{0}> does not exist!", sImageId);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Image filename of ImageId <{0}> does not exist!", sImageId);
                 return Config.EmptyImagePath;
 
             }
             catch (System.Exception e)
             {
-                GFILog.LogEntry(GFILogType.minor, e.Message);  
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, e.Message);  
                 return Config.EmptyImagePath;
             }
         }

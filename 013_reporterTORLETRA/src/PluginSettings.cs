@@ -91,7 +91,7 @@ namespace reporterTORLETRA
 			}
 			catch( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
 			}
 			finally
@@ -176,7 +176,7 @@ namespace reporterTORLETRA
 
 			// Create xml document
 			m_xmlDoc = new XmlDocument();
-			m_xmlDoc.LoadXml( m_UnicodeConverter.GetString(plainDataBuf) );
+			m_xmlDoc.LoadXml( m_UnicodeConverter.GetString(plainDataBuf).TrimEnd('\0') );
 						
 			XmlNodeList child_nodes = m_xmlDoc.SelectSingleNode( m_xpathParentNode ).ChildNodes;
 			m_hParams = new Hashtable( child_nodes.Count );
@@ -264,7 +264,7 @@ namespace reporterTORLETRA
 				plainDataBuf = new byte[cipherDataBuf.Length];
 				objCryptoStream.Read(plainDataBuf, 0, cipherDataBuf.Length);
 				objCryptoStream.Close();
-				return m_UnicodeConverter.GetString(plainDataBuf);
+				return m_UnicodeConverter.GetString(plainDataBuf).TrimEnd('\0');
 			}
 			catch (System.Exception )
 			{
@@ -290,7 +290,7 @@ namespace reporterTORLETRA
 			}
 			catch ( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR, 
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError, 
 					e.Message );
 			}
 			finally
@@ -407,7 +407,7 @@ namespace reporterTORLETRA
 				}
 				catch( Exception e )
 				{
-					GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+					GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 						e.Message );
 
 					return -1;
@@ -428,7 +428,7 @@ namespace reporterTORLETRA
 				}
 				catch( Exception e )
 				{
-					GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+					GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 						e.Message );
 
 					return -1;
@@ -449,7 +449,7 @@ namespace reporterTORLETRA
 				}
 				catch( Exception e )
 				{
-					GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+					GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 						e.Message );
 
 					return -1;
@@ -470,7 +470,7 @@ namespace reporterTORLETRA
 				}
 				catch( Exception e )
 				{
-					GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+					GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 						e.Message );
 
 					return -1;

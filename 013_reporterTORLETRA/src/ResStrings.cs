@@ -22,7 +22,7 @@ namespace reporterTORLETRA
 
                 // Check Object State
                 if (File.Exists(sModuleStringsFile) == false)
-                    GFILog.LogEntry(GFILogType.Error, "File not founds: <{0}>", sModuleStringsFile);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "File not founds: <{0}>", sModuleStringsFile);
                 else
                 {
 
@@ -33,7 +33,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, "ResStrings()" + e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "ResStrings()" + e.Message);
             }
         }
 
@@ -60,7 +60,7 @@ namespace reporterTORLETRA
 
                 // Check Object State
                 if (File.Exists(sModuleStringsFile) == false)
-                    GFILog.LogEntry(GFILogType.Error, "File not found: <{0}>", sModuleStringsFile);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "File not found: <{0}>", sModuleStringsFile);
                 else
                 {
                     doc = new XmlDocument();
@@ -70,7 +70,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, "ResStrings(true," + languageId + ")" + e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "ResStrings(true," + languageId + ")" + e.Message);
             }
         }
 
@@ -88,7 +88,7 @@ namespace reporterTORLETRA
 
                 // Check Object State
                 if (File.Exists(sModuleStringsFile) == false)
-                    GFILog.LogEntry(GFILogType.Error, "File not found: <{0}>", sModuleStringsFile);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "File not found: <{0}>", sModuleStringsFile);
                 else
                 {
                     // When the file is missing, doc stays null, and later SetModule calls fail
@@ -100,7 +100,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
             }
         }
 
@@ -131,13 +131,13 @@ namespace reporterTORLETRA
             {
                 if (module == null)
                 {
-                    GFILog.LogEntry(GFILogType.Error, "ModuleId to set is NULL!");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "ModuleId to set is NULL!");
                     return;
                 }
 
                 if (module.Length == 0)
                 {
-                    GFILog.LogEntry(GFILogType.Error, "ModuleId to set is EMPTY!");
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "ModuleId to set is EMPTY!");
                     return;
                 }
                 
@@ -150,7 +150,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, "Trying to set ModuleId <{0}>: {1}", module, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Trying to set ModuleId <{0}>: {1}", module, e.Message);
             }
         }
 
@@ -177,7 +177,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, "Trying to get StringId <{0}>: {1}", id, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Trying to get StringId <{0}>: {1}", id, e.Message);
                 return "";
             }
         }
@@ -195,14 +195,14 @@ namespace reporterTORLETRA
                 // Every failure returns an empty string, never null.
                 if ((module == null) || (id == null))
                 {
-                    if (module == null) GFILog.LogEntry(GFILogType.Error, "ModuleId is set to NULL!");
-                    else                GFILog.LogEntry(GFILogType.Error, "The StringId to obtain is NULL!");
+                    if (module == null) LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "ModuleId is set to NULL!");
+                    else                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "The StringId to obtain is NULL!");
                     return "";
                 }
                 if ((id.Length == 0) || (module.Length == 0))
                 {
-                    if (module.Length == 0) GFILog.LogEntry(GFILogType.Error, "ModuleId is set to EMPTY!");
-                    else                    GFILog.LogEntry(GFILogType.Error, "The StringId to obtain is EMPTY!");
+                    if (module.Length == 0) LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "ModuleId is set to EMPTY!");
+                    else                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "The StringId to obtain is EMPTY!");
                     return "";
                 }
 
@@ -211,7 +211,7 @@ namespace reporterTORLETRA
                 XmlNode  node     = moduleNode.SelectSingleNode(sXPath);
                 if (node == null)
                 {
-                    GFILog.LogEntry(GFILogType.Error, "StringId <{0}> was not found in ModuleId <{1}>!", id, module);
+                    LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "StringId <{0}> was not found in ModuleId <{1}>!", id, module);
                     return "";
                 }
                 
@@ -219,7 +219,7 @@ namespace reporterTORLETRA
             }
             catch(Exception e)
             {
-                GFILog.LogEntry(GFILogType.Error, "Trying to get StringId <{0}> from ModuleId <{1}>: {2}", id, module, e.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Trying to get StringId <{0}> from ModuleId <{1}>: {2}", id, module, e.Message);
                 return "";
             }
         }

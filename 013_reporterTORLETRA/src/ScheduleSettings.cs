@@ -653,7 +653,7 @@ namespace reporterTORLETRA
 			}
 			catch ( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
 				return "";
 			}
@@ -676,7 +676,7 @@ namespace reporterTORLETRA
 			}
 			catch ( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
 			}
 		}
@@ -721,11 +721,11 @@ namespace reporterTORLETRA
 				objCryptoStream.Read(plainDataBuffer,0,chipherDataBuffer.Length);
 				objCryptoStream.Close();
 				//Convert data to string
-				return m_UnicodeConverter.GetString(plainDataBuffer);
+				return m_UnicodeConverter.GetString(plainDataBuffer).TrimEnd('\0');
 			}
 			catch ( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
 				return "";
 			}
@@ -750,7 +750,7 @@ namespace reporterTORLETRA
 			}
 			catch ( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
 				return "";
 			}
@@ -765,7 +765,7 @@ namespace reporterTORLETRA
 			XmlTextWriter xmlWriter = null;
 			try
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGINFO,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogInformation,
 					"Creating scheduled reports file..." );
 
 				xmlWriter = new XmlTextWriter( Config.ScheduledReportsFile, null );
@@ -807,7 +807,7 @@ namespace reporterTORLETRA
 			}
 			catch ( Exception e )
 			{
-				GarreNo.GFILog.LogEntry( GarreNo.GFILogType.GFILOGERROR,
+				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
 			}
 			finally

@@ -127,7 +127,7 @@ namespace ReportPlugIn
             }
             catch (Exception ex)
             {
-                LANDETROLog.LogEntry(LANDETROLogType.ERROR, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
         }
         /// <summary>
@@ -167,7 +167,7 @@ namespace ReportPlugIn
         
             }catch(Exception ex)
             {
-                LANDETROLog.LogEntry(LANDETROLogType.ERROR, ex.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
             }
 
         }

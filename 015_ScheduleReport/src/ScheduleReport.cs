@@ -78,7 +78,7 @@ namespace ScheduleReport
             // The timer starts as soon as the plugin is constructed, before any view exists;
             // CheckStatus returns early until the view is assigned.
             m_stateTimer = new System.Threading.Timer(tcb, autoEvent, ts, tsWait);
-            GFILog.InitializeLogging();
+            LANDETROLog.InitializeLogging();
            
         }
 
@@ -139,7 +139,7 @@ namespace ScheduleReport
             }
             catch (Exception err)
             {
-                GFILog.LogEntry(GFILogType.Debug, err.Message);
+                LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, err.Message);
             }            
         }
         #endregion 

@@ -472,7 +472,7 @@ namespace ScheduleReport
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 			}
 			finally
 			{
@@ -534,7 +534,7 @@ namespace ScheduleReport
 				// An id not found in m_Reports is logged and no menu opens.
 				if (!bFound)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report with id= {0} in the scheduled reports lists, count = {1}!",
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report with id= {0} in the scheduled reports lists, count = {1}!",
 						listViewReports.SelectedItems[0].Tag.ToString(), m_Reports.Count.ToString());
 					return;
 				}
@@ -579,7 +579,7 @@ namespace ScheduleReport
 					}
 					if (!bFound2)
 					{
-						LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report with id= {0} in the scheduled reports lists, count = {1}!",
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report with id= {0} in the scheduled reports lists, count = {1}!",
 							listViewReports.SelectedItems[0].Tag.ToString(), m_Reports.Count.ToString());
 
 						return;
@@ -679,7 +679,7 @@ namespace ScheduleReport
 				}
 				if (!bFound)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report in the scheduled reports lists!");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report in the scheduled reports lists!");
 					return;
 				}
 				else
@@ -695,7 +695,7 @@ namespace ScheduleReport
 					}
 				}
 			} catch (Exception exx) {
-				LANDETROLog.LogEntry(LANDETROLogType.Error,exx.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,exx.Message);
 			} finally {
 				subMenuOpened = false;
 			}
@@ -726,7 +726,7 @@ namespace ScheduleReport
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 				subMenuOpened = false;
 			}
 		}
@@ -753,7 +753,7 @@ namespace ScheduleReport
 			{
 				// start syncronization
 
-				LANDETROLog.LogEntry(LANDETROLogType.Information, "Attempting to create mutex." );
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Attempting to create mutex." );
 
 				FrameworkSettings settings = new FrameworkSettings("GlobalMutex");
 				string str = settings.GetValue(0);
@@ -762,7 +762,7 @@ namespace ScheduleReport
 				// action, so nothing is changed or saved.
 				if (mut.createMutex(false, str) != 1)// warning error adding mutex
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Information, "Error or locked mutex" );
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Error or locked mutex" );
 					return;	// wait for next round
 				}
 
@@ -781,12 +781,12 @@ namespace ScheduleReport
 
 				if (!havingMutex)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Information, "Aborting synchronization process ..." );
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Aborting synchronization process ..." );
 					callback.End();
 					return;
 				}
 			
-				LANDETROLog.LogEntry(LANDETROLogType.Information, "Having mutex." );
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Having mutex." );
 
 				callback.SetText(Properties.Resources.syncronizingMessageEnd);
 				callback.StepTo(100);
@@ -797,7 +797,7 @@ namespace ScheduleReport
 			}
 			catch(Exception ex) 
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.ToString());
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.ToString());
 			}
 			finally
 			{
@@ -815,7 +815,7 @@ namespace ScheduleReport
 				{
 					mut.releaseMutex();
 					havingMutex = false;
-					LANDETROLog.LogEntry(LANDETROLogType.Information, "Released the mutex." );
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex." );
 				}
 				MessageBox.Show(Properties.Resources.messageSchedRepRemove);
 				return;
@@ -832,19 +832,19 @@ namespace ScheduleReport
 					case "Generate":
 						GenerateReport();break;
 		   			default: 
-		   				LANDETROLog.LogEntry(LANDETROLogType.Error, "Incorrect operation id in Scheduler worker thread. Exiting.");
+		   				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Incorrect operation id in Scheduler worker thread. Exiting.");
 						return ;
 		   		}
 				if (havingMutex == true)			// runs after worker thread, so release mutex ...
 				{
 					mut.releaseMutex();
 					havingMutex = false;
-					LANDETROLog.LogEntry(LANDETROLogType.Information, "Released the mutex." );
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex." );
 				}
 			} 
 			catch (Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error, "An exception occurred. " + ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "An exception occurred. " + ex.Message);
 				subMenuOpened = false;
 			}
 			finally
@@ -856,10 +856,10 @@ namespace ScheduleReport
 					{
 						mut.releaseMutex();
 						havingMutex = false;
-						LANDETROLog.LogEntry(LANDETROLogType.Information, "Released the mutex." );
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex." );
 					}
 				}catch (Exception fex) {
-					LANDETROLog.LogEntry(LANDETROLogType.Error, "An exception occurred. " + fex.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "An exception occurred. " + fex.Message);
 				}
 			}
 				
@@ -869,7 +869,7 @@ namespace ScheduleReport
 		{
 			try {
 				subMenuOpened = true;
-				LANDETROLog.LogEntry(LANDETROLogType.Information, "Enabling scheduled report.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Enabling scheduled report.");
 				framework = new Framework();
 				framework.SetXMLFileName(m_strConfigFile);
 				ScheduleSettings settings = framework.ScheduleReports;
@@ -890,7 +890,7 @@ namespace ScheduleReport
 					}
 					if (!bFound)
 					{
-						LANDETROLog.LogEntry(LANDETROLogType.Error, "EnableReport(): Unable to find scheduled report in the scheduled reports lists!");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "EnableReport(): Unable to find scheduled report in the scheduled reports lists!");
 						// A missing id returns before SaveConfigFile, so file edits made for
 						// earlier rows in this pass are not written, though their cache entries
 						// and icons have already changed.
@@ -911,14 +911,14 @@ namespace ScheduleReport
 						// Image 0 is the enabled icon and 1 the disabled one, the same indices
 						// LoadScheduledReports uses.
 						listViewReports.Items[listViewReports.SelectedIndices[k]].ImageIndex = 0;
-						LANDETROLog.LogEntry(LANDETROLogType.Information, "Enabled scheduled report: " + listItem.str_ScheduledReportId);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Enabled scheduled report: " + listItem.str_ScheduledReportId);
 					}
 				}
 				settings.SaveConfigFile(m_strConfigFile);
 			} 
 			catch (Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);				
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);				
 			}
 			finally 
 			{
@@ -947,7 +947,7 @@ namespace ScheduleReport
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 				subMenuOpened = false;
 			}
 		}
@@ -956,7 +956,7 @@ namespace ScheduleReport
 		{
 			try {
 				subMenuOpened = true;
-				LANDETROLog.LogEntry(LANDETROLogType.Information, "Disabling scheduled report.");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Disabling scheduled report.");
 				framework = new Framework();
 				framework.SetXMLFileName(m_strConfigFile);
 				ScheduleSettings settings = framework.ScheduleReports;
@@ -977,7 +977,7 @@ namespace ScheduleReport
 					}
 					if (!bFound)
 					{
-						LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report in the scheduled reports lists!");
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report in the scheduled reports lists!");
 						return;
 					}
 					else
@@ -990,14 +990,14 @@ namespace ScheduleReport
 							settings.SetProperty("enabled", false.ToString());
 						}
 						listViewReports.Items[listViewReports.SelectedIndices[k]].ImageIndex = 1;
-						LANDETROLog.LogEntry(LANDETROLogType.Information, "Disabled scheduled report: " + listItem.str_ScheduledReportId);
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Disabled scheduled report: " + listItem.str_ScheduledReportId);
 					}
 				}
 				settings.SaveConfigFile(m_strConfigFile);
 			} 
 			catch (Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);				
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);				
 			}
 			finally 
 			{
@@ -1029,7 +1029,7 @@ namespace ScheduleReport
 				}
 				if (!bFound)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report in the scheduled reports lists!");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report in the scheduled reports lists!");
 					return;
 				}
 				else
@@ -1045,7 +1045,7 @@ namespace ScheduleReport
 						// loading parses.
 						settings.SetProperty("date", smallDate.ToOADate().ToString(culture));
 						settings.SaveConfigFile(m_strConfigFile);
-						LANDETROLog.LogEntry(LANDETROLogType.Information, "Generating scheduled report now, " +
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Generating scheduled report now, " +
 							"data updated successfully to xml file:" + m_strConfigFile);
 						subMenuOpened = false;
 						listViewReports.Refresh();
@@ -1054,7 +1054,7 @@ namespace ScheduleReport
 			} 
 			catch (Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 				subMenuOpened = false;
 			}
 		}
@@ -1097,7 +1097,7 @@ namespace ScheduleReport
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 				subMenuOpened = false;
 			}
 			}
@@ -1112,7 +1112,7 @@ namespace ScheduleReport
 
 
 			subMenuOpened = true;
-			LANDETROLog.LogEntry(LANDETROLogType.Information, "Deleting scheduled report...");
+			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Deleting scheduled report...");
 			framework = new Framework();
 			framework.SetXMLFileName(m_strConfigFile);
 			ScheduleSettings settings = framework.ScheduleReports;
@@ -1120,13 +1120,13 @@ namespace ScheduleReport
 			m_bDeleting = true;
 			try
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Information, "Deleting a no. of {0} scheduled reports...", listViewReports.SelectedItems.Count.ToString());
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Deleting a no. of {0} scheduled reports...", listViewReports.SelectedItems.Count.ToString());
 				// Removing a row also drops it from the selection, which is what ends this loop. A
 				// row with an unknown id is removed from the view alone, so the loop still moves
 				// on.
 				while (listViewReports.SelectedIndices.Count > 0) 
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Information, "Looking for scheduled id = {0}", listViewReports.SelectedItems[0].Tag.ToString());
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Looking for scheduled id = {0}", listViewReports.SelectedItems[0].Tag.ToString());
 					ListViewItem LVI = listViewReports.SelectedItems[0];
 					bool bFound = false;
 					int nIndex = 0;
@@ -1143,7 +1143,7 @@ namespace ScheduleReport
 					}
 					if (!bFound)
 					{
-						LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled id = {0} report in the scheduled " +
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled id = {0} report in the scheduled " +
 							"reports lists!", listViewReports.SelectedItems[0].Tag.ToString());
 						listViewReports.Items.Remove(LVI);
 					}
@@ -1163,7 +1163,7 @@ namespace ScheduleReport
 						// entry equal to the copy found above.
 						m_Reports.Remove(listItem);
 						listViewReports.Items.Remove(LVI);
-						LANDETROLog.LogEntry(LANDETROLogType.Information, "Deleted scheduled report id= {0}.", LVI.Tag.ToString());
+						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Deleted scheduled report id= {0}.", LVI.Tag.ToString());
 					}
 				} 
 				// All removals are saved at once. An exception before this point leaves the file
@@ -1172,7 +1172,7 @@ namespace ScheduleReport
 			} 
 			catch (Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 				m_bDeleting = false;
 			}
 			finally
@@ -1243,7 +1243,7 @@ namespace ScheduleReport
 			}
 			if (!bFound)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report in the scheduled reports lists!");
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report in the scheduled reports lists!");
 				return false.ToString();
 			}
 			else
@@ -1285,7 +1285,7 @@ namespace ScheduleReport
 						}
 						if (!bFound)
 						{
-							LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report with id = {0} in the scheduled reports lists!",
+							LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report with id = {0} in the scheduled reports lists!",
 								listViewReports.SelectedItems[0].Tag.ToString());
 							return;
 						}
@@ -1361,7 +1361,7 @@ namespace ScheduleReport
 				}
 				if (!bFound)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Error, "Unable to find scheduled report in the scheduled reports lists!");
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report in the scheduled reports lists!");
 					return;
 				}
 				else
@@ -1376,7 +1376,7 @@ namespace ScheduleReport
 			}
 			catch(Exception ex)
 			{
-				LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 			}
 			finally
 			{
@@ -1445,7 +1445,7 @@ namespace ScheduleReport
 				}
 				catch(Exception ex)
 				{
-					LANDETROLog.LogEntry(LANDETROLogType.Error,ex.Message);
+					LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 					subMenuOpened = false;
 				}
 			}

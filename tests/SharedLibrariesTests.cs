@@ -1,0 +1,264 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using CommInterface;
+using GarreNo;
+using reporterTORLETRA;
+using Xunit;
+
+namespace Tests
+{
+	public class SharedLibrariesTests
+	{
+		[Fact]
+		public void ConfigResolvesFoldersFilesAndPacksFromTheSettingsFile()
+		{
+			Assert.Equal(Home.Path("Data"), Config.DataFolder);
+			Assert.True(Directory.Exists(Config.DebugFolder));
+			Assert.True(File.Exists(Config.FrameSettingsFile));
+			Assert.True(File.Exists(string.Format(Config.ModuleStringsFile, "")));
+			Assert.True(File.Exists(Config.EmptyImagePath));
+			Assert.Matches("^[0-9]+$", Config.Build);
+			Assert.Equal(new[] { "MainPluginSample" }, Config.ReportPackIds);
+			Assert.True(Directory.Exists(Config.GetReportPackPath("MainPluginSample")));
+			Assert.Equal("", Config.GetReportPackPath("NoSuchPack"));
+			Assert.Equal("En", Config.GetReportPackLanguage("MainPluginSample"));
+			Assert.Matches("^[0-9]+$", Config.GetReportPackBuild("MainPluginSample"));
+		}
+
+		[Fact]
+		public void ConfigHasNoPackIdsWhenNoneIsInstalled()
+		{
+			string settings = Home.Path("Config.xml");
+			using (Home.Keep(settings))
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.Load(settings);
+				XmlNode packs = doc.SelectSingleNode("Config/ReportPacks");
+				packs.RemoveAll();
+				doc.Save(settings);
+				Assert.Null(Config.ReportPackIds);
+			}
+		}
+
+		const string ToolsXml = "<Configuration><Menus><menu caption='File'><menu caption='Open' action='show_rp'/><menu caption='Exit' action='actexit'/></menu><menu caption='Help'/></Menus>"
+			+ "<ToolsTree><tool id='Main'><tool id='VersionInfo' dll='versionInfo.dll'/><tool id='rep1' name='Report 1'/></tool></ToolsTree></Configuration>";
+
+		[Fact]
+		public void FrameworkWalksToolsAndMenusAndFindsTools()
+		{
+			reporterTORLETRA.Framework fwk = new reporterTORLETRA.Framework(Home.Temp("tools.xml", ToolsXml));
+			Assert.Equal("Main", fwk.MainPlugin.GetProperty("id"));
+			Assert.Equal("VersionInfo", fwk.MainPlugin.GetFirstChildTool().GetProperty("id"));
+			Assert.Equal("rep1", fwk.MainPlugin.GetNextChildTool().GetProperty("id"));
+			Assert.Null(fwk.MainPlugin.GetNextChildTool());
+			Assert.Equal("Report 1", fwk.MainPlugin.FindTool("favrep1").GetProperty("name"));
+			Assert.Null(fwk.MainPlugin.FindTool("none"));
+			Assert.Equal("Main", fwk.MainTool.GetFirstChildTool().GetProperty("id"));
+
+			FxMenu file = fwk.MainMenu.GetFirstChildMenu();
+			Assert.Equal("File", file.GetProperty("caption"));
+			Assert.Equal("Help", fwk.MainMenu.GetNextChildMenu().GetProperty("caption"));
+			Assert.Null(fwk.MainMenu.GetNextChildMenu());
+			Assert.Equal("show_rp", file.GetFirstChildMenu().GetProperty("action"));
+			Assert.Equal("actexit", file.GetNextChildMenu().GetProperty("action"));
+			Assert.Equal("", file.GetProperty("action"));
+		}
+
+		const string DataXml = "<Configuration><Tools>"
+			+ "<tool toolId='rep1'><filter><tabGeneral reportTitle='Report 1'/></filter><Filters><filter id='filter1' name='Mine'/></Filters></tool>"
+			+ "<tool toolId='rep2'><filter><tabGeneral reportTitle='Report 2'/></filter><Filters/></tool>"
+			+ "</Tools></Configuration>";
+
+		[Fact]
+		public void FilterFrameworkMovesToToolsAndAddsFindsAndRemovesFilters()
+		{
+			string file = Home.Temp("data.xml", DataXml);
+			FilterFramework data = new reporterTORLETRA.Framework(file).LNSSData;
+			data.MoveToTool("favfilter1");
+			Assert.Equal("rep1", data.GetParentID());
+			Filter defaultFilter = data.GetDefaultFilter();
+			defaultFilter.SelectTab("tabGeneral");
+			Assert.Equal("Report 1", defaultFilter.GetProperty("reportTitle", true));
+			Assert.Equal("Mine", data.FindFilter("filter1").GetProperty("name", false));
+
+			data.MoveToTool("rep2");
+			data.AddFilter("Added").SetProperty("id", false, "filter2");
+			data.SaveFilters(file);
+			data.MoveToTool("rep1");
+			data.RemoveFilter("filter1");
+			data.SaveFilters(file);
+
+			FilterFramework again = new reporterTORLETRA.Framework(file).LNSSData;
+			again.MoveToTool("filter2");
+			Assert.Equal("rep2", again.GetParentID());
+			again.MoveToTool("rep1");
+			Assert.Null(again.FindFilter("filter1"));
+		}
+
+		[Fact]
+		public void ScheduleSettingsCreatesMovesEncryptsAndSaves()
+		{
+			string file = Home.Temp("sched.xml", "<Configuration><Settings><Default><email/></Default></Settings><Reports><report id='sched0' name='A'/></Reports></Configuration>");
+			reporterTORLETRA.Framework fwk = new reporterTORLETRA.Framework(file);
+			ScheduleSettings reports = fwk.ScheduleReports;
+			reports.CreateScheduledReportNode();
+			reports.SetProperty("name", "B");
+			reports.SetEncryptProperty("password", "secret");
+			Assert.NotEqual("secret", reports.GetProperty("password"));
+			reports.SaveConfigFile(file);
+
+			reports = new reporterTORLETRA.Framework(file).ScheduleReports;
+			Assert.True(reports.MoveFirstReport());
+			Assert.Equal("A", reports.GetProperty("name"));
+			Assert.True(reports.MoveNextReport());
+			Assert.Equal("sched1", reports.GetProperty("id"));
+			Assert.Equal("secret", reports.GetEncryptProperty("password"));
+			Assert.False(reports.MoveNextReport());
+			Assert.True(reports.MoveToReport("sched0"));
+			reports.RemoveReport("sched0");
+			Assert.False(reports.MoveToReport("sched0"));
+
+			ScheduleSettings defaults = fwk.ScheduleSettings;
+			defaults.SetWorkingNode("email");
+			defaults.SetProperty("to", "a@b.c");
+			Assert.Equal("a@b.c", defaults.GetProperty("to"));
+		}
+
+		[Fact]
+		public void PluginSettingsReadsTheConnectionStringItEncrypted()
+		{
+			string file = Home.Temp("data.dta", "");
+			PluginSettings writer = new PluginSettings(null, file);
+			writer.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=x.mdb";
+			writer.SaveConnectionString();
+			Assert.DoesNotContain("Jet", File.ReadAllText(file));
+			Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=x.mdb", new PluginSettings(null, file).ConnectionString);
+		}
+
+		[Fact]
+		public void ResStringsGivesModuleStringsForALanguage()
+		{
+			string file = Home.Temp("strings.xml", "<modulestrings><module id='General'><string id='IDS_A'>Pack {0}</string></module></modulestrings>");
+			ResStrings strings = new ResStrings(file);
+			strings.SetModule("General");
+			Assert.Equal("Pack {0}", strings.GetString("IDS_A"));
+			Assert.Equal("Pack X", strings.GetFormatedString("IDS_A", "X"));
+			Assert.Equal("", strings.GetString("IDS_None"));
+
+			ResStrings english = new ResStrings(true, "En");
+			english.SetModule("General");
+			Assert.Equal("Report Center", english.GetString("IDS_MsgBox_Title"));
+			ResStrings missing = new ResStrings(true, "Xx");
+			missing.SetModule("General");
+			Assert.Equal("", missing.GetString("IDS_MsgBox_Title"));
+		}
+
+		[Fact]
+		public void PluginImagesResolvesAnImageOrFallsBackToTheEmptyImage()
+		{
+			string settings = Home.Temp("pluginSettings.xml", "<PluginConfiguration><Configuration Section='Images'><image id='A'>a.ico</image><image id='B'>missing.ico</image></Configuration></PluginConfiguration>");
+			string folder = Path.GetDirectoryName(settings);
+			File.WriteAllText(Path.Combine(folder, "a.ico"), "");
+			PluginImages images = new PluginImages(settings, folder);
+			Assert.Equal(folder + "\\a.ico", images.GetImageFile("A"));
+			Assert.Equal(Config.EmptyImagePath, images.GetImageFile("B"));
+			Assert.Equal(Config.EmptyImagePath, images.GetImageFile("C"));
+		}
+
+		[Fact]
+		public void RepBrandingReadsAndWritesAProperty()
+		{
+			using (Home.Keep(Config.BrandingFile))
+			{
+				RepBranding branding = new RepBranding();
+				Assert.Equal("RC35", branding.GetProperty("ProductSignature"));
+				branding.SetProperty("Copyright", "(c) Test");
+				Assert.Equal("(c) Test", new RepBranding().GetProperty("Copyright"));
+				Assert.Equal(Config.RegistryFramework, branding.GetProperty("Registry"));
+			}
+		}
+
+		[Fact]
+		public void LoggingWritesOnlyTheLevelsItsSwitchLetsThrough()
+		{
+			LANDETROLog.InitializeLogging();
+			string log = Path.Combine(Config.DebugFolder, "Log" + Process.GetCurrentProcess().MainModule.ModuleName.Replace(".exe", "") + ".csv");
+			string mark = Guid.NewGuid().ToString("N");
+			TraceSwitch sw = (TraceSwitch)typeof(LANDETROLog).GetField("traceSwitch", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			TraceLevel level = sw.Level;
+			try
+			{
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "info {0} {1}", mark, 1);
+				sw.Level = TraceLevel.Error;
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "info {0} {1}", mark, 2);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "warning {0}", mark);
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "error {0}", mark);
+			}
+			finally { sw.Level = level; }
+			string[] lines = Array.FindAll(ReadShared(log).Split('\n'), l => l.Contains(mark));
+			Assert.Equal(2, lines.Length);
+			Assert.Contains("\"info   \",\"Tests\",\"SharedLibrariesTests.LoggingWritesOnlyTheLevelsItsSwitchLetsThrough:info " + mark + " 1\"", lines[0]);
+			Assert.Contains(",0,\"#", lines[1]);
+			Assert.Contains("error " + mark, lines[1]);
+		}
+
+		static string ReadShared(string file)
+		{
+			using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+				return new StreamReader(fs).ReadToEnd();
+		}
+
+		[Fact]
+		public void ActionsCollectionAddsFindsInsertsAndRemoves()
+		{
+			ActionsCollection actions = new ActionsCollection();
+			ActionItem first = actions.Add("first", "First", false);
+			ActionItem second = actions.Add("second", "Second", true);
+			ActionItem zero = new ActionItem();
+			zero.Name = "zero";
+			actions.Insert(0, zero);
+			Assert.Equal(3, actions.Count);
+			Assert.Same(first, actions[1]);
+			Assert.Same(second, actions.Find("second"));
+			actions.Remove(0);
+			actions.Remove(7);
+			Assert.Same(first, actions[0]);
+			actions.Remove(first);
+			Assert.Single(actions);
+		}
+
+		[Fact]
+		public void AutoCheckAsksTheUpdateServerThroughTheProxy()
+		{
+			TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+			proxy.Start();
+			string request = null;
+			Thread server = new Thread(() =>
+			{
+				using (TcpClient client = proxy.AcceptTcpClient())
+				{
+					NetworkStream stream = client.GetStream();
+					request = new StreamReader(stream).ReadLine();
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 4\r\n\r\n1234");
+					stream.Write(answer, 0, answer.Length);
+				}
+			});
+			server.Start();
+			IWebProxy old = WebRequest.DefaultWebProxy;
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+			try
+			{
+				Assert.Equal("1234", AutoCheck2.AutoCheck2.AutoCheckEx("RC35", "1033", "120", true, "").Trim());
+			}
+			finally { WebRequest.DefaultWebProxy = old; proxy.Stop(); }
+			Assert.Contains("?prodcode=RC35&langid=1033&CurrentBuild=120&eval=1 ", request);
+		}
+	}
+}
