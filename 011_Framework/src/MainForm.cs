@@ -252,7 +252,7 @@ namespace Framework
 				if (!m_alImageNames.Contains(sValue))
 				{
 					m_alImageNames.Add(sValue);
-					Image img = Image.FromFile(sValue);
+					Image img = Image.FromFile(sValue.Replace('\\', Path.DirectorySeparatorChar));
 					imageListMain.Images.Add(img);
 				}
   				// The position in the name list is returned as the tree image index.
@@ -1022,7 +1022,6 @@ namespace Framework
 				if (!System.IO.File.Exists(sDLL))
 				{
 					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Plugin DLL file does not exist in current directory <{0}>.", System.IO.Directory.GetCurrentDirectory());
-					return;
 				}
 				TreeNode tNode					= new TreeNode(sPluginName);
 				tNode.ImageIndex		= GetImageIndex(pi, "TREE_MAIN");
@@ -1041,12 +1040,12 @@ namespace Framework
 
 				// Main plugins never run more than one instance.
 				FrameworkPlugin	fPlugin			= frameworkComm.AddPlugin(sObjectId, sDLL, toolMain.GetProperty("parameters"));
+				if (fPlugin != null)
+				{
 				fPlugin.HasMultipleInstances	= false;
 
 				fPlugin.TreeNode				= tNode;
 				tNode.Tag						= fPlugin;
-				if (fPlugin != null)
-				{
 					// select plugin language
 					fPlugin.Instance.OnRequest(null, "SetLanguageId", languageId);
 					// A plugin icon replaces the TREE_MAIN image. The same image index is given to

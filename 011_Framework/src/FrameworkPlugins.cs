@@ -1,0 +1,28 @@
+using System.Collections;
+
+namespace Framework
+{
+	/// <summary>
+	/// The plug-ins the host has loaded, in the order they were added.
+	/// </summary>
+	public class FrameworkPlugins : CollectionBase
+	{
+		public int Add(FrameworkPlugin plugin)
+		{
+			return List.Add(plugin);
+		}
+
+		public void Remove(FrameworkPlugin plugin)
+		{
+			List.Remove(plugin);
+		}
+
+		/// <summary>The first entry with that plug-in id, or null.</summary>
+		public FrameworkPlugin Find(string sPluginId)
+		{
+			foreach (FrameworkPlugin plugin in List)
+				if (plugin.PluginID == sPluginId) return plugin;
+			return null;
+		}
+	}
+}
