@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -9,6 +10,7 @@ using System.Windows.Forms;
 using System.Xml;
 using CommInterface;
 using Framework;
+using TD.SandBar;
 using ToolBar = TD.SandBar.ToolBar;
 using ToolBarItemEventArgs = TD.SandBar.ToolBarItemEventArgs;
 using Xunit;
@@ -189,6 +191,235 @@ namespace Tests
 				Assert.Equal("FakePack:TREE_OPTIONS_DBSOURCE", options.SelectedNode.Tag);
 				Assert.Contains("RequestBrowserPage:TREE_OPTIONS_DBSOURCE", fake.Requests);
 				Assert.Same(fake.Page, form.panelPlugin.Controls[0]);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void StandardToolbarWalksHistoryUpAndTogglesTheToolsPane()
+		{
+			using (new Installed("En", ""))
+			{
+				MainForm form = Open(null);
+				TreeView options = Tree(form, "toolsTreeOptions");
+				ShowPane(form, "paneOptions");
+				TreeNode root = options.Nodes[0], dbsource = root.Nodes[0], licensing = root.Nodes[3];
+				options.SelectedNode = dbsource;
+				options.SelectedNode = licensing;
+				Call(form, "tbtnBack_Activate", null, EventArgs.Empty);
+				Assert.Same(dbsource, options.SelectedNode);
+				Call(form, "tbtnForward_Activate", null, EventArgs.Empty);
+				Assert.Same(licensing, options.SelectedNode);
+				options.Focus();
+				Call(form, "tbtnUp_Activate", null, EventArgs.Empty);
+				Assert.Same(root, options.SelectedNode);
+
+				// The history keeps the last 30 steps.
+				for (int i = 0; i < 40; i++) options.SelectedNode = root.Nodes[i % 2];
+				Assert.Equal(30, ((ArrayList)Get(form, "_History")).Count);
+
+				TD.SandDock.DockableWindow tools = (TD.SandDock.DockableWindow)Get(form, "dockableWindow");
+				Call(form, "tbtnToolsTree_Activate", null, EventArgs.Empty);
+				Assert.False(tools.IsOpen);
+				Call(form, "tbtnToolsTree_Activate", null, EventArgs.Empty);
+				Assert.True(tools.IsOpen);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void StartHoldsOneInstanceAndSelectPicksThePack()
+		{
+			using (new Installed("En", ""))
+			{
+				MethodInfo main = typeof(MainForm).GetMethod("Main", Any);
+				ManualResetEvent held = new ManualResetEvent(false), done = new ManualResetEvent(false);
+				Thread other = new Thread(() =>
+				{
+					using (Mutex mutex = new Mutex(true, @"Global\ReportCenterMutex.36")) { held.Set(); done.WaitOne(); mutex.ReleaseMutex(); }
+				});
+				other.Start();
+				held.WaitOne();
+				Thread second = new Thread(() => main.Invoke(null, new object[] { new[] { "/select:FakePack" } }));
+				second.Start();
+				Assert.True(second.Join(10000));
+				done.Set();
+				other.Join();
+
+				string shown = null;
+				System.Windows.Forms.Timer look = new System.Windows.Forms.Timer();
+				look.Interval = 500;
+				look.Tick += delegate
+				{
+					look.Stop();
+					MainForm form = Application.OpenForms.OfType<MainForm>().Last();
+					shown = form.Visible + " " + ((ComboBox)Get(form, "cmbProductSelection")).SelectedItem;
+					form.Close();
+				};
+				look.Start();
+				main.Invoke(null, new object[] { new[] { "/other", "/SELECT: FakePack " } });
+				Assert.Equal("True Fake Pack", shown);
+			}
+		}
+
+		[Fact]
+		public void MenusComeFromTheConfigurationAndTheirActionsRun()
+		{
+			string marker = Home.Temp("ran.txt", "");
+			File.Delete(marker);
+			string script = Home.Temp("run.sh", "#!/bin/sh\necho ran > '" + marker + "'\n");
+			Process.Start("chmod", "+x " + script).WaitForExit();
+			using (new Installed("En", "<menu caption='&amp;Report Packs'><menu caption='Fake Pack' action='show_rp' toolId='FakePack'/></menu>"
+				+ "<menu caption='Tools'><menu caption='Fake select' action='select' toolId='FakePack' parameters='7'/>"
+				+ "<menu caption='Fake run' action='execute' parameters='" + script + "'/></menu>"))
+			{
+				MainForm form = Open(null);
+				MenuBarItem[] menus = ((MenuBar)Get(form, "menuBar")).Items.Cast<MenuBarItem>().ToArray();
+				Assert.Equal(new[] { "&File", "&Tools", "&Report Packs", "&Help" }, menus.Select(m => m.Text));
+				Func<int, string, MenuButtonItem> item = (m, text) => menus[m].Items.Cast<MenuButtonItem>().Single(i => i.Text == text);
+				Assert.Equal(new[] { "Sample Report Pack", "Fake Pack" }, menus[2].Items.Cast<MenuButtonItem>().Select(i => i.Text));
+
+				Call(form, "OnMenuAction", item(2, "Fake Pack"), EventArgs.Empty);
+				Assert.Equal("Fake Pack", ((ComboBox)Get(form, "cmbProductSelection")).SelectedItem);
+				Assert.True(item(2, "Fake Pack").Checked);
+				Assert.False(item(2, "Sample Report Pack").Checked);
+
+				Call(form, "OnMenuAction", item(1, "Fake select"), EventArgs.Empty);
+				Assert.Contains("select:7", Fake(form, "FakePack").Requests);
+
+				Call(form, "OnMenuAction", item(1, "Fake run"), EventArgs.Empty);
+				for (int i = 0; i < 100 && !File.Exists(marker); i++) Thread.Sleep(50);
+				Assert.True(File.Exists(marker));
+
+				Call(form, "OnMenuAction", item(0, "E&xit"), EventArgs.Empty);
+				Assert.True(form.IsDisposed);
+			}
+		}
+
+		[Fact]
+		public void PackLoadsIntoTheSixPanesAndTheProductListSwitchesPacks()
+		{
+			using (Installed installed = new Installed("En", ""))
+			{
+				MainForm form = Open(null);
+				Func<string, string> texts = name => string.Join("|", Tree(form, name).Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeCustom").Nodes[0].Text);
+				Assert.Equal("Default reports|Custom reports", texts("toolsTreeFavorite"));
+				Assert.Equal("Scheduled reports|Scheduling activity", texts("toolsTreeScheduled"));
+				Assert.Equal("Database source|Import/Export|Version information|Licensing", texts("toolsTreeOptions"));
+				Assert.Equal("Quick reference guide", texts("toolsTreeHelp"));
+				ArrayList images = (ArrayList)Get(form, "m_alImageNames");
+				Assert.Equal(images.Count, ((ImageList)Get(form, "imageListMain")).Images.Count);
+				Assert.EndsWith("main.ico", (string)images[Tree(form, "toolsTreeDefault").Nodes[0].ImageIndex]);
+
+				ComboBox products = (ComboBox)Get(form, "cmbProductSelection");
+				Assert.Equal(new[] { "Sample Report Pack", "Fake Pack", "All products" }, products.Items.Cast<string>());
+				products.SelectedIndex = 1;
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeOptions").Nodes[0].Text);
+				Assert.Contains("SetLanguageId:En", Fake(form, "FakePack").Requests);
+				products.SelectedIndex = 2;
+				Assert.Equal("Sample Report Pack|Fake Pack", string.Join("|", Tree(form, "toolsTreeHelp").Nodes.Cast<TreeNode>().Select(n => n.Text)));
+				form.Close();
+
+				// Packs of different languages are not offered together.
+				XmlDocument config = new XmlDocument();
+				config.Load(Home.Path("Config.xml"));
+				((XmlElement)config.SelectSingleNode("Config/ReportPacks/ReportPack[@id='FakePack']")).SetAttribute("language", "De");
+				config.Save(Home.Path("Config.xml"));
+				form = Open(null);
+				Assert.Equal(2, ((ComboBox)Get(form, "cmbProductSelection")).Items.Count);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void ExitClosesPluginsAndSavesExpandedStateAndDockSettings()
+		{
+			using (Installed installed = new Installed("En", ""))
+			{
+				MainForm form = Open("FakePack");
+				FakePackPlugin fake = Fake(form, "FakePack");
+				Tree(form, "toolsTreeDefault").Nodes[0].Collapse();
+				Call(form, "tbtnToolsTree_Activate", null, EventArgs.Empty);
+				form.Close();
+				Assert.True(fake.Disposed);
+				XmlDocument saved = new XmlDocument();
+				saved.Load(Path.Combine(installed.Folder, "Data", "pluginFramework.xml"));
+				Assert.Equal("0", saved.SelectSingleNode("//tool[@id='FakePack']/@expanded").Value);
+				saved.Load(Home.Path("Data/frameSettings.xml"));
+				Assert.Equal("False", saved.SelectSingleNode("Settings/DockWindow/Show").InnerText);
+			}
+		}
+
+		[Fact]
+		public void FrameworkCommLoadsPluginsAndRoutesRequests()
+		{
+			using (new Installed("En", ""))
+			{
+				MainForm form = Open("FakePack");
+				FrameworkComm comm = (FrameworkComm)Get(form, "frameworkComm");
+				Assert.Null(comm.AddPlugin("Missing", "missing.dll", ""));
+				Assert.NotNull(comm.AddPlugin("Extra", "Tests.dll", "p=1"));
+				FakePackPlugin extra = Fake(form, "Extra");
+				Assert.Equal(new object[] { 1, comm, "Extra", "p=1" }, new object[] { extra.Initialized, extra.Framework, extra.PluginID, extra.Parameters });
+
+				Assert.Equal(5, comm.SendRequest(null, "Extra", "Ping", false, "x"));
+				Assert.Contains("Ping:x", extra.Requests);
+				Assert.Equal(1, comm.SendRequest(null, "Extra", "IPlugin", false));
+				Assert.Equal(0, comm.SendRequest(null, "Nobody", "Ping", false));
+				Assert.Equal(-1, comm.SendRequest(null, "MainApp", "AddFavoriteReport", false, "too short"));
+				ArrayList builds = new ArrayList { "Sample Report Pack 130" };
+				Assert.Equal(0, comm.SendRequest(null, "MainApp", "ReplyBuildsAvailable", false, builds));
+				Assert.Same(builds, Get(form, "m_alNewBuildsAvailable"));
+
+				comm.SetStatuBarText(extra, 1, "Ready");
+				comm.SetStatuBarText(extra, 2, "ignored");
+				Assert.Equal("Ready", ((StatusBar)Get(form, "statusBarMain")).Panels[1].Text);
+				Assert.Equal(false, comm.Repository("EnableCaching"));
+				Assert.Null(comm.Repository("Unknown"));
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void SubnodesFavouritesRenameAndDeleteKeepTreesAndIdsInStep()
+		{
+			using (new Installed("En", ""))
+			{
+				MainForm form = Open("FakePack");
+				FrameworkComm comm = (FrameworkComm)Get(form, "frameworkComm");
+				FakePackPlugin fake = Fake(form, "FakePack");
+				string icon = Home.Path("General/empty.ico");
+				TreeNode root = Tree(form, "toolsTreeDefault").Nodes[0], custom = Tree(form, "toolsTreeCustom").Nodes[0];
+				TreeNode favReports = Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[0], favCustom = Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[1];
+
+				comm.AddSubnodes(fake, "FakePack", "FakePack", "Orders", "repOrders", icon, icon, true, true);
+				comm.AddSubnodes(fake, "repOrders", "FakePack", "Mine", "filterPlugInrepOrdersMine", icon, icon, true, false);
+				comm.SendRequest(null, "MainApp", "AddFavoriteReport", false, fake, "Other", "favOther", icon, icon, "FakePack");
+				Assert.Equal("Orders", root.LastNode.Text);
+				Assert.True(root.LastNode.ImageIndex >= 0);
+				Assert.Equal("Mine", custom.LastNode.Text);
+				Assert.Equal("Orders", favReports.LastNode.Text);
+				Assert.Equal("Mine|Other", string.Join("|", favCustom.Nodes.Cast<TreeNode>().Select(n => n.Text)));
+
+				comm.SendRequest(null, "MainApp", "SelectScheduledParentReport", false, "favrepOrders");
+				Assert.Same(root.LastNode, Tree(form, "toolsTreeDefault").SelectedNode);
+				comm.SendRequest(null, "repOrders", "Ping", true);
+				Assert.Same(root.LastNode, Tree(form, "currentTreeView").SelectedNode);
+
+				// Favourites are removed from the folder they were added to.
+				comm.SendRequest(null, "MainApp", "RemoveFavoriteReport", false, "favrepOrders", "FakePack");
+				comm.SendRequest(null, "MainApp", "RemoveFavoriteReport", false, "favOther", "FakePack");
+				Assert.Equal(0, favReports.Nodes.Count);
+				Assert.Equal("Mine", string.Join("|", favCustom.Nodes.Cast<TreeNode>().Select(n => n.Text)));
+
+				// A renamed filter keeps an id built from its report and new name.
+				comm.RenameNode("filterPlugInrepOrdersMine", "Yours");
+				Assert.Equal("Yours", custom.LastNode.Text);
+				comm.DeleteNode("filterPlugInrepOrdersYours");
+				Assert.Equal(0, custom.Nodes.Count);
+				Assert.Null(comm.Plugins.Find("filterPlugInrepOrdersYours"));
 				form.Close();
 			}
 		}

@@ -47,13 +47,15 @@ namespace TD.Eyefinder
 			set { m_showPanes = value; PerformLayout(); Invalidate(); }
 		}
 
-		/// <summary>The pane shown; setting another one raises SelectedPaneChanged.</summary>
+		/// <summary>
+		/// The pane shown. Every assignment raises SelectedPaneChanged, also of the pane already
+		/// shown: the host restores the pane's node in that handler (Back and Forward rely on it).
+		/// </summary>
 		public NavigationPane SelectedPane
 		{
 			get { return m_selectedPane; }
 			set
 			{
-				if (value == m_selectedPane) return;
 				m_selectedPane = value;
 				PerformLayout();
 				Invalidate();
