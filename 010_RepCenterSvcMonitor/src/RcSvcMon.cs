@@ -36,9 +36,9 @@ namespace RepCenterSvcMonitor
 		{
 		  try
 		  {
-			// CodeBase is a file URI; Substring(6) drops its leading scheme characters to leave a
-			// local directory path.
-			m_sLogPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+			// CodeBase is a file URI; its LocalPath is the local file path.
+			m_sLogPath = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
+			Directory.CreateDirectory(m_sLogPath + "\\DebugLogs");
 
 			WriteLog("========== Starting process ==========");
 
