@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using reporterTORLETRA;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	/// <summary>Files of the installed program (bin/) and scratch files for one test.</summary>
