@@ -15,10 +15,6 @@ using ToolBar = TD.SandBar.ToolBar;
 using ToolBarItemEventArgs = TD.SandBar.ToolBarItemEventArgs;
 using Xunit;
 
-// The window tests change installed files (Config.xml, the pack's framework file, frame settings)
-// for their run; tests of other classes must not read them meanwhile.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests
 {
 	/// <summary>
