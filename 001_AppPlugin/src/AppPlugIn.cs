@@ -263,7 +263,7 @@ namespace AppPlugin
               
                 try
                 {
-                    UserCtrl = ((ReportPlugInClass)m_hGeneratedReportPlugins[sSelectedPluginId]).PluginControl;
+                    UserCtrl = ((IPlugin)m_hGeneratedReportPlugins[sSelectedPluginId]).PluginControl;
                 }
                 catch (System.Exception e)
                 {
@@ -277,7 +277,7 @@ namespace AppPlugin
             //browser plugin was not cached. generate new instance.
             LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Generating " + sSelectedPluginId + " browser plugin...");
 
-            m_browserPlugin.Framework = this.Framework;
+            ((IPlugin)m_browserPlugin).Framework = _Framework;
 
             // "rep" and "app" items get only the config file, "filter" items get the config and
             // data files, and anything else gets neither.
@@ -288,7 +288,7 @@ namespace AppPlugin
             else
                 m_browserPlugin.GenerateReportsPage(sSelectedPluginId, null, null, m_sMainPluginId);
 
-            return m_browserPlugin.PluginControl;
+            return ((IPlugin)m_browserPlugin).PluginControl;
       }
       catch (Exception e) {
          LANDETROLog.LogEntry(LANDETROLogType.gfilogError, e.Message);
@@ -664,7 +664,7 @@ namespace AppPlugin
 						data.MoveToTool(m_strItemId);
 
                   Filter filter = null;
-                  filter = data.FindFilter(m_strItemId);
+                  filter = m_strItemId.StartsWith("rep") || m_strItemId.StartsWith("favrep") ? data.GetDefaultFilter() : data.FindFilter(m_strItemId);
 
 						if (filter == null)
 						{
@@ -704,7 +704,7 @@ namespace AppPlugin
 										// The custom plug-in's value replaces index 1 of the
 										// report plug-in's list, so that list must have at least
 										// two elements.
-										dataParams.SetValue(obj.PluginControl.GetDataParam(this, filter), 1);
+										dataParams.SetValue(obj.PluginControl.GetDataParam(this, filter)[1], 1);
 										pluginFound = true;
 									}
 									TheInterface = null;
@@ -1022,11 +1022,11 @@ namespace AppPlugin
 					//get report parameters
 					string[,] fxParams = GetParametersArray();
 
-					Parameters sqlParams = _Parameters;
+					string sqlParams = _Parameters;
 
 					ReportPlugInClass rpPlugIn = new ReportPlugInClass();
-					rpPlugIn.PluginControl.Dock = DockStyle.Fill;
-					rpPlugIn.Initialize();
+					((IPlugin)rpPlugIn).PluginControl.Dock = DockStyle.Fill;
+					((IPlugin)rpPlugIn).Initialize();
 					rpPlugIn.LanguageId = LanguageId;
 
 					//set the language resource strings
@@ -1383,7 +1383,7 @@ namespace AppPlugin
 
 						string[,] rpParameters = GetScheduledParametersArray(defaultFilter);
 
-						Parameters sqlParams = _Parameters;
+						string sqlParams = _Parameters;
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The parameters array was obtained.");
 
 						ReportPlugInClass rpPlugin = new ReportPlugInClass();

@@ -15,7 +15,7 @@ namespace CommInterface
 		/// <param name="bringToFront">Da li je control koji je poziv inicirao da dodje u prvi plan. Obavezno setuje na FALSE ako je primalac host application.</param>
 		/// <param name="list">Parametri metode</param>
 		/// <returns>Status izvrsenja</returns>
-		int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront, params object[] list);
+		int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront = false, params object[] list);
 
 		/// <summary>
 		/// Metod za podesavanje teksta u status baru.

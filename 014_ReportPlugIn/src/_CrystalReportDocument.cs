@@ -26,7 +26,7 @@ namespace ReportPlugIn
             // whose target is this document is removed, so the AppDomain no longer keeps the
             // document reachable.
             d  =  (Delegate) typeof(AppDomain).GetField("DomainUnload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-            invocationList = d.GetInvocationList();
+            invocationList = d == null ? new Object[0] : d.GetInvocationList();
             for (short index = 0; index < invocationList.Length; index++)
             {
                 d = (Delegate)(invocationList[index]);
@@ -37,7 +37,7 @@ namespace ReportPlugIn
 
             // The same unhooking is done for ProcessExit handlers bound to this document.
             d = (Delegate)typeof(AppDomain).GetField("ProcessExit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-            invocationList = d.GetInvocationList();
+            invocationList = d == null ? new Object[0] : d.GetInvocationList();
             for (short index = 0; index < invocationList.Length; index++)
             {
                 d = (Delegate)(invocationList[index]);

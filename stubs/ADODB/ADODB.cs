@@ -1,0 +1,192 @@
+// Stand-in for the ADODB COM library (ActiveX Data Objects): Connection, Command and Recordset
+// with the members the report plug-in calls. A Jet/Access connection string
+// (Provider=Microsoft.Jet.OLEDB.4.0;Data Source=<file>) is handed on to Mono.Data.Sqlite on that
+// file, a relative path being taken from the folder of this assembly (the program's home folder).
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using Mono.Data.Sqlite;
+
+namespace ADODB
+{
+	public enum ObjectStateEnum { adStateClosed = 0, adStateOpen = 1 }
+	public enum CursorTypeEnum { adOpenUnspecified = -1, adOpenForwardOnly = 0, adOpenKeyset = 1, adOpenDynamic = 2, adOpenStatic = 3 }
+	public enum LockTypeEnum { adLockUnspecified = -1, adLockReadOnly = 1, adLockPessimistic = 2, adLockOptimistic = 3, adLockBatchOptimistic = 4 }
+	public enum DataTypeEnum { adInteger = 3, adDouble = 5, adDate = 7, adVarWChar = 202 }
+	public enum ParameterDirectionEnum { adParamInput = 1 }
+
+	public class Connection
+	{
+		private DbConnection m_conn;
+		public int ConnectionTimeout = 15;
+		public int CommandTimeout = 30;
+
+		public int State
+		{
+			get { return m_conn != null && m_conn.State == System.Data.ConnectionState.Open ? (int)ObjectStateEnum.adStateOpen : (int)ObjectStateEnum.adStateClosed; }
+		}
+
+		internal DbConnection Provider { get { return m_conn; } }
+
+		public void Open(string ConnectionString, string UserID = "", string Password = "", int Options = -1)
+		{
+			DbConnectionStringBuilder cs = new DbConnectionStringBuilder();
+			cs.ConnectionString = ConnectionString;
+			string sProvider = cs.ContainsKey("Provider") ? cs["Provider"].ToString() : "";
+			string sSource = cs.ContainsKey("Data Source") ? cs["Data Source"].ToString() : "";
+			if (sProvider.StartsWith("Microsoft.Jet.OLEDB", StringComparison.OrdinalIgnoreCase))
+			{
+				string sFile = sSource.Replace('\\', Path.DirectorySeparatorChar);
+				if (!Path.IsPathRooted(sFile))
+					sFile = Path.Combine(Path.GetDirectoryName(typeof(Connection).Assembly.Location), sFile);
+				// Jet does not create a missing database; SQLite would.
+				if (!File.Exists(sFile))
+					throw new FileNotFoundException("Could not find file '" + sSource + "'.", sSource);
+				SqliteConnection conn = new SqliteConnection("Data Source=" + sFile + ";Default Timeout=" + ConnectionTimeout);
+				conn.Open();
+				m_conn = conn;
+			}
+			else
+			{
+				// SQL Server providers (SQLOLEDB) are not handed on yet.
+				throw new NotSupportedException("Provider cannot be found: '" + sProvider + "'.");
+			}
+		}
+
+		public void Close()
+		{
+			if (m_conn != null)
+				m_conn.Close();
+			m_conn = null;
+		}
+	}
+
+	public class Parameter
+	{
+		public string Name;
+		public DataTypeEnum Type;
+		public ParameterDirectionEnum Direction;
+		public int Size;
+		public object Value;
+	}
+
+	public class Parameters
+	{
+		private List<Parameter> m_list = new List<Parameter>();
+		public int Count { get { return m_list.Count; } }
+		public Parameter this[int index] { get { return m_list[index]; } }
+		public void Append(object Object) { m_list.Add((Parameter)Object); }
+	}
+
+	/// <summary>A query with positional (?) parameters, bound in the order they were appended.</summary>
+	public class Command
+	{
+		public Connection ActiveConnection;
+		public string CommandText = "";
+		public int CommandTimeout = 30;
+		private Parameters m_params = new Parameters();
+		public Parameters Parameters { get { return m_params; } }
+
+		public Parameter CreateParameter(string Name = "", DataTypeEnum Type = DataTypeEnum.adVarWChar, ParameterDirectionEnum Direction = ParameterDirectionEnum.adParamInput, int Size = 0, object Value = null)
+		{
+			Parameter p = new Parameter();
+			p.Name = Name; p.Type = Type; p.Direction = Direction; p.Size = Size; p.Value = Value;
+			return p;
+		}
+
+		internal DbCommand Prepare(Connection conn)
+		{
+			if (conn == null || conn.State != (int)ObjectStateEnum.adStateOpen)
+				throw new InvalidOperationException("Operation is not allowed when the object is closed.");
+			DbCommand cmd = conn.Provider.CreateCommand();
+			cmd.CommandText = CommandText;
+			cmd.CommandTimeout = CommandTimeout;
+			for (int i = 0; i < m_params.Count; i++)
+			{
+				DbParameter p = cmd.CreateParameter();
+				p.Value = m_params[i].Value ?? DBNull.Value;
+				cmd.Parameters.Add(p);
+			}
+			return cmd;
+		}
+	}
+
+	public class Field
+	{
+		internal Field(string name, object value) { Name = name; Value = value; }
+		public string Name { get; private set; }
+		public object Value { get; private set; }
+	}
+
+	public class Fields
+	{
+		private Recordset m_rs;
+		internal Fields(Recordset rs) { m_rs = rs; }
+		public int Count { get { return m_rs.m_names.Length; } }
+		public Field this[object Index]
+		{
+			get
+			{
+				int i = Index is string ? Array.IndexOf(m_rs.m_names, (string)Index) : Convert.ToInt32(Index);
+				if (i < 0 || i >= Count)
+					throw new IndexOutOfRangeException("Item cannot be found in the collection.");
+				return new Field(m_rs.m_names[i], m_rs.EOF ? null : m_rs.m_rows[m_rs.m_pos][i]);
+			}
+		}
+	}
+
+	/// <summary>A static, read-only cursor over the rows the query returned.</summary>
+	public class Recordset
+	{
+		internal string[] m_names = new string[0];
+		internal List<object[]> m_rows = new List<object[]>();
+		internal int m_pos;
+		private bool m_open;
+
+		public int State { get { return m_open ? (int)ObjectStateEnum.adStateOpen : (int)ObjectStateEnum.adStateClosed; } }
+		public bool EOF { get { return m_pos >= m_rows.Count; } }
+		public int RecordCount { get { return m_rows.Count; } }
+		public Fields Fields { get { return new Fields(this); } }
+
+		/// <summary>Source is SQL text run on ActiveConnection, or a Command.</summary>
+		public void Open(object Source, object ActiveConnection, CursorTypeEnum CursorType = CursorTypeEnum.adOpenUnspecified, LockTypeEnum LockType = LockTypeEnum.adLockUnspecified, int Options = -1)
+		{
+			Command cmd = Source as Command;
+			if (cmd == null)
+			{
+				cmd = new Command();
+				cmd.CommandText = Convert.ToString(Source);
+				cmd.ActiveConnection = ActiveConnection as Connection;
+				if (cmd.ActiveConnection != null)
+					cmd.CommandTimeout = cmd.ActiveConnection.CommandTimeout;
+			}
+			using (DbCommand dbCmd = cmd.Prepare(cmd.ActiveConnection ?? ActiveConnection as Connection))
+			using (DbDataReader reader = dbCmd.ExecuteReader())
+			{
+				m_names = new string[reader.FieldCount];
+				for (int i = 0; i < reader.FieldCount; i++)
+					m_names[i] = reader.GetName(i);
+				m_rows.Clear();
+				while (reader.Read())
+				{
+					object[] row = new object[reader.FieldCount];
+					reader.GetValues(row);
+					m_rows.Add(row);
+				}
+			}
+			m_pos = 0;
+			m_open = true;
+		}
+
+		public void MoveNext() { if (!EOF) m_pos++; }
+		public void MoveFirst() { m_pos = 0; }
+
+		public void Close()
+		{
+			m_open = false;
+			m_rows.Clear();
+		}
+	}
+}
