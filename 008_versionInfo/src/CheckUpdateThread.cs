@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using AutoCheck2;
 
 using reporterTORLETRA;
-using plpropertiesinfo;
 
 /*======================================================================================
  * MODULE     : plversioninfo\CheckUpdateThread.cs
@@ -153,7 +152,7 @@ namespace versionInfo
                 uint nOldBuildNo = nBuildNo;
 
                 //Retrieve the product build currently on the AutoCheck page
-                sProduct = AutoCheck2.AutoCheck2.AutoCheckEx(sLocale, sCurrLocaleID, m_sBuildNumber, m_bIsEvaluation,"");
+                sProduct = AutoCheck2.AutoCheck2.AutoCheckEx(sLocale, sCurrLocaleID, nOldBuildNo.ToString(), m_bIsEvaluation,"");
 
                 try
                 {
