@@ -14,6 +14,7 @@ using Xunit;
 
 namespace Tests
 {
+	[Collection("WebProxy")]
 	public class SharedLibrariesTests
 	{
 		[Fact]

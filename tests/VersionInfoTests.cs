@@ -17,9 +17,10 @@ namespace Tests
 {
 	/// <summary>
 	/// The update check. Its requests go through a local proxy that answers the latest build per
-	/// product; the class shares its collection with SharedLibrariesTests, which sets the proxy too.
+	/// product; the classes that set the process's web proxy share one collection, so never run
+	/// together.
 	/// </summary>
-	[Collection("Tests.SharedLibrariesTests")]
+	[Collection("WebProxy")]
 	public class VersionInfoTests
 	{
 		[Fact]
