@@ -14,7 +14,6 @@ using Xunit;
 
 namespace Tests
 {
-	[Collection("WebProxy")]
 	public class SharedLibrariesTests
 	{
 		[Fact]

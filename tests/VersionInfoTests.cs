@@ -17,10 +17,8 @@ namespace Tests
 {
 	/// <summary>
 	/// The update check. Its requests go through a local proxy that answers the latest build per
-	/// product; the classes that set the process's web proxy share one collection, so never run
-	/// together.
+	/// product.
 	/// </summary>
-	[Collection("WebProxy")]
 	public class VersionInfoTests
 	{
 		[Fact]
