@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using reporterTORLETRA;
-using GFI.ExcludeLogging;
 using GarreNo;
 
 namespace ImpExLibrary

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Xml;
-using GFI.ExcludeLogging;
 using GarreNo;
 using reporterTORLETRA;
 

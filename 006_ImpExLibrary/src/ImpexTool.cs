@@ -774,6 +774,7 @@ namespace ImpExLibrary
 				}
 				else
 				{
+					sFullPath = sFullPath.Replace('/', '\\');
 					// A console name with no backslash is taken as relative to the current
 					// directory. For example, "b.xml" gives the current directory and "b.xml".
 					if (sFullPath.IndexOf(@"\") == -1)
@@ -901,14 +902,14 @@ namespace ImpExLibrary
 						{
 							m_iProcessItems = int.Parse(list[2].ToString());
 						}
-						if (isConsole && list.Length == 4 && (list[3] != null))
+						if (isConsole && list.Length > 3 && (list[3] != null))
 						{
 							m_sReportPackIds = list[3].ToString();
 						}
 						m_bIncludeRC = true;
 						// Same rule as SetProcess: without a fourth argument in console mode, all
 						// installed packs are used.
-						if (!isConsole || list.Length != 4 || list[3] == null)
+						if (!isConsole || list.Length < 4 || list[3] == null)
 						{
 							m_sReportPackIds = "";
 							foreach (string s in Config.ReportPackIds)
@@ -1303,11 +1304,8 @@ namespace ImpExLibrary
 					{
 						#region Main process action
 
-						if( m_iAction == 3 )
+						// 1 - RC only; 2 - RPs only; 3 - RC and RPs
 						{
-                            // 1 - Export RC & RPs
-                            // 2 - Export RPs
-                            // 3 - Export RC
 							switch (m_iProcessItems)
 							{
 								case 1:
@@ -1331,6 +1329,10 @@ namespace ImpExLibrary
 						newThread2.Join();
 
 						#endregion
+					}
+					else if (m_iErrorCode == 0)
+					{
+						SetError(-30, m_sFile);
 					}
 					ShowErrorMessage(resStrings);
 
@@ -1478,6 +1480,7 @@ namespace ImpExLibrary
 					else
 					{
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Intermediary file does not exist: " + m_sFile);
+						SetError(-30, m_sFile);
 						return false;
 					}
 				}

@@ -164,6 +164,7 @@ namespace ImpExLibrary
 			catch (Exception e)
 			{
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,e.Message);
+				m_Tool.SetError(-30, e.Message);
 			}
 		}
 

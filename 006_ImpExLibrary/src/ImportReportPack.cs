@@ -5,7 +5,6 @@ using System.Collections;
 using System.Xml;
 using System.Reflection;
 using reporterTORLETRA;
-using GFI.ExcludeLogging;
 using GarreNo;
 
 namespace ImpExLibrary

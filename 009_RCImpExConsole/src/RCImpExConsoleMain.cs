@@ -13,8 +13,8 @@ namespace RCImpExConsole
     {
 
         /// <summary>
-        /// Slots by switch: 0 operation, 1 path, 2 processitems, 3 reportpackid, 4 backup. The
-        /// array is sized from the argument count, so a slot whose switch was not given stays null.
+        /// Slots by switch: 0 operation, 1 path, 2 processitems, 3 reportpackid, 4 backup. A slot
+        /// whose switch was not given stays null.
         /// </summary>
         static object[] formattedArgs;
         private static bool showConsole = true;
@@ -42,7 +42,8 @@ namespace RCImpExConsole
             }
             else
             {
-                AllocConsole();
+                // kernel32 is missing off Windows: the shell's console is used there.
+                try { AllocConsole(); } catch (Exception) { }
                 flag = ValidateArguments(args);
             }
 
@@ -175,7 +176,7 @@ namespace RCImpExConsole
             // 2 = itemid bit 
             // 3 = reportpack id
             // 4 = backup
-            formattedArgs = new object[args.Length];
+            formattedArgs = new object[5];
 
             for (int x = 0; x < args.Length; x++)
             {
@@ -252,9 +253,7 @@ namespace RCImpExConsole
                 }
                 else if (args[x].ToLower().StartsWith("/silent:"))
                 {
-                    string[] temp = new string[formattedArgs.Length-1];
-                    Array.Copy(formattedArgs, temp, formattedArgs.Length - 1);
-                    formattedArgs = temp;
+                    // Already read by ShowConsole.
                 }
                 else
                 {
@@ -285,7 +284,7 @@ namespace RCImpExConsole
             // 2 = itemid bit 
             // 3 = reportpack id
             // 4 = backup
-            formattedArgs = new object[args.Length];
+            formattedArgs = new object[5];
 
             for (int x = 0; x < args.Length; x++)
             {
@@ -347,9 +346,7 @@ namespace RCImpExConsole
                 }
                 else if (args[x].ToLower().StartsWith("/silent:"))
                 {
-                    string[] temp = new string[formattedArgs.Length - 1];
-                    Array.Copy(formattedArgs, temp, formattedArgs.Length - 1);
-                    formattedArgs = temp;
+                    // Already read by ShowConsole.
                 }
                 else
                 {
