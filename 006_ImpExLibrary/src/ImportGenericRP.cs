@@ -916,7 +916,7 @@ namespace ImpExLibrary
                 if (int.Parse(Config.GetReportPackBuild(rpCode)) < int.Parse(sExpRPBuild))
                 {
                     LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The Report Pack nodes in the xml file to be imported were created with a newer RP build then the currently installed one. Settings for this RP will not be imported.");
-                    SetError(-17, Properties.Resources.errorImport);
+                    SetError(-7, rpCode);
                     return false;
                 }
                 return true;

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using CommInterface;
+using ImpExLibrary;
+using reporterTORLETRA;
+using Xunit;
+
+namespace Tests
+{
+	public class ImpExTests
+	{
+		const string Pack = "MainPluginSample";
+		static readonly string Sched = Config.ScheduledReportsFile;
+		static readonly string Data = Path.Combine(Config.GetReportPackPath(Pack), "Data");
+		static readonly string PlugData = Path.Combine(Data, "pluginData.xml");
+		static readonly string PlugConfig = Path.Combine(Data, "pluginConfig.xml");
+		static readonly string ConnStr = Path.Combine(Data, "data.dta");
+
+		/// <summary>Writes the test's own settings into the installed files; Dispose puts back what was there.</summary>
+		static IDisposable Installed()
+		{
+			Restore keep = new Restore(Sched, PlugData, PlugConfig, ConnStr);
+			File.WriteAllText(Sched, "<Configuration><Settings><Default><folder isUsed=\"1\" folder=\"SavedReports\" /></Default></Settings><Reports>"
+				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Reports></Configuration>");
+			File.WriteAllText(PlugData, "<Configuration><Tools><tool toolId=\"repPlugInCustomers\"><Filters /></tool><tool toolId=\"repPlugInOrders\"><Filters>"
+				+ "<filter id=\"filterPlugInBig\" name=\"Big orders\"><tabGeneral minAmount=\"100\" /></filter></Filters></tool></Tools></Configuration>");
+			File.WriteAllText(PlugConfig, "<Configuration><ToolsTree><tool id=\"repPlugInCustomers\" name=\"Customers\" favorite=\"0\" />"
+				+ "<tool id=\"repPlugInOrders\" name=\"Orders\" favorite=\"1\" /></ToolsTree></Configuration>");
+			File.WriteAllText(ConnStr, "Q29ubg==\n");
+			return keep;
+		}
+
+		class Restore : IDisposable
+		{
+			Dictionary<string, byte[]> m_files = new Dictionary<string, byte[]>();
+			public Restore(params string[] files) { foreach (string f in files) m_files[f] = File.Exists(f) ? File.ReadAllBytes(f) : null; }
+			public void Dispose()
+			{
+				foreach (KeyValuePair<string, byte[]> f in m_files)
+				{
+					if (f.Value == null) File.Delete(f.Key); else File.WriteAllBytes(f.Key, f.Value);
+					File.Delete(f.Key + ".bak");
+				}
+			}
+		}
+
+		/// <summary>Runs the console program from bin/ as its users do, feeding stdin.</summary>
+		static int RunConsole(string args, out string output)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo("xvfb-run", "-a mono RCImpExConsole.exe " + args);
+			psi.WorkingDirectory = Config.HomeFolder;
+			psi.UseShellExecute = false;
+			psi.RedirectStandardInput = psi.RedirectStandardOutput = true;
+			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			using (Process p = Process.Start(psi))
+			{
+				p.StandardInput.WriteLine();
+				p.StandardInput.Close();
+				output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return p.ExitCode;
+			}
+		}
+
+		static string Settings(string exportFile)
+		{
+			return Regex.Replace(File.ReadAllText(exportFile), " date=\"[^\"]*\"", "");
+		}
+
+		static int Import(string file, int items)
+		{
+			return new ImpexTool().SetProcess(true, 1, file, items, null);
+		}
+
+		static string Xml(string body)
+		{
+			return Home.Temp("imp.xml", "<ExportFile version=\"1.0.0\">" + body + "</ExportFile>");
+		}
+
+		[Fact]
+		public void ConsoleExportWritesRcAndPackSettings()
+		{
+			string output;
+			using (Installed())
+			{
+				string file = Home.Path("impex1.xml");
+				Assert.Equal(0, RunConsole("/operation:2 /path:impex1.xml /processitems:3 /silent:1", out output));
+				XmlDocument doc = new XmlDocument();
+				doc.Load(file);
+				Assert.Equal(Config.Build, doc.SelectSingleNode("ExportFile/Export[@name='RC35_EXPORT']/Product[@name='RC35']/@build").Value);
+				XmlNode rp = doc.SelectSingleNode("ExportFile/Export[@name='MainPluginSample_EXPORT']/Product");
+				Assert.Equal("SavedReports", doc.SelectSingleNode("//Category[@name='DefaultSchedulingOptions']/folder/@folder").Value);
+				Assert.Equal("repPlugInOrders", rp.SelectSingleNode("Category[@name='CustomReports']/filter[@id='filterPlugInBig']/@toolId").Value);
+				Assert.NotNull(rp.SelectSingleNode("Category[@name='ScheduledReports']/report[@id='sched1']"));
+				Assert.Equal("repPlugInOrders", rp.SelectSingleNode("Category[@name='FavoriteDefaultReports']/DefaultReport/@id").Value);
+				Assert.Equal("Q29ubg==", rp.SelectSingleNode("Category[@name='ConnectionString']").InnerText);
+
+				// Shown on the console: the result line, exit code 0; RC only with /processitems:1.
+				Assert.Equal(0, RunConsole("/operation:2 /path:impex1.xml /processitems:1", out output));
+				Assert.Contains("Export finished", output);
+				doc.Load(file);
+				Assert.Equal(1, doc.SelectNodes("ExportFile/Export").Count);
+				File.Delete(file);
+
+				// A missing folder is a failure, not "Export finished".
+				Assert.Equal(226, RunConsole("/operation:2 /path:nodir/impex1.xml /processitems:3 /silent:1", out output));
+			}
+		}
+
+		[Fact]
+		public void ConsoleImportBringsTheExportedSettingsBack()
+		{
+			string output;
+			using (Installed())
+			{
+				Assert.Equal(0, RunConsole("/operation:2 /path:impex2.xml /processitems:3 /silent:1", out output));
+				string exported = Settings(Home.Path("impex2.xml"));
+				File.WriteAllText(Sched, "<Configuration><Settings><Default><folder isUsed=\"0\" folder=\"Elsewhere\" /></Default></Settings><Reports /></Configuration>");
+				File.WriteAllText(PlugData, "<Configuration><Tools><tool toolId=\"repPlugInCustomers\"><Filters /></tool><tool toolId=\"repPlugInOrders\"><Filters /></tool></Tools></Configuration>");
+				File.WriteAllText(PlugConfig, File.ReadAllText(PlugConfig).Replace("favorite=\"1\"", "favorite=\"0\""));
+				File.WriteAllText(ConnStr, "other\n");
+
+				Assert.Equal(0, RunConsole("/operation:1 /path:impex2.xml /processitems:3", out output));
+				Assert.Contains("Import finished", output);
+				Assert.False(File.Exists(PlugData + ".bak") || File.Exists(Sched + ".bak"));
+				Assert.Equal(0, RunConsole("/operation:2 /path:impex3.xml /processitems:3 /silent:1", out output));
+				Assert.Equal(exported, Settings(Home.Path("impex3.xml")));
+				File.Delete(Home.Path("impex2.xml"));
+				File.Delete(Home.Path("impex3.xml"));
+			}
+		}
+
+		[Fact]
+		public void ImportRenamesClashingIdsAndNamesAndSkipsDuplicates()
+		{
+			string file = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\">"
+				+ "<Category name=\"CustomReports\">"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInBig\" name=\"Big orders\" />"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"Big orders\" />"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInBig\" name=\"Small orders\" />"
+				+ "<filter toolId=\"repMissing\" id=\"filterPlugInX\" name=\"X\" /></Category>"
+				+ "<Category name=\"ScheduledReports\">"
+				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" />"
+				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Weekly\" applicationid=\"MainPluginSample\" />"
+				+ "<report id=\"sched9\" parentID=\"repPlugInCustomers\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Category>"
+				+ "<Category name=\"FavoriteDefaultReports\"><DefaultReport id=\"repPlugInCustomers\" name=\"Customers\" /><DefaultReport id=\"repMissing\" name=\"M\" /></Category>"
+				+ "<Category name=\"ConnectionString\"><![CDATA[bmV3]]></Category></Product></Export>");
+			using (Installed())
+			{
+				Assert.Equal(0, Import(file, 2));
+				XmlDocument data = new XmlDocument(), sched = new XmlDocument(), cfg = new XmlDocument();
+				data.Load(PlugData);
+				sched.Load(Sched);
+				cfg.Load(PlugConfig);
+				string[] filters = data.SelectNodes("//tool[@toolId='repPlugInOrders']/Filters/filter").Cast<XmlNode>()
+					.Select(n => n.Attributes["id"].Value + "=" + n.Attributes["name"].Value).ToArray();
+				Assert.Equal(new[] { "filterPlugInBig=Big orders", "filterPlugInNew=Big orders0", "filterPlugInBig0=Small orders" }, filters);
+				Assert.Null(data.SelectSingleNode("//filter[@id='filterPlugInX']"));
+				string[] reports = sched.SelectNodes("//report").Cast<XmlNode>()
+					.Select(n => n.Attributes["id"].Value + ":" + n.Attributes["parentID"].Value + ":" + n.Attributes["name"].Value).ToArray();
+				Assert.Equal(new[] { "sched1:filterPlugInBig:Daily big", "sched0:filterPlugInBig0:Weekly", "sched9:repPlugInCustomers:Daily big(1)" }, reports);
+				Assert.Equal("Small orders", sched.SelectSingleNode("//report[@id='sched0']/@reportname").Value);
+				Assert.Equal("1", cfg.SelectSingleNode("//tool[@id='repPlugInCustomers']/@favorite").Value);
+				Assert.Equal("bmV3", File.ReadAllText(ConnStr));
+			}
+		}
+
+		[Fact]
+		public void FailedImportStepsReturnTheirCodeAndRestoreTheFiles()
+		{
+			string noConnStr = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\">"
+				+ "<Category name=\"CustomReports\"><filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"New\" /></Category>"
+				+ "<Category name=\"ScheduledReports\"><report id=\"sched5\" parentID=\"repPlugInOrders\" name=\"New\" applicationid=\"MainPluginSample\" /></Category>"
+				+ "<Category name=\"FavoriteDefaultReports\"><DefaultReport id=\"repPlugInCustomers\" name=\"Customers\" /></Category></Product></Export>");
+			string newerRc = Xml("<Export name=\"RC35_EXPORT\"><Product name=\"RC35\" build=\"999999\"><Category name=\"DefaultSchedulingOptions\" /></Product></Export>");
+			string newerRp = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"999\" /></Export>");
+			using (Installed())
+			{
+				string[] files = { Sched, PlugData, PlugConfig, ConnStr };
+				string[] before = files.Select(File.ReadAllText).ToArray();
+				Assert.Equal(-18, Import(noConnStr, 2));
+				Assert.Equal(-6, Import(newerRc, 3));
+				Assert.Equal(before, files.Select(File.ReadAllText).ToArray());
+				Assert.Equal(-7, Import(newerRp, 2));
+				Assert.Equal(-30, Import(Path.Combine(Path.GetTempPath(), "nodir", "x.xml"), 3));
+				Assert.Equal(before, files.Select(File.ReadAllText).ToArray());
+				Assert.False(File.Exists(PlugData + ".bak"));
+			}
+		}
+
+		[Fact]
+		public void ConsolePrintsHelpOrTheBadSwitchAndUsage()
+		{
+			string output;
+			Assert.Equal(0, RunConsole("", out output));
+			Assert.Contains("RCImpExConsole command line options.", output);
+			Assert.Contains("/backup:0 | /backup:1", output);
+			Assert.Equal(0, RunConsole("/operation:5 /path:x.xml /processitems:1", out output));
+			Assert.Contains("Error: Operation type can only be", output);
+			Assert.Contains("Usage: RCImpExConsole /operation:<id>", output);
+			Assert.Equal(0, RunConsole("/operation:1 /path:x.xml /bad:1", out output));
+			Assert.StartsWith("Usage:", output.Trim());
+			Assert.Equal(255, RunConsole("/operation:1 /path:x.xml /bad:1 /silent:1", out output));
+			Assert.Equal("", output.Trim());
+		}
+	}
+}
