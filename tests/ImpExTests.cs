@@ -209,5 +209,98 @@ namespace Tests
 			Assert.Equal(255, RunConsole("/operation:1 /path:x.xml /bad:1 /silent:1", out output));
 			Assert.Equal("", output.Trim());
 		}
+
+		class Host : IFramework
+		{
+			public List<string> Requests = new List<string>();
+			public int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront, params object[] list) { Requests.Add(recipient + ":" + method); return 0; }
+			public void SetStatuBarText(IPlugin sender, int nPanelIndex, string status) { }
+			public void AddSubnodes(IPlugin sender, string parentId, string mainPluginId, string pluginName, string pluginId, string iconPath, string selectedIconPath, bool IsFavorite, bool IsDefault) { }
+			public void RenameNode(string pluginId, string newName) { }
+			public void DeleteNode(string pluginId) { }
+			public object Repository(string sObjectId) { return null; }
+		}
+
+		static T Find<T>(Form form, string name) where T : Control
+		{
+			return (T)form.Controls.Find(name, true)[0];
+		}
+
+		static IEnumerable<TreeNode> All(TreeNodeCollection nodes)
+		{
+			return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
+		}
+
+		/// <summary>
+		/// The plug-in's GUI flow with its forms driven as a user would: ImpexForm gets the file and
+		/// OK, ProcessForm is read and closed once finished, the result message box is closed.
+		/// </summary>
+		static List<string> RunGui(ImpexTool tool, string file, object[] request)
+		{
+			List<string> seen = new List<string>();
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+				{
+					if (f is ImpexForm && f.Visible && f.DialogResult == DialogResult.None)
+					{
+						seen.Add((Find<CheckBox>(f, "chkRC").Checked ? "RC " : "") + (Find<CheckBox>(f, "chkRP").Checked ? "RP" : ""));
+						Find<TextBox>(f, "txtFile").Text = file;
+						Find<Button>(f, "btnOK").PerformClick();
+					}
+					else if (f is ProcessForm && f.Visible && Find<Button>(f, "btnClose").Enabled)
+					{
+						seen.Add(Find<Label>(f, "lblMain").Text);
+						seen.AddRange(All(Find<TreeView>(f, "tvSteps").Nodes).Select(n => n.ImageIndex + " " + n.Text));
+						f.Close();
+					}
+					else if (f.GetType().Name == "MessageBoxForm")
+					{
+						seen.Add("box");
+						f.Close();
+					}
+				}
+			};
+			timer.Start();
+			tool.OnRequest(null, "SetLanguageId", "en");
+			Assert.Equal(1, tool.OnRequest(null, (string)request[0], request.Skip(1).ToArray()));
+			timer.Stop();
+			return seen;
+		}
+
+		[Fact]
+		public void GuiExportAndPackImportRunThroughImpexFormAndProcessForm()
+		{
+			using (Installed())
+			{
+				string file = Home.Temp("gui.xml", "");
+				ImpexTool tool = new ImpexTool();
+				Host host = new Host();
+				((IPlugin)tool).Framework = host;
+
+				// Tools menu "Export settings...": RC and packs.
+				List<string> seen = RunGui(tool, file, new object[] { "select", "2" });
+				Assert.Equal("RC RP", seen[0]);
+				Assert.Equal("Export finished.", seen[1]);
+				Assert.Contains("1 Exporting the Sample Report Pack settings", seen);
+				Assert.Contains("1 Sample Report Pack settings exported - Success", seen);
+				XmlDocument doc = new XmlDocument();
+				doc.Load(file);
+				Assert.Equal(2, doc.SelectNodes("ExportFile/Export").Count);
+
+				// The pack's Options > Import/Export page: the pack alone; the trees are refreshed.
+				File.WriteAllText(PlugConfig, File.ReadAllText(PlugConfig).Replace("favorite=\"1\"", "favorite=\"0\""));
+				seen = RunGui(tool, file, new object[] { "ReportPackSelect", 1, Pack });
+				Assert.Equal("RP", seen[0]);
+				Assert.Equal("Import finished.", seen[1]);
+				Assert.Contains("1 Importing favorite reports - Success", seen);
+				Assert.Equal("box", seen.Last());
+				Assert.Contains("Import finished, some settings were skipped", tool.getResultMessage);
+				Assert.Contains("favorite=\"1\"", File.ReadAllText(PlugConfig));
+				Assert.Contains("MainApp:RefreshImportedNodes", host.Requests);
+			}
+		}
 	}
 }

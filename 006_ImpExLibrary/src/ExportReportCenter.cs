@@ -43,7 +43,7 @@ namespace ImpExLibrary
 					return;
 				}
 
-				m_ProcessForm.addDebugMessage( 1, ImpExLibrary.Properties.Resources.msgCreateExpNode, "success", "" );
+				m_ProcessForm.addDebugMessage( 1, string.Format(ImpExLibrary.Properties.Resources.msgCreateExpNode, "RC35"), ImpExLibrary.Properties.Resources.successStr, "" );
 
 				if (!ExportDefaultSchedulingOptions(false))
 				{
