@@ -101,8 +101,8 @@ namespace Tests
 				Assert.Equal("repPlugInOrders", rp.SelectSingleNode("Category[@name='FavoriteDefaultReports']/DefaultReport/@id").Value);
 				Assert.Equal("Q29ubg==", rp.SelectSingleNode("Category[@name='ConnectionString']").InnerText);
 
-				// Shown on the console: the result line, exit code 0; RC only with /processitems:1.
-				Assert.Equal(0, RunConsole("/operation:2 /path:impex1.xml /processitems:1", out output));
+				// Shown on the console: the result line, exit code 0; RC only with /processitems:1; /backup in the fifth slot.
+				Assert.Equal(0, RunConsole("/operation:2 /path:impex1.xml /processitems:1 /backup:0", out output));
 				Assert.Contains("Export finished", output);
 				doc.Load(file);
 				Assert.Equal(1, doc.SelectNodes("ExportFile/Export").Count);
