@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using reporterTORLETRA;
-using GFI.ExcludeLogging;
 using GarreNo;
 
 namespace ImpExLibrary
@@ -44,7 +43,7 @@ namespace ImpExLibrary
 					return;
 				}
 
-				m_ProcessForm.addDebugMessage( 1, ImpExLibrary.Properties.Resources.msgCreateExpNode, "success", "" );
+				m_ProcessForm.addDebugMessage( 1, string.Format(ImpExLibrary.Properties.Resources.msgCreateExpNode, "RC35"), ImpExLibrary.Properties.Resources.successStr, "" );
 
 				if (!ExportDefaultSchedulingOptions(false))
 				{
