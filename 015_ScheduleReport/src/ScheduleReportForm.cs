@@ -422,11 +422,12 @@ namespace ScheduleReport
 								double dLastDate = System.Convert.ToDouble(strLastDate, culture.NumberFormat);
 								LVI.SubItems.Add(System.DateTime.FromOADate(dLastDate).ToString(culture.NumberFormat));
 							}
-							// Unlike lastgenerated, "date" has no empty check. A missing (null)
-							// value converts to 0 and shows as 30 Dec 1899, and an empty string
-							// throws.
-							double dDate = System.Convert.ToDouble(settings.GetProperty("date"),culture);
-							LVI.SubItems.Add(System.DateTime.FromOADate(dDate).ToString(culture.NumberFormat));
+							// Like lastgenerated, a schedule without "date" shows an empty cell.
+							string strDate = settings.GetProperty("date");
+							if (strDate == null || strDate.Length == 0)
+								LVI.SubItems.Add("");
+							else
+								LVI.SubItems.Add(System.DateTime.FromOADate(System.Convert.ToDouble(strDate, culture)).ToString(culture.NumberFormat));
 							LVI.SubItems.Add(settings.GetProperty("description"));
 							LVI.SubItems.Add(settings.GetProperty("applicationname"));
                             // The Tag carries the scheduled report id, and every lookup into
@@ -763,6 +764,7 @@ namespace ScheduleReport
 				if (mut.createMutex(false, str) != 1)// warning error adding mutex
 				{
 					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Error or locked mutex" );
+					subMenuOpened = false;
 					return;	// wait for next round
 				}
 
@@ -783,6 +785,7 @@ namespace ScheduleReport
 				{
 					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Aborting synchronization process ..." );
 					callback.End();
+					subMenuOpened = false;
 					return;
 				}
 			
@@ -817,6 +820,7 @@ namespace ScheduleReport
 					havingMutex = false;
 					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Released the mutex." );
 				}
+				subMenuOpened = false;
 				MessageBox.Show(Properties.Resources.messageSchedRepRemove);
 				return;
 			}
@@ -833,6 +837,7 @@ namespace ScheduleReport
 						GenerateReport();break;
 		   			default: 
 		   				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Incorrect operation id in Scheduler worker thread. Exiting.");
+						subMenuOpened = false;
 						return ;
 		   		}
 				if (havingMutex == true)			// runs after worker thread, so release mutex ...
@@ -1057,6 +1062,10 @@ namespace ScheduleReport
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
 				subMenuOpened = false;
 			}
+			finally
+			{
+				subMenuOpened = false;
+			}
 		}
 
 
@@ -1067,7 +1076,9 @@ namespace ScheduleReport
 			string strText = Properties.Resources.messageDeleteReport;
 			// The plural wording is used when more than one row is selected.
 			if (listViewReports.SelectedItems.Count > 1)
-				strText = Properties.Resources.messageDeleteReports;
+				strText = string.Format(Properties.Resources.messageDeleteReports, listViewReports.SelectedItems.Count);
+			else if (listViewReports.SelectedItems.Count == 1)
+				strText = string.Format(strText, listViewReports.SelectedItems[0].SubItems[1].Text);
 			string strCaption = Properties.Resources.captionDeleteReport;	
 			DialogResult response=MessageBox.Show(null,
 				strText,
@@ -1156,7 +1167,7 @@ namespace ScheduleReport
 			
 						// RemoveFilter goes to the report's category with the report id and the
 						// scheduled id, before the entry leaves the settings.
-						m_schedReport.Framework.SendRequest(m_schedReport,settings.GetProperty("categoryid"),"RemoveFilter",false, s);
+						((IPlugin)m_schedReport).Framework.SendRequest(m_schedReport,settings.GetProperty("categoryid"),"RemoveFilter",false, s);
 
 						settings.RemoveReport(listItem.str_ScheduledReportId);
 						// Removing a struct compares all its fields, so this drops the first cache
@@ -1449,6 +1460,8 @@ namespace ScheduleReport
 					subMenuOpened = false;
 				}
 			}
+			else
+				subMenuOpened = false;
 		}
 	}
 }

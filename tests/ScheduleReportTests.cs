@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CommInterface;
+using Microsoft.Win32;
+using reporterTORLETRA;
+using ScheduleReport;
+using Xunit;
+
+namespace Tests
+{
+	public class ScheduleReportTests
+	{
+		const string Schedules = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Configuration version=""3.5.0""><Settings><Default>
+<email isUsed=""0"" to="""" cc="""" from="""" server=""localhost"" port=""25"" isSMTP=""0"" username="""" password="""" format=""0"" />
+<folder isUsed=""1"" folder=""SavedReports"" format=""0"" /></Default></Settings><Reports>
+<report id=""sched0"" enabled=""True"" name=""Monthly"" reportname=""Orders"" date=""46391.5"" lastgenerated="""" description=""d0"" applicationid=""MainPluginSample"" parentID=""repPlugInOrders"" reportid=""repPlugInOrders"" categoryid=""appSampleReports"" />
+<report id=""sched1"" enabled=""False"" name=""Daily"" reportname=""Customers"" date=""46357.25"" lastgenerated=""46356.25"" description=""d1"" applicationid=""MainPluginSample"" parentID=""repPlugInCustomers"" reportid=""repPlugInCustomers"" categoryid=""appSampleReports"" />
+<report id=""sched2"" enabled=""True"" name=""Nodate"" reportname=""Orders"" description=""d2"" applicationid=""MainPluginSample"" parentID=""repPlugInOrders"" reportid=""repPlugInOrders"" categoryid=""appSampleReports"" />
+<report id=""sched3"" enabled=""True"" name=""Weekly"" reportname=""Customers"" date=""46363.5"" lastgenerated="""" description=""d3"" applicationid=""MainPluginSample"" parentID=""repPlugInCustomers"" reportid=""repPlugInCustomers"" categoryid=""appSampleReports"" />
+<report id=""sched4"" enabled=""True"" name=""Other"" reportname=""X"" date=""46363.5"" applicationid=""OtherPack"" parentID=""repX"" reportid=""repX"" categoryid=""appX"" />
+</Reports></Configuration>";
+
+		/// <summary>Records what the plug-in sends to the host.</summary>
+		class Host : IFramework
+		{
+			public List<string> Sent = new List<string>();
+			public int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront, params object[] list)
+			{
+				object[] args = list.Length == 1 && list[0] is string[] ? (object[])list[0] : list;
+				Sent.Add(recipient + " " + method + " " + string.Join(",", args));
+				return 0;
+			}
+			public void SetStatuBarText(IPlugin sender, int nPanelIndex, string status) { }
+			public void AddSubnodes(IPlugin sender, string parentId, string mainPluginId, string pluginName, string pluginId, string iconPath, string selectedIconPath, bool IsFavorite, bool IsDefault) { }
+			public void RenameNode(string pluginId, string newName) { }
+			public void DeleteNode(string pluginId) { }
+			public object Repository(string sObjectId) { return null; }
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		static void Raise(Control c, string method, EventArgs e)
+		{
+			c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(c, new object[] { e });
+		}
+
+		/// <summary>The plug-in as the host loads it: framework set, control shown, pack selected.</summary>
+		static ScheduleReportForm Open(Host host, out ListView list)
+		{
+			IPlugin plugin = new ScheduleReport.ScheduleReport();
+			plugin.Framework = host;
+			ScheduleReportForm view = (ScheduleReportForm)plugin.PluginControl;
+			Form form = new Form();
+			view.Dock = DockStyle.Fill;
+			form.Controls.Add(view);
+			form.Show();
+			plugin.OnRequest(null, "SetFilterProductId", "MainPluginSample");
+			list = Field<ListView>(view, "listViewReports");
+			return view;
+		}
+
+		static void Select(ListView list, params string[] ids)
+		{
+			foreach (ListViewItem item in list.Items)
+				item.Selected = Array.IndexOf(ids, item.Tag.ToString()) >= 0;
+		}
+
+		static void WaitIdle(ScheduleReportForm view)
+		{
+			DateTime end = DateTime.Now.AddSeconds(30);
+			do
+			{
+				Application.DoEvents();
+				Thread.Sleep(50);
+			}
+			while ((view.isSubMenuOpened() || view.isHavingMutex()) && DateTime.Now < end);
+			Thread.Sleep(100);
+		}
+
+		static string Attr(string id, string name)
+		{
+			ScheduleSettings settings = new Framework(Config.ScheduledReportsFile).ScheduleReports;
+			settings.MoveToReport(id);
+			return settings.GetProperty(name);
+		}
+
+		[Fact]
+		public void ListsThePackSchedulesAndSortsDatesAsDates()
+		{
+			using (Home.Keep(Config.ScheduledReportsFile))
+			{
+				File.WriteAllText(Config.ScheduledReportsFile, Schedules);
+				ListView list;
+				ScheduleReportForm view = Open(new Host(), out list);
+				// The other pack's schedule is left out; the one without a date does not stop the list.
+				Assert.Equal(4, list.Items.Count);
+				ListViewItem daily = list.Items[1];
+				Assert.Equal(1, daily.ImageIndex);
+				Assert.Equal(0, list.Items[0].ImageIndex);
+				Assert.Equal(new[] { "", "Daily", "Customers", DateTime.FromOADate(46356.25).ToString(), DateTime.FromOADate(46357.25).ToString(), "d1" },
+					new[] { daily.SubItems[0].Text, daily.SubItems[1].Text, daily.SubItems[2].Text, daily.SubItems[3].Text, daily.SubItems[4].Text, daily.SubItems[5].Text });
+				Assert.Equal("", list.Items[2].SubItems[4].Text);
+
+				Raise(list, "OnColumnClick", new ColumnClickEventArgs(4));
+				Assert.Equal("sched2 sched1 sched3 sched0", Order(list));
+				Raise(list, "OnColumnClick", new ColumnClickEventArgs(4));
+				Assert.Equal("sched0 sched3 sched1 sched2", Order(list));
+			}
+		}
+
+		static string Order(ListView list)
+		{
+			List<string> ids = new List<string>();
+			foreach (ListViewItem item in list.Items)
+				ids.Add(item.Tag.ToString());
+			return string.Join(" ", ids);
+		}
+
+		[Fact]
+		public void ActionsChangeTheFileUnderTheMutexAndRefreshTheList()
+		{
+			using (Home.Keep(Config.ScheduledReportsFile))
+			{
+				File.WriteAllText(Config.ScheduledReportsFile, Schedules);
+				Host host = new Host();
+				ListView list;
+				ScheduleReportForm view = Open(host, out list);
+
+				Select(list, "sched1");
+				Field<MenuItem>(view, "menuItemEnable").PerformClick();
+				WaitIdle(view);
+				Assert.Equal("True", Attr("sched1", "enabled"));
+				Assert.Equal(0, list.SelectedItems[0].ImageIndex);
+
+				Select(list, "sched0", "sched3");
+				Field<MenuItem>(view, "menuItemDisableAll").PerformClick();
+				WaitIdle(view);
+				Assert.Equal("False False", Attr("sched0", "enabled") + " " + Attr("sched3", "enabled"));
+				Field<MenuItem>(view, "menuItemEnableAll").PerformClick();
+				WaitIdle(view);
+				Assert.Equal("True True", Attr("sched0", "enabled") + " " + Attr("sched3", "enabled"));
+
+				Select(list, "sched3");
+				Field<MenuItem>(view, "menuItemDisable").PerformClick();
+				WaitIdle(view);
+				Assert.Equal("False", Attr("sched3", "enabled"));
+
+				Select(list, "sched0");
+				Field<MenuItem>(view, "menuItemGenerate").PerformClick();
+				WaitIdle(view);
+				double due = Convert.ToDouble(Attr("sched0", "date"), System.Globalization.CultureInfo.GetCultureInfo("en-US"));
+				Assert.InRange(DateTime.Now - DateTime.FromOADate(due), TimeSpan.Zero, TimeSpan.FromMinutes(1));
+
+				// Delete asks first; the answer Yes removes the schedule and its filter.
+				Select(list, "sched1");
+				System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+				answer.Interval = 200;
+				answer.Tick += delegate
+				{
+					foreach (Form f in Application.OpenForms)
+						if (f.Text == "Delete Report")
+						{
+							answer.Stop();
+							f.DialogResult = DialogResult.Yes;
+							break;
+						}
+				};
+				answer.Start();
+				Field<MenuItem>(view, "menuItemDelete").PerformClick();
+				WaitIdle(view);
+				Assert.Null(Attr("sched1", "id"));
+				Assert.Contains("appSampleReports RemoveFilter repPlugInCustomers,sched1", host.Sent);
+				Assert.Equal("sched0 sched2 sched3", Order(list));
+			}
+		}
+
+		[Fact]
+		public void ParentAndPropertiesGoToTheReportPlugIn()
+		{
+			using (Home.Keep(Config.ScheduledReportsFile))
+			{
+				File.WriteAllText(Config.ScheduledReportsFile, Schedules);
+				Host host = new Host();
+				ListView list;
+				ScheduleReportForm view = Open(host, out list);
+				Select(list, "sched1");
+				Field<MenuItem>(view, "menuItemGoToParent").PerformClick();
+				Field<MenuItem>(view, "menuItemProperties").PerformClick();
+				Raise(list, "OnDoubleClick", EventArgs.Empty);
+				Raise(list, "OnKeyDown", new KeyEventArgs(Keys.Return));
+				string edit = "repPlugInCustomers SetItemId repPlugInCustomers|repPlugInCustomers EditScheduledReportSettings sched1|";
+				Assert.Equal("MainApp SelectScheduledParentReport repPlugInCustomers|" + edit + edit + edit, string.Join("|", host.Sent) + "|");
+			}
+		}
+
+		[Fact]
+		public void UpdateScheduledFlagRefreshesTheListAndIsReset()
+		{
+			using (Home.Keep(Config.ScheduledReportsFile))
+			{
+				File.WriteAllText(Config.ScheduledReportsFile, Schedules);
+				ListView list;
+				ScheduleReportForm view = Open(new Host(), out list);
+				// Generate with two rows selected does nothing and must not block later refreshes.
+				Select(list, "sched0", "sched3");
+				Field<MenuItem>(view, "menuItemGenerate").PerformClick();
+
+				File.WriteAllText(Config.ScheduledReportsFile, Schedules.Replace("applicationid=\"OtherPack\"", "applicationid=\"MainPluginSample\""));
+				RegistryKey key = Registry.LocalMachine.CreateSubKey(Config.RegistryConfig);
+				key.SetValue("UpdateScheduled", 1);
+				// Views of earlier tests poll the same flag, so it is set again until this one has refreshed.
+				DateTime end = DateTime.Now.AddSeconds(10);
+				while ((list.Items.Count != 5 || Convert.ToInt32(key.GetValue("UpdateScheduled")) != 0) && DateTime.Now < end)
+				{
+					if (list.Items.Count != 5 && Convert.ToInt32(key.GetValue("UpdateScheduled")) == 0)
+						key.SetValue("UpdateScheduled", 1);
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				Assert.Equal(0, Convert.ToInt32(key.GetValue("UpdateScheduled")));
+				Assert.Equal(5, list.Items.Count);
+				key.Close();
+			}
+		}
+
+		[Fact]
+		public void DefaultOptionsSaveTheEmailAndFolderSettings()
+		{
+			using (Home.Keep(Config.ScheduledReportsFile))
+			{
+				PropertiesPropertyPage page = new PropertiesPropertyPage("en");
+				page.Shown += delegate
+				{
+					Field<CheckBox>(page, "checkEmail").Checked = true;
+					Field<TextBox>(page, "textTo").Text = "boss@localhost; team@localhost";
+					Field<TextBox>(page, "textFrom").Text = "rc@localhost";
+					Field<TextBox>(page, "textServer").Text = "localhost";
+					Field<TextBox>(page, "textPort").Text = "2526";
+					Field<CheckBox>(page, "checkSMTP").Checked = true;
+					Field<TextBox>(page, "textUsername").Text = "rc";
+					Field<TextBox>(page, "textPassword").Text = "secret";
+					Field<TextBox>(page, "textFolder").Text = "Out";
+					Field<Button>(page, "buttonOK").PerformClick();
+				};
+				Assert.Equal(DialogResult.OK, page.ShowDialog());
+
+				ScheduleSettings settings = new Framework(Config.ScheduledReportsFile).ScheduleSettings;
+				settings.SetWorkingNode("email");
+				Assert.Equal("boss@localhost; team@localhost|rc@localhost|2526|1|rc", string.Join("|", settings.GetProperty("to"), settings.GetProperty("from"), settings.GetProperty("port"), settings.GetProperty("isSMTP"), settings.GetProperty("username")));
+				Assert.NotEqual("secret", settings.GetProperty("password"));
+				Assert.Equal("secret", settings.GetEncryptProperty("password"));
+				settings.SetWorkingNode("folder");
+				Assert.Equal("Out", settings.GetProperty("folder"));
+			}
+		}
+	}
+}
