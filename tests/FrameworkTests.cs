@@ -97,7 +97,7 @@ namespace Tests
 				pack.SetAttribute("folder", Folder);
 				pack.SetAttribute("language", language);
 				doc.SelectSingleNode("Config/ReportPacks").AppendChild(pack);
-				doc.Save(Home.Path("Config.xml"));
+				Home.Save(doc, Home.Path("Config.xml"));
 			}
 
 			public void Dispose()
@@ -322,7 +322,7 @@ namespace Tests
 				XmlDocument config = new XmlDocument();
 				config.Load(Home.Path("Config.xml"));
 				((XmlElement)config.SelectSingleNode("Config/ReportPacks/ReportPack[@id='FakePack']")).SetAttribute("language", "De");
-				config.Save(Home.Path("Config.xml"));
+				Home.Save(config, Home.Path("Config.xml"));
 				form = Open(null);
 				Assert.Equal(2, ((ComboBox)Get(form, "cmbProductSelection")).Items.Count);
 				form.Close();

@@ -30,11 +30,24 @@ namespace Tests
 			return new Restore(file, File.ReadAllBytes(file));
 		}
 
+		/// <summary>Replaces an installed file in one step, so the program's threads never read half of it.</summary>
+		public static void Write(string file, byte[] bytes)
+		{
+			File.WriteAllBytes(file + ".new", bytes);
+			File.Replace(file + ".new", file, null);
+		}
+
+		public static void Save(System.Xml.XmlDocument doc, string file)
+		{
+			doc.Save(file + ".new");
+			File.Replace(file + ".new", file, null);
+		}
+
 		class Restore : IDisposable
 		{
 			string m_file; byte[] m_bytes;
 			public Restore(string file, byte[] bytes) { m_file = file; m_bytes = bytes; }
-			public void Dispose() { File.WriteAllBytes(m_file, m_bytes); }
+			public void Dispose() { Write(m_file, m_bytes); }
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace Tests
 				doc.Load(settings);
 				XmlNode packs = doc.SelectSingleNode("Config/ReportPacks");
 				packs.RemoveAll();
-				doc.Save(settings);
+				Home.Save(doc, settings);
 				Assert.Null(Config.ReportPackIds);
 			}
 		}

@@ -19,7 +19,9 @@ namespace reporterTORLETRA
 		private static XmlDocument Load()
 		{
 			XmlDocument doc = new XmlDocument();
-			doc.Load(Path.Combine(HomeFolder, "Config.xml"));
+			// Read by every process and thread of the program at once, while a setup may rewrite it.
+			using (FileStream fs = new FileStream(Path.Combine(HomeFolder, "Config.xml"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+				doc.Load(fs);
 			return doc;
 		}
 
