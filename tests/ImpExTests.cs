@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
-using CommInterface;
+using Framework;
+using TD.SandBar;
 using ImpExLibrary;
 using reporterTORLETRA;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Tests
 {
@@ -210,17 +213,6 @@ namespace Tests
 			Assert.Equal("", output.Trim());
 		}
 
-		class Host : IFramework
-		{
-			public List<string> Requests = new List<string>();
-			public int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront, params object[] list) { Requests.Add(recipient + ":" + method); return 0; }
-			public void SetStatuBarText(IPlugin sender, int nPanelIndex, string status) { }
-			public void AddSubnodes(IPlugin sender, string parentId, string mainPluginId, string pluginName, string pluginId, string iconPath, string selectedIconPath, bool IsFavorite, bool IsDefault) { }
-			public void RenameNode(string pluginId, string newName) { }
-			public void DeleteNode(string pluginId) { }
-			public object Repository(string sObjectId) { return null; }
-		}
-
 		static T Find<T>(Form form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true)[0];
@@ -235,7 +227,7 @@ namespace Tests
 		/// The plug-in's GUI flow with its forms driven as a user would: ImpexForm gets the file and
 		/// OK, ProcessForm is read and closed once finished, the result message box is closed.
 		/// </summary>
-		static List<string> RunGui(ImpexTool tool, string file, object[] request)
+		static List<string> RunGui(MethodInvoker start)
 		{
 			List<string> seen = new List<string>();
 			Timer timer = new Timer();
@@ -247,7 +239,7 @@ namespace Tests
 					if (f is ImpexForm && f.Visible && f.DialogResult == DialogResult.None)
 					{
 						seen.Add((Find<CheckBox>(f, "chkRC").Checked ? "RC " : "") + (Find<CheckBox>(f, "chkRP").Checked ? "RP" : ""));
-						Find<TextBox>(f, "txtFile").Text = file;
+						Find<TextBox>(f, "txtFile").Text = s_guiFile;
 						Find<Button>(f, "btnOK").PerformClick();
 					}
 					else if (f is ProcessForm && f.Visible && Find<Button>(f, "btnClose").Enabled)
@@ -264,42 +256,50 @@ namespace Tests
 				}
 			};
 			timer.Start();
-			tool.OnRequest(null, "SetLanguageId", "en");
-			Assert.Equal(1, tool.OnRequest(null, (string)request[0], request.Skip(1).ToArray()));
+			start();
 			timer.Stop();
 			return seen;
 		}
 
-		[Fact]
-		public void GuiExportAndPackImportRunThroughImpexFormAndProcessForm()
-		{
-			using (Installed())
-			{
-				string file = Home.Temp("gui.xml", "");
-				ImpexTool tool = new ImpexTool();
-				Host host = new Host();
-				((IPlugin)tool).Framework = host;
+		static string s_guiFile;
 
-				// Tools menu "Export settings...": RC and packs.
-				List<string> seen = RunGui(tool, file, new object[] { "select", "2" });
+		[Fact]
+		public void MainWindowRunsImpexFormThenProcessForm()
+		{
+			const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+			using (Installed())
+			using (Home.Keep(Home.Path("Data/frameSettings.xml")))
+			using (Home.Keep(Home.Path("ReportPacks/Sample/Data/pluginFramework.xml")))
+			{
+				s_guiFile = Home.Temp("gui.xml", "");
+				MainForm form = (MainForm)Activator.CreateInstance(typeof(MainForm), any, null, new object[] { null }, null);
+				form.Show();
+				Application.DoEvents();
+				FrameworkComm comm = (FrameworkComm)typeof(MainForm).GetField("frameworkComm", any).GetValue(form);
+				ImpexTool tool = (ImpexTool)comm.Plugins.Find("ImportExport").Instance;
+
+				// Tools > Export settings... ("select" 2): RC and packs.
+				MenuBar bar = (MenuBar)typeof(MainForm).GetField("menuBar", any).GetValue(form);
+				MenuButtonItem export = bar.Items.Cast<MenuBarItem>().SelectMany(m => m.Items.Cast<MenuButtonItem>()).Single(i => i.Text == "&Export settings...");
+				List<string> seen = RunGui(() => typeof(MainForm).GetMethod("OnMenuAction", any).Invoke(form, new object[] { export, EventArgs.Empty }));
 				Assert.Equal("RC RP", seen[0]);
 				Assert.Equal("Export finished.", seen[1]);
 				Assert.Contains("1 Exporting the Sample Report Pack settings", seen);
 				Assert.Contains("1 Sample Report Pack settings exported - Success", seen);
 				XmlDocument doc = new XmlDocument();
-				doc.Load(file);
+				doc.Load(s_guiFile);
 				Assert.Equal(2, doc.SelectNodes("ExportFile/Export").Count);
 
-				// The pack's Options > Import/Export page: the pack alone; the trees are refreshed.
+				// The pack's Options > Import/Export page sends ReportPackSelect: the pack alone.
 				File.WriteAllText(PlugConfig, File.ReadAllText(PlugConfig).Replace("favorite=\"1\"", "favorite=\"0\""));
-				seen = RunGui(tool, file, new object[] { "ReportPackSelect", 1, Pack });
+				seen = RunGui(() => Assert.Equal(1, comm.SendRequest(null, "ImportExport", "ReportPackSelect", false, 1, Pack)));
 				Assert.Equal("RP", seen[0]);
 				Assert.Equal("Import finished.", seen[1]);
 				Assert.Contains("1 Importing favorite reports - Success", seen);
 				Assert.Equal("box", seen.Last());
-				Assert.Contains("Import finished, some settings were skipped", tool.getResultMessage);
+				Assert.Equal(0, tool.getCurrentErrorCode());
 				Assert.Contains("favorite=\"1\"", File.ReadAllText(PlugConfig));
-				Assert.Contains("MainApp:RefreshImportedNodes", host.Requests);
+				form.Close();
 			}
 		}
 	}
