@@ -324,7 +324,11 @@ namespace Tests
 				((XmlElement)config.SelectSingleNode("Config/ReportPacks/ReportPack[@id='FakePack']")).SetAttribute("language", "De");
 				config.Save(Home.Path("Config.xml"));
 				form = Open(null);
-				Assert.Equal(2, ((ComboBox)Get(form, "cmbProductSelection")).Items.Count);
+				products = (ComboBox)Get(form, "cmbProductSelection");
+				Assert.Equal(2, products.Items.Count);
+				products.SelectedIndex = 1;
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				Assert.Contains("SetLanguageId:De", Fake(form, "FakePack").Requests);
 				form.Close();
 			}
 		}

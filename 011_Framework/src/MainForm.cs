@@ -2714,6 +2714,7 @@ namespace Framework
 		{
 			this.languageId							= reporterTORLETRA.Config.GetReportPackLanguage(repId);
 			m_resStrings							= new reporterTORLETRA.ResStrings(true, this.languageId);
+			m_resStrings.SetModule("General");
 			Thread.CurrentThread.CurrentUICulture	= new System.Globalization.CultureInfo(this.languageId);
 			UpdateLanguageMainForm					();
 		}
