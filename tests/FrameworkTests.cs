@@ -168,7 +168,7 @@ namespace Tests
 				Assert.Contains("SetItemId:FakePack", fake.Requests);
 				Assert.Same(fake.Control, form.panelPlugin.Controls[0]);
 				Assert.Equal(5, toolbar.Items.Count);
-				Call(form, "toolBarMain_ButtonClick", toolbar, new ToolBarItemEventArgs(toolbar.Items[4]));
+				Call(form, "toolBarMain_ButtonClick", toolbar, new ToolBarItemEventArgs(toolbar.Items.Cast<ToolbarItemBase>().Last()));
 				Assert.Contains("run:", fake.Requests);
 
 				// A right-click and the context key show the node's context actions.

@@ -199,12 +199,6 @@ namespace TD.SandBar
 			get { return Strip.ToolTipText; }
 			set { Strip.ToolTipText = value; }
 		}
-
-		public string Text
-		{
-			get { return Strip.Text; }
-			set { Strip.Text = value; }
-		}
 	}
 
 	/// <summary>A toolbar button; clicking it raises Activate and the toolbar's ButtonClick.</summary>
@@ -317,11 +311,6 @@ namespace TD.SandBar
 			public int Count
 			{
 				get { return m_list.Count; }
-			}
-
-			public ToolbarItemBase this[int index]
-			{
-				get { return (ToolbarItemBase)m_list[index]; }
 			}
 
 			public int Add(ToolbarItemBase item)

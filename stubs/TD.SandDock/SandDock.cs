@@ -11,9 +11,7 @@ namespace TD.SandDock
 {
 	public enum WindowOpenMethod
 	{
-		OnScreenActivate,
-		OnScreenSelect,
-		OnScreen
+		OnScreenActivate
 	}
 
 	/// <summary>Owns the dock containers of a form; here it only keeps the settings the host gives it.</summary>
@@ -98,13 +96,13 @@ namespace TD.SandDock
 			get { return m_open; }
 		}
 
-		/// <summary>Shows the window and its container.</summary>
+		/// <summary>Shows the window and its container and gives it the focus.</summary>
 		public void Open(WindowOpenMethod method)
 		{
 			m_open = true;
 			Visible = true;
 			if (Parent is DockContainer) Parent.Visible = true;
-			if (method == WindowOpenMethod.OnScreenActivate) Focus();
+			Focus();
 		}
 
 		/// <summary>Hides the window, and its container when no other window there is open.</summary>
@@ -131,9 +129,6 @@ namespace TD.SandDock.Rendering
 {
 	public enum BorderStyle
 	{
-		None,
-		Flat,
-		FlatThin,
-		RaisedThin
+		FlatThin
 	}
 }
