@@ -87,7 +87,7 @@ namespace Tests
 
 		static string Attr(string id, string name)
 		{
-			ScheduleSettings settings = new Framework(Config.ScheduledReportsFile).ScheduleReports;
+			ScheduleSettings settings = new reporterTORLETRA.Framework(Config.ScheduledReportsFile).ScheduleReports;
 			settings.MoveToReport(id);
 			return settings.GetProperty(name);
 		}
@@ -252,7 +252,7 @@ namespace Tests
 				};
 				Assert.Equal(DialogResult.OK, page.ShowDialog());
 
-				ScheduleSettings settings = new Framework(Config.ScheduledReportsFile).ScheduleSettings;
+				ScheduleSettings settings = new reporterTORLETRA.Framework(Config.ScheduledReportsFile).ScheduleSettings;
 				settings.SetWorkingNode("email");
 				Assert.Equal("boss@localhost; team@localhost|rc@localhost|2526|1|rc", string.Join("|", settings.GetProperty("to"), settings.GetProperty("from"), settings.GetProperty("port"), settings.GetProperty("isSMTP"), settings.GetProperty("username")));
 				Assert.NotEqual("secret", settings.GetProperty("password"));
