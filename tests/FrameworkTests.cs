@@ -300,6 +300,9 @@ namespace Tests
 				MainForm form = Open(null);
 				Func<string, string> texts = name => string.Join("|", Tree(form, name).Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				Assert.Equal("Sample Reports", texts("toolsTreeDefault"));
+				Assert.NotEmpty(Tree(form, "toolsTreeDefault").Nodes[0].Nodes[0].Nodes);
+				Assert.NotEmpty(Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[0].Nodes);
 				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeCustom").Nodes[0].Text);
 				Assert.Equal("Default reports|Custom reports", texts("toolsTreeFavorite"));
 				Assert.Equal("Scheduled reports|Scheduling activity", texts("toolsTreeScheduled"));
