@@ -1022,6 +1022,7 @@ namespace Framework
 				if (!System.IO.File.Exists(sDLL))
 				{
 					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Plugin DLL file does not exist in current directory <{0}>.", System.IO.Directory.GetCurrentDirectory());
+					// The pack's nodes are still built; the plugin entry is left out below.
 				}
 				TreeNode tNode					= new TreeNode(sPluginName);
 				tNode.ImageIndex		= GetImageIndex(pi, "TREE_MAIN");
@@ -1042,10 +1043,9 @@ namespace Framework
 				FrameworkPlugin	fPlugin			= frameworkComm.AddPlugin(sObjectId, sDLL, toolMain.GetProperty("parameters"));
 				if (fPlugin != null)
 				{
-				fPlugin.HasMultipleInstances	= false;
-
-				fPlugin.TreeNode				= tNode;
-				tNode.Tag						= fPlugin;
+					fPlugin.HasMultipleInstances	= false;
+					fPlugin.TreeNode				= tNode;
+					tNode.Tag						= fPlugin;
 					// select plugin language
 					fPlugin.Instance.OnRequest(null, "SetLanguageId", languageId);
 					// A plugin icon replaces the TREE_MAIN image. The same image index is given to
