@@ -332,6 +332,11 @@ namespace Tests
 				products.SelectedIndex = 1;
 				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
 				Assert.Contains("SetLanguageId:De", Fake(form, "FakePack").Requests);
+				TreeView options = Tree(form, "toolsTreeOptions");
+				ShowPane(form, "paneOptions");
+				options.SelectedNode = options.Nodes[0].Nodes[1];
+				ShowPane(form, "paneOptions");
+				Assert.Same(options.Nodes[0].Nodes[1], options.SelectedNode);
 				form.Close();
 			}
 		}

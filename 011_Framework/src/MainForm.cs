@@ -2458,10 +2458,10 @@ namespace Framework
 			try
 			{
 				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
-				// The last combo item is treated as "All products". Selections made there go to
+				// The combo item after the packs is "All products" (when offered). Selections made there go to
 				// m_aAllSelectedNodes, and all others go to the pack's row of m_aRPSelectedNodes.
 				// A combo index of -1 means the current combo selection.
-				int iAllIndex			= cmbProductSelection.Items.Count-1;
+				int iAllIndex			= m_saMainPluginIds.Length;
 				if (iComboIndex == -1) iComboIndex					= cmbProductSelection.SelectedIndex;
 				if (iComboIndex == iAllIndex) m_aAllSelectedNodes[iPaneIndex] 	=selectedNode;
 				else m_aRPSelectedNodes[iComboIndex, iPaneIndex]				=selectedNode;
@@ -2550,7 +2550,7 @@ namespace Framework
 				HistoryEntry historyEntry				= _History[_HistoryPosition] as HistoryEntry;
 				// The selection slot ("All products" or per pack) is restored before the combo and
 				// pane switch, so barReports_SelectedPaneChanged reselects the history node.
-				if (historyEntry.ProductSelection == cmbProductSelection.Items.Count-1)
+				if (historyEntry.ProductSelection == m_saMainPluginIds.Length)
 					m_aAllSelectedNodes[historyEntry.PaneIndex] = historyEntry.Node;
 				else m_aRPSelectedNodes[historyEntry.ProductSelection, historyEntry.PaneIndex] = historyEntry.Node;
 				m_iLastPaneSelected[historyEntry.ProductSelection]    = historyEntry.PaneIndex;
@@ -2575,7 +2575,7 @@ namespace Framework
 				_HistoryPosition++;
 				_HistoryChange							= true;
 				HistoryEntry historyEntry				= _History[_HistoryPosition] as HistoryEntry;
-				if (historyEntry.ProductSelection == cmbProductSelection.Items.Count-1)
+				if (historyEntry.ProductSelection == m_saMainPluginIds.Length)
 					m_aAllSelectedNodes[historyEntry.PaneIndex] = historyEntry.Node;
 				else m_aRPSelectedNodes[historyEntry.ProductSelection, historyEntry.PaneIndex] = historyEntry.Node;
 				m_iLastPaneSelected[historyEntry.ProductSelection]    = historyEntry.PaneIndex;
