@@ -202,16 +202,18 @@ namespace PropertiesInfo
 			// While this flag is false, Closing cancels every attempt to close the dialog.
 			m_bDbChecksReady = false;
 
-			if (CheckDatabaseStructure())
+			bool bPassed = CheckDatabaseStructure();
+
+			// The flag must be set before DialogResult and Close(), which both raise Closing.
+			// Otherwise the Closing handler cancels the close and the dialog stays open.
+			m_bDbChecksReady = true;
+			if (bPassed)
 				this.DialogResult = DialogResult.OK;
 			else
 			{
 				this.DialogResult = DialogResult.Cancel;
 			}
 
-			// The flag must be set before Close(). Otherwise the Closing handler cancels the close
-			// and the dialog stays open.
-			m_bDbChecksReady = true;
 			this.Close();
 		}
 		#endregion
