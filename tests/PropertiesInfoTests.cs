@@ -117,8 +117,14 @@ namespace Tests
 			string custom = File.ReadAllText(Templates("ReportInfo.html"));
 			Assert.Contains("Big orders", custom);
 			Assert.Contains("http://link_id_repPlugInOrders", custom);
-			pages.GenerateReportsPage("appSampleReports", config, null, Pack);
+			string framework = PackData("pluginFramework.xml");
+			using (Home.Keep(framework))
+			{
+				File.WriteAllText(framework, File.ReadAllText(framework).Replace("expanded=\"1\" parameters=\"\" />", "expanded=\"1\"><tool id=\"appSampleMore\" name=\"More\" /></tool>"));
+				pages.GenerateReportsPage("appSampleReports", config, null, Pack);
+			}
 			string category = File.ReadAllText(Templates("DefaultCategory.html"));
+			Assert.Contains("http://link_id_appSampleMore", category);
 			Assert.Contains("http://link_id_repPlugInCustomers", category);
 			Assert.Contains("http://link_id_repPlugInOrders", category);
 		}

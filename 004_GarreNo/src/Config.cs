@@ -36,7 +36,7 @@ namespace reporterTORLETRA
 
 		public static string DataFolder { get { return HomePath(Value("DataFolder")); } }
 		public static string GeneralFolder { get { return HomePath(Value("GeneralFolder")); } }
-		public static string TempFolder { get { return HomePath(Value("TempFolder")); } }
+		public static string TempFolder { get { return Directory.CreateDirectory(HomePath(Value("TempFolder"))).FullName; } }
 		public static string SavedReportsFolder { get { return HomePath(Value("SavedReportsFolder")); } }
 
 		public static string DebugFolder
