@@ -90,11 +90,11 @@ namespace ReportPlugIn
 			m_sSubReportSQL = sql;
 		}
 
+		/// <summary>Closes the document; the viewer's controls are left alone (this also runs on the finaliser thread).</summary>
 		public void CloseReportDocument()
 		{
 			if (m_reportDocument == null)
 				return;
-			m_viewer.ReportSource = null;
 			try
 			{
 				m_reportDocument.Dispose();

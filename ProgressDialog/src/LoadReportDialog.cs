@@ -13,6 +13,7 @@ namespace ProgressDialog
 		private Label m_lblText = new Label();
 		private ProgressBar m_progressBar = new ProgressBar();
 		private volatile bool m_bEnded;
+		private bool m_bShown;
 
 		public LoadReportDialog(bool bShowProgress)
 		{
@@ -40,6 +41,7 @@ namespace ProgressDialog
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
+			m_bShown = true;
 			if (m_bEnded)
 				Close();
 		}
@@ -74,7 +76,8 @@ namespace ProgressDialog
 			if (m_bEnded)
 				return;
 			m_bEnded = true;
-			Run(delegate { if (Visible) Close(); });
+			// Closing while the window is still being mapped would leave ShowDialog waiting; OnShown closes it then.
+			Run(delegate { if (m_bShown) Close(); });
 		}
 	}
 }
