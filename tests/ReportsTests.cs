@@ -162,6 +162,7 @@ namespace Tests
 			Assert.Equal(new[] { "Report Center: No database connection is configured for this report pack. Set the database source in the pack's options." }, shown);
 
 			m_main.Connection = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=ReportPacks\\Sample\\Data\\Missing.mdb";
+			m_host.Caching = true;
 			shown = CloseMessageBoxes(() => Generate("repPlugInOrders"));
 			Assert.Single(shown);
 			Assert.Contains("Could not connect to the database. Could not find file 'ReportPacks\\Sample\\Data\\Missing.mdb'.", shown[0]);

@@ -1187,7 +1187,7 @@ namespace AppPlugin
 					}
 				}
 			}
-			else // add new entry
+			else if (iReportGenerated == 1) // add new entry; a failed report is not kept
 			{
 				try
 				{
