@@ -87,7 +87,7 @@ namespace Tests
 
 		static string Attr(string id, string name)
 		{
-			ScheduleSettings settings = new Framework(Config.ScheduledReportsFile).ScheduleReports;
+			ScheduleSettings settings = new reporterTORLETRA.Framework(Config.ScheduledReportsFile).ScheduleReports;
 			settings.MoveToReport(id);
 			return settings.GetProperty(name);
 		}
@@ -214,20 +214,40 @@ namespace Tests
 				Field<MenuItem>(view, "menuItemGenerate").PerformClick();
 
 				File.WriteAllText(Config.ScheduledReportsFile, Schedules.Replace("applicationid=\"OtherPack\"", "applicationid=\"MainPluginSample\""));
-				RegistryKey key = Registry.LocalMachine.CreateSubKey(Config.RegistryConfig);
-				key.SetValue("UpdateScheduled", 1);
+				Flag(1);
 				// Views of earlier tests poll the same flag, so it is set again until this one has refreshed.
 				DateTime end = DateTime.Now.AddSeconds(10);
-				while ((list.Items.Count != 5 || Convert.ToInt32(key.GetValue("UpdateScheduled")) != 0) && DateTime.Now < end)
+				while ((list.Items.Count != 5 || Flag(-1) != 0) && DateTime.Now < end)
 				{
-					if (list.Items.Count != 5 && Convert.ToInt32(key.GetValue("UpdateScheduled")) == 0)
-						key.SetValue("UpdateScheduled", 1);
+					if (list.Items.Count != 5 && Flag(-1) == 0)
+						Flag(1);
 					Application.DoEvents();
 					Thread.Sleep(50);
 				}
-				Assert.Equal(0, Convert.ToInt32(key.GetValue("UpdateScheduled")));
+				Assert.Equal(0, Flag(-1));
 				Assert.Equal(5, list.Items.Count);
-				key.Close();
+			}
+		}
+
+		/// <summary>Sets the UpdateScheduled flag (unless set is negative) and reads it.</summary>
+		static int Flag(int set)
+		{
+			for (int i = 0; ; i++)
+			{
+				try
+				{
+					using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Config.RegistryConfig))
+					{
+						if (set >= 0)
+							key.SetValue("UpdateScheduled", set);
+						return Convert.ToInt32(key.GetValue("UpdateScheduled"));
+					}
+				}
+				catch (IOException) when (i < 50)
+				{
+					// Mono's registry marks a key as deleted while another thread closes the same key
+					Thread.Sleep(10);
+				}
 			}
 		}
 
@@ -252,7 +272,7 @@ namespace Tests
 				};
 				Assert.Equal(DialogResult.OK, page.ShowDialog());
 
-				ScheduleSettings settings = new Framework(Config.ScheduledReportsFile).ScheduleSettings;
+				ScheduleSettings settings = new reporterTORLETRA.Framework(Config.ScheduledReportsFile).ScheduleSettings;
 				settings.SetWorkingNode("email");
 				Assert.Equal("boss@localhost; team@localhost|rc@localhost|2526|1|rc", string.Join("|", settings.GetProperty("to"), settings.GetProperty("from"), settings.GetProperty("port"), settings.GetProperty("isSMTP"), settings.GetProperty("username")));
 				Assert.NotEqual("secret", settings.GetProperty("password"));
