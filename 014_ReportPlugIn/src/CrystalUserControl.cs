@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Net.Mail;
 using System.Windows.Forms;
 
 using ADODB;
@@ -211,20 +213,50 @@ namespace ReportPlugIn
 				string sName = report.GetProperty("name");
 				ScheduleSettings settings = fwk.ScheduleSettings;
 				settings.SetWorkingNode("folder");
-				if (settings.GetProperty("isUsed") != "1")
-					return "";
-				string sFolder = settings.GetProperty("folder").Replace('\\', Path.DirectorySeparatorChar);
+				// with no folder output the report is exported to the temp folder, for the e-mail
+				bool bFolder = settings.GetProperty("isUsed") == "1";
+				string sFolder = (bFolder ? settings.GetProperty("folder") : Config.TempFolder).Replace('\\', Path.DirectorySeparatorChar);
 				if (!Path.IsPathRooted(sFolder))
 					sFolder = Path.Combine(Config.HomeFolder, sFolder);
 				Directory.CreateDirectory(sFolder);
 				string sFile = Path.Combine(sFolder, sName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt");
 				m_reportDocument.ExportToDisk(ExportFormatType.NoFormat, sFile);
-				iPlg.OnRequest(m_owner, "AddSchedulingActivityMessage", new string[] { "information", sFile });
-				return "";
+				if (bFolder)
+					iPlg.OnRequest(m_owner, "AddSchedulingActivityMessage", new string[] { "information", sFile });
+				settings.SetWorkingNode("email");
+				return settings.GetProperty("isUsed") == "1" ? Mail(settings, sName, sFile) : "";
 			}
 			catch (Exception e)
 			{
 				return Properties.Resources.msgPrbExport + " " + e.Message;
+			}
+		}
+
+		/// <summary>Mails the exported report through the default e-mail settings; returns "" or the error.</summary>
+		private string Mail(ScheduleSettings email, string sName, string sFile)
+		{
+			try
+			{
+				using (MailMessage mail = new MailMessage())
+				{
+					mail.From = new MailAddress(email.GetProperty("from"));
+					foreach (string sTo in email.GetProperty("to").Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+						mail.To.Add(sTo.Trim());
+					foreach (string sCC in email.GetProperty("cc").Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+						mail.CC.Add(sCC.Trim());
+					mail.Subject = Properties.Resources.strSubject + ": " + sName;
+					mail.Body = sName;
+					mail.Attachments.Add(new Attachment(sFile));
+					SmtpClient smtp = new SmtpClient(email.GetProperty("server"), Convert.ToInt32(email.GetProperty("port")));
+					if (email.GetProperty("isSMTP") == "1")
+						smtp.Credentials = new NetworkCredential(email.GetProperty("username"), email.GetEncryptProperty("password"));
+					smtp.Send(mail);
+				}
+				return "";
+			}
+			catch (Exception e)
+			{
+				return Properties.Resources.msgPrbSend + " " + e.Message;
 			}
 		}
 

@@ -21,8 +21,9 @@ namespace SchedulingService
 		{
 			string sPackId = args.Length > 0 ? args[0] : "MainPluginSample";
 			PluginConfig pack = new PluginConfig(sPackId);
-			FxTool tools = new Framework(pack.PluginFramework).MainTool;
-			IPlugin mainPlugin = Create(Path.Combine(Config.HomeFolder, tools.FindTool(sPackId).GetProperty("dll")));
+			// the pack's tool (under MainPlugin) names the main plug-in's dll, its children the report plug-ins'
+			FxTool tools = new Framework(pack.PluginFramework).MainPlugin.FindTool(sPackId);
+			IPlugin mainPlugin = Create(Path.Combine(Config.HomeFolder, tools.GetProperty("dll")), sPackId);
 			ResStrings strings = new ResStrings(Config.ModuleStringsFile);
 			strings.SetModule("Scheduler");
 
@@ -40,7 +41,7 @@ namespace SchedulingService
 			int nFailed = 0;
 			foreach (string[] schedule in due)
 			{
-				IPlugin report = Create(Path.Combine(pack.PluginFolder, tools.FindTool(schedule[1]).GetProperty("dll")));
+				IPlugin report = Create(Path.Combine(pack.PluginFolder, tools.FindTool(schedule[1]).GetProperty("dll")), schedule[1]);
 				report.OnRequest(null, "SetItemId", schedule[0]);
 				int nResult = report.OnRequest(null, "GenerateScheduledReport", schedule[0], Config.ScheduledReportsFile, "",
 					mainPlugin, strings, pack.PluginDataFile, pack.PluginConfigFile);
@@ -51,12 +52,19 @@ namespace SchedulingService
 			return nFailed;
 		}
 
-		/// <summary>The plug-in class of a dll, made as the host makes it.</summary>
-		static IPlugin Create(string sDll)
+		/// <summary>The plug-in of a dll, made and initialized as the host does, but with no framework.</summary>
+		static IPlugin Create(string sDll, string sId)
 		{
 			foreach (Type type in Assembly.LoadFrom(sDll.Replace('\\', Path.DirectorySeparatorChar)).GetTypes())
-				if (type.IsPublic && !type.IsAbstract && typeof(IPlugin).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
-					return (IPlugin)Activator.CreateInstance(type);
+			{
+				if (type.IsPublic && !type.IsAbstract && typeof(IPlugin).IsAssignableFrom(type))
+				{
+					IPlugin plugin = (IPlugin)Activator.CreateInstance(type);
+					plugin.PluginID = sId;
+					plugin.Initialize();
+					return plugin;
+				}
+			}
 			throw new ArgumentException("No plug-in in " + sDll);
 		}
 	}
