@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace ProgressDialog
@@ -29,10 +30,14 @@ namespace ProgressDialog
 			Controls.Add(m_progressBar);
 		}
 
+		// the thread that made the dialog, which shows it
+		private Thread m_owner = Thread.CurrentThread;
+
 		/// <summary>Runs on the window's thread once it exists, at once before that.</summary>
 		private void Run(MethodInvoker action)
 		{
-			if (IsHandleCreated && InvokeRequired)
+			// Mono reports InvokeRequired false for a moment after the handle exists
+			if (IsHandleCreated && Thread.CurrentThread != m_owner)
 				BeginInvoke(action);
 			else
 				action();
