@@ -11,7 +11,8 @@ namespace Tests
 {
 	/// <summary>
 	/// The sample pack's report plug-in (bin/ReportPacks/Sample/SampleReports.dll) loaded as the
-	/// host loads it, over AppPlugin and ReportPlugIn, with a small host double of the tests' own.
+	/// host loads it, over AppPlugin and ReportPlugIn, with the pack's main plug-in PropertiesInfo
+	/// and a small host double of the tests' own.
 	/// </summary>
 	public class ReportsTests
 	{
@@ -41,28 +42,15 @@ namespace Tests
 			public object Repository(string sObjectId) { return sObjectId == "EnableCaching" ? (object)Caching : null; }
 		}
 
-		/// <summary>Stands in for the pack's main plug-in until it is built here.</summary>
-		class MainPlugin : FrameworkPlugin, IPlugin
-		{
-			public string Connection = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=ReportPacks\\Sample\\Data\\Sample.mdb;Persist Security Info=False";
-			public int OnRequest(IPlugin sender, string method, params object[] list)
-			{
-				if (method == "RequestStrings")
-					sender.OnRequest(this, "ReplyStrings", new ResStrings(true, "En"));
-				else if (method == "RequestConnectionString")
-					sender.OnRequest(this, "ReplyConnectionString", Connection, "DB_MSACCESS", "True", "15", "30");
-				else if (method == "RequestValidLicenseKey")
-					sender.OnRequest(this, "ReplyValidLicenseKey", false, 0);
-				return 0;
-			}
-		}
-
 		Host m_host = new Host();
-		MainPlugin m_main = new MainPlugin();
+		IPlugin m_main = new PropertiesInfo.PropertiesInfoPlugin();
 		IPlugin m_reports;
 
 		public ReportsTests()
 		{
+			m_main.Framework = m_host;
+			m_main.PluginID = "MainPluginSample";
+			m_main.Initialize();
 			m_host.Plugins["MainPluginSample"] = m_main;
 			Assembly pack = Assembly.LoadFrom(Home.Path("ReportPacks/Sample/SampleReports.dll"));
 			foreach (Type type in pack.GetTypes())
@@ -157,16 +145,22 @@ namespace Tests
 		[Fact]
 		public void AnEmptyOrFailingConnectionStringShowsItsMessageAndNoReport()
 		{
-			m_main.Connection = "";
-			List<string> shown = CloseMessageBoxes(() => Generate("repPlugInOrders"));
-			Assert.Equal(new[] { "Report Center: No database connection is configured for this report pack. Set the database source in the pack's options." }, shown);
+			string dta = Home.Path("ReportPacks/Sample/Data/data.dta");
+			using (Home.Keep(dta))
+			{
+				System.IO.File.Delete(dta);
+				List<string> shown = CloseMessageBoxes(() => Generate("repPlugInOrders"));
+				Assert.Equal(new[] { "Report Center: No database connection is configured for this report pack. Set the database source in the pack's options." }, shown);
 
-			m_main.Connection = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=ReportPacks\\Sample\\Data\\Missing.mdb";
-			m_host.Caching = true;
-			shown = CloseMessageBoxes(() => Generate("repPlugInOrders"));
-			Assert.Single(shown);
-			Assert.Contains("Could not connect to the database. Could not find file 'ReportPacks\\Sample\\Data\\Missing.mdb'.", shown[0]);
-			Assert.IsNotType<ReportPlugIn.CrystalUserControl>(m_reports.PluginControl);
+				PluginSettings settings = new PluginSettings(null, "CCSF|" + dta);
+				settings.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=ReportPacks\\Sample\\Data\\Missing.mdb";
+				settings.SaveConnectionString();
+				m_host.Caching = true;
+				shown = CloseMessageBoxes(() => Generate("repPlugInOrders"));
+				Assert.Single(shown);
+				Assert.Contains("Could not connect to the database. Could not find file 'ReportPacks\\Sample\\Data\\Missing.mdb'.", shown[0]);
+				Assert.IsNotType<ReportPlugIn.CrystalUserControl>(m_reports.PluginControl);
+			}
 		}
 
 		[Fact]
