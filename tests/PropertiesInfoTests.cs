@@ -16,7 +16,7 @@ namespace Tests
 		const string Pack = "MainPluginSample";
 
 		/// <summary>A host that records what the plug-ins send it.</summary>
-		class Host : IFramework
+		internal class Host : IFramework
 		{
 			public List<object[]> Sent = new List<object[]>();
 			public object[] Last(string method) { return Sent.FindLast(s => (string)s[1] == method); }
@@ -37,7 +37,7 @@ namespace Tests
 			int IPlugin.OnRequest(IPlugin sender, string method, params object[] list) { Method = method; List = list; return 0; }
 		}
 
-		static IPlugin Start(Host host)
+		internal static IPlugin Start(Host host)
 		{
 			IPlugin plugin = new PropertiesInfo.PropertiesInfoPlugin();
 			plugin.Framework = host;
@@ -49,7 +49,7 @@ namespace Tests
 		static string Templates(string file) { return Home.Path("ReportPacks/Sample/Templates/" + file); }
 		static string PackData(string file) { return Home.Path("ReportPacks/Sample/Data/" + file); }
 
-		static string Page(IPlugin plugin, string key)
+		internal static string Page(IPlugin plugin, string key)
 		{
 			File.Delete(Templates("OptionsInfo.html"));
 			plugin.OnRequest(null, "RequestBrowserPage", key);
@@ -68,7 +68,7 @@ namespace Tests
 		}
 
 		/// <summary>Runs act on each window opened, until the request returns; after 20 s all are closed.</summary>
-		static void Drive(Action<Form> act, Action request)
+		internal static void Drive(Action<Form> act, Action request)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 100;
@@ -216,7 +216,7 @@ namespace Tests
 		}
 
 		/// <summary>Closes a message box and keeps its text.</summary>
-		static void Dismiss(Form box, List<string> messages)
+		internal static void Dismiss(Form box, List<string> messages)
 		{
 			messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
 			box.Close();

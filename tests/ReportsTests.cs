@@ -90,14 +90,14 @@ namespace Tests
 		}
 
 		/// <summary>Selects a node and fires the pack's Generate action, as the host's toolbar does.</summary>
-		UserControl Generate(string id)
+		internal UserControl Generate(string id)
 		{
 			m_host.SendRequest(null, "appSampleReports", "SetItemId", false, id);
 			m_reports.ToolbarActions.Find("Generate").DoAction();
 			return m_reports.PluginControl;
 		}
 
-		static DataGridView Rows(UserControl report)
+		internal static DataGridView Rows(UserControl report)
 		{
 			return ((ReportPlugIn.CrystalUserControl)report).Viewer.Grid;
 		}

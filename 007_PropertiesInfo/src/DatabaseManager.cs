@@ -242,6 +242,12 @@ namespace PropertiesInfo
                 // Guarantees a terminator when Data Source is the last pair. For example,
                 // "...;Data Source=srv1" yields "srv1" instead of failing to find ";".
                 sConnectionString += ";";
+                // Without a Data Source (no connection string saved yet) there is no path.
+                if (sConnectionString.ToLower().IndexOf("data source=") < 0)
+                {
+                    sDbPath = "";
+                    return m_sDatabaseType;
+                }
                 // The position comes from a lowercased copy so any casing of the key matches. The
                 // substring is then taken from the original string, so the path keeps its case.
                 int nStartIndex     = sConnectionString.ToLower().IndexOf("data source=") + "data source=".Length;

@@ -53,7 +53,20 @@ namespace PropertiesInfo
 			if(sDbType == _MsAccessId)
 				accessCtrl.edDbPath.Text = sDbPath;
 			else
+			{
+				// The saved login and database too, so OK without an edit keeps them.
+				System.Data.Common.DbConnectionStringBuilder cs = new System.Data.Common.DbConnectionStringBuilder();
+				cs.ConnectionString = m_databaseManager.LoadConnectionString() ?? "";
 				sqlCtrl.cbServer.Text = sDbPath;
+				sqlCtrl.chkAuthentication.Checked = cs.ContainsKey("User ID");
+				if(cs.ContainsKey("User ID"))
+				{
+					sqlCtrl.edUser.Text = cs["User ID"].ToString();
+					sqlCtrl.SetInitialPassword(cs.ContainsKey("Password") ? cs["Password"].ToString() : "");
+				}
+				if(cs.ContainsKey("Initial Catalog"))
+					sqlCtrl.cbDbname.Text = cs["Initial Catalog"].ToString();
+			}
 
 			m_saDbTypes = m_databaseManager.DatabaseSourcesSupport ?? new string[0];
 			foreach(string sType in m_saDbTypes)

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Sockets;
+using Npgsql;
 
 namespace PropertiesInfo
 {
@@ -54,12 +56,46 @@ namespace PropertiesInfo
 		}
 
 		/// <summary>
-		/// The databases of SQLServer, or null when the login fails. No SQL Server client is part
-		/// of this program yet, so no login succeeds.
+		/// The databases of SQLServer that take connections, listed under Username and Password (no
+		/// user name: this process's user), or null when the server refuses the login. A server
+		/// that cannot be reached throws exNoSql.
 		/// </summary>
 		public string[] EnumerateSQLServersDatabases()
 		{
-			return null;
+			NpgsqlConnectionStringBuilder cs = new NpgsqlConnectionStringBuilder();
+			cs.Host = m_sSQLServer;
+			cs.Database = "postgres";
+			cs.Username = m_sUsername.Length > 0 ? m_sUsername : Environment.UserName;
+			cs.Password = m_sPassword;
+			cs.Pooling = false;
+			List<string> databases = new List<string>();
+			try
+			{
+				using(NpgsqlConnection conn = new NpgsqlConnection(cs.ConnectionString))
+				{
+					conn.Open();
+					using(NpgsqlCommand cmd = new NpgsqlCommand("SELECT datname FROM pg_database WHERE datallowconn AND NOT datistemplate ORDER BY datname", conn))
+					using(NpgsqlDataReader reader = cmd.ExecuteReader())
+						while(reader.Read())
+							databases.Add(reader.GetString(0));
+				}
+			}
+			catch(PostgresException)
+			{
+				return null;
+			}
+			catch(NpgsqlException e)
+			{
+				// Without an inner error the client itself gave up the login (no password given).
+				if(e.InnerException == null)
+					return null;
+				throw new ApplicationException(Properties.Resources.exNoSql, e);
+			}
+			catch(SocketException e)
+			{
+				throw new ApplicationException(Properties.Resources.exNoSql, e);
+			}
+			return databases.ToArray();
 		}
 	}
 }

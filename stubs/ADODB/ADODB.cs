@@ -2,12 +2,17 @@
 // with the members the report plug-in calls. A Jet/Access connection string
 // (Provider=Microsoft.Jet.OLEDB.4.0;Data Source=<file>) is handed on to Mono.Data.Sqlite on that
 // file, a relative path being taken from the folder of this assembly (the program's home folder).
+// A SQL Server connection string (Provider=SQLOLEDB...;Data Source=<server>;Initial Catalog=<db>;
+// User ID/Password, or Integrated Security=SSPI for the login of this process's user) is handed on
+// to PostgreSQL, which stands in for SQL Server, through Npgsql: the server name is the host.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
 using Mono.Data.Sqlite;
+using Npgsql;
+using NpgsqlTypes;
 
 namespace ADODB
 {
@@ -48,11 +53,31 @@ namespace ADODB
 				conn.Open();
 				m_conn = conn;
 			}
-			else
+			else if (sProvider.StartsWith("SQLOLEDB", StringComparison.OrdinalIgnoreCase))
 			{
-				// SQL Server providers (SQLOLEDB) are not handed on yet.
-				throw new NotSupportedException("Provider cannot be found: '" + sProvider + "'.");
+				NpgsqlConnectionStringBuilder pg = new NpgsqlConnectionStringBuilder();
+				pg.Host = sSource;
+				pg.Database = Value(cs, "Initial Catalog");
+				pg.Timeout = Math.Min(ConnectionTimeout, 1024);
+				pg.CommandTimeout = CommandTimeout;
+				if (Value(cs, "Integrated Security").ToUpper() == "SSPI" || Value(cs, "Integrated Security").ToLower() == "true")
+					pg.Username = Environment.UserName;
+				else
+				{
+					pg.Username = UserID.Length > 0 ? UserID : Value(cs, "User ID");
+					pg.Password = Password.Length > 0 ? Password : Value(cs, "Password");
+				}
+				NpgsqlConnection conn = new NpgsqlConnection(pg.ConnectionString);
+				conn.Open();
+				m_conn = conn;
 			}
+			else
+				throw new NotSupportedException("Provider cannot be found: '" + sProvider + "'.");
+		}
+
+		private static string Value(DbConnectionStringBuilder cs, string key)
+		{
+			return cs.ContainsKey(key) ? cs[key].ToString() : "";
 		}
 
 		public void Close()
@@ -101,15 +126,46 @@ namespace ADODB
 			if (conn == null || conn.State != (int)ObjectStateEnum.adStateOpen)
 				throw new InvalidOperationException("Operation is not allowed when the object is closed.");
 			DbCommand cmd = conn.Provider.CreateCommand();
-			cmd.CommandText = CommandText;
+			bool bNamed = cmd is NpgsqlCommand;
+			cmd.CommandText = bNamed ? Placeholders(CommandText) : CommandText;
 			cmd.CommandTimeout = CommandTimeout;
 			for (int i = 0; i < m_params.Count; i++)
 			{
 				DbParameter p = cmd.CreateParameter();
 				p.Value = m_params[i].Value ?? DBNull.Value;
+				// Named @p1, @p2, ... for PostgreSQL; a text value is sent untyped so the server
+				// converts it to the type its place needs, as SQL Server converts a string.
+				if (bNamed)
+				{
+					p.ParameterName = "p" + (i + 1);
+					if (p.Value is string)
+						((NpgsqlParameter)p).NpgsqlDbType = NpgsqlDbType.Unknown;
+				}
 				cmd.Parameters.Add(p);
 			}
 			return cmd;
+		}
+
+		/// <summary>The SQL with each ? outside quotes replaced by @p1, @p2, ... in order.</summary>
+		private static string Placeholders(string sql)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			char quote = '\0';
+			int n = 0;
+			foreach (char c in sql)
+			{
+				if (quote != '\0')
+					quote = c == quote ? '\0' : quote;
+				else if (c == '\'' || c == '"')
+					quote = c;
+				else if (c == '?')
+				{
+					sb.Append("@p").Append(++n);
+					continue;
+				}
+				sb.Append(c);
+			}
+			return sb.ToString();
 		}
 	}
 
