@@ -72,6 +72,9 @@ namespace Framework
 			FrameworkPlugin newPlugin = null;
 
 			//load assembly from file
+			// Mono looks for the plug-in's native libraries (DllImport) in the folder of this path,
+			// so it must not keep the joined backslashes.
+			FileName = FileName.Replace('\\', System.IO.Path.DirectorySeparatorChar);
 			System.Reflection.Assembly plugin_assembly = System.Reflection.Assembly.LoadFrom(FileName);
 			bool bComponentLoaded = false;
 			//loop through assembly types and look for the IPlugin interface implementation
