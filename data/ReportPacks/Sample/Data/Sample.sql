@@ -1,5 +1,6 @@
 -- The sample pack's database. The build runs this script through sqlite3 into
--- bin/ReportPacks/Sample/Data/Sample.mdb, the file the Jet connection string names.
+-- bin/ReportPacks/Sample/Data/Sample.mdb, the file the Jet connection string names;
+-- .ci/run loads it into the PostgreSQL database "Sample" that stands in for SQL Server.
 CREATE TABLE Customers (CustomerID INTEGER PRIMARY KEY, Name TEXT NOT NULL, City TEXT);
 CREATE TABLE Orders (OrderID INTEGER PRIMARY KEY, CustomerID INTEGER NOT NULL REFERENCES Customers(CustomerID), OrderDate TEXT, Amount REAL);
 INSERT INTO Customers VALUES (1, 'Alfreds', 'Berlin');
