@@ -72,7 +72,9 @@ namespace Framework
 			FrameworkPlugin newPlugin = null;
 
 			//load assembly from file
-			System.Reflection.Assembly plugin_assembly = System.Reflection.Assembly.LoadFrom(FileName);
+			//(with "\\" left in the path, Mono looks for the native libraries it imports in the
+			//folder above the assembly's own)
+			System.Reflection.Assembly plugin_assembly = System.Reflection.Assembly.LoadFrom(FileName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 			bool bComponentLoaded = false;
 			//loop through assembly types and look for the IPlugin interface implementation
 			foreach(Type type in plugin_assembly.GetTypes())
