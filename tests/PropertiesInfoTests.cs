@@ -130,16 +130,22 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ALinkClickAsksTheHostToSelectThatNode()
+		public void ALinkClickInAPageSelectsThatNodeInTheMainWindow()
 		{
-			Host host = new Host();
-			IPlugin plugin = Start(host);
-			Control control = plugin.PluginControl;
-			MethodInfo navigating = control.GetType().GetMethod("webBrowser_Navigating", BindingFlags.NonPublic | BindingFlags.Instance);
-			navigating.Invoke(control, new object[] { null, new WebBrowserNavigatingEventArgs(new Uri("http://link_id_appSampleReports/"), "") });
-			object[] sent = host.Last("Select");
-			Assert.Equal("appsamplereports", sent[0]);
-			Assert.True((bool)sent[2]);
+			using (Home.Keep(Home.Path("Data/frameSettings.xml")))
+			using (Home.Keep(PackData("pluginFramework.xml")))
+			{
+				BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+				global::Framework.MainForm form = (global::Framework.MainForm)Activator.CreateInstance(typeof(global::Framework.MainForm), any, null, new object[] { Pack }, null);
+				form.Show();
+				Application.DoEvents();
+				global::Framework.FrameworkComm comm = (global::Framework.FrameworkComm)typeof(global::Framework.MainForm).GetField("frameworkComm", any).GetValue(form);
+				Control control = comm.Plugins.Find(Pack).Instance.PluginControl;
+				MethodInfo navigating = control.GetType().GetMethod("webBrowser_Navigating", any);
+				navigating.Invoke(control, new object[] { null, new WebBrowserNavigatingEventArgs(new Uri("http://link_id_repPlugInOrders/"), "") });
+				Assert.Equal("Orders", ((TreeView)typeof(global::Framework.MainForm).GetField("currentTreeView", any).GetValue(form)).SelectedNode.Text);
+				form.Close();
+			}
 		}
 
 		[Fact]

@@ -17,11 +17,12 @@ namespace Framework
 			List.Remove(plugin);
 		}
 
-		/// <summary>The first entry with that plug-in id, or null.</summary>
+		/// <summary>The first entry with that plug-in id, or null. Case is ignored: ids come back
+		/// lower-cased from the links of the plug-ins' pages (http://link_id_&lt;id&gt;).</summary>
 		public FrameworkPlugin Find(string sPluginId)
 		{
 			foreach (FrameworkPlugin plugin in List)
-				if (plugin.PluginID == sPluginId) return plugin;
+				if (string.Equals(plugin.PluginID, sPluginId, System.StringComparison.OrdinalIgnoreCase)) return plugin;
 			return null;
 		}
 	}
