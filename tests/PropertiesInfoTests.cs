@@ -229,6 +229,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ImportExportAndDefaultSchedulingAreForwardedToTheirPlugins()
+		{
+			Host host = new Host();
+			IPlugin plugin = Start(host);
+			plugin.OnRequest(null, "TREE_OPTIONS_IMPEX", null);
+			plugin.OnRequest(null, "TREE_OPTIONS_DEFSCHED", null);
+			Assert.Equal(new object[] { "ImportExport", "ReportPackSelect", false, new object[] { 1, Pack } }, host.Sent[0]);
+			Assert.Equal(new object[] { "ScheduledReport", "ShowDefaultOptions", false, new object[] { Pack } }, host.Sent[1]);
+		}
+
+		[Fact]
 		public void LicensingDialogSavesTheKeyAndThePageShowsTheComponentsRefusal()
 		{
 			string licensing = PackData("pluginLicensing.xml");
