@@ -168,7 +168,7 @@ namespace Tests
 				Assert.Contains("SetItemId:FakePack", fake.Requests);
 				Assert.Same(fake.Control, form.panelPlugin.Controls[0]);
 				Assert.Equal(5, toolbar.Items.Count);
-				Call(form, "toolBarMain_ButtonClick", toolbar, new ToolBarItemEventArgs(toolbar.Items[4]));
+				Call(form, "toolBarMain_ButtonClick", toolbar, new ToolBarItemEventArgs(toolbar.Items.Cast<ToolbarItemBase>().Last()));
 				Assert.Contains("run:", fake.Requests);
 
 				// A right-click and the context key show the node's context actions.
@@ -300,6 +300,9 @@ namespace Tests
 				MainForm form = Open(null);
 				Func<string, string> texts = name => string.Join("|", Tree(form, name).Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				Assert.Equal("Sample Reports", texts("toolsTreeDefault"));
+				Assert.NotEmpty(Tree(form, "toolsTreeDefault").Nodes[0].Nodes[0].Nodes);
+				Assert.NotEmpty(Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[0].Nodes);
 				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeCustom").Nodes[0].Text);
 				Assert.Equal("Default reports|Custom reports", texts("toolsTreeFavorite"));
 				Assert.Equal("Scheduled reports|Scheduling activity", texts("toolsTreeScheduled"));
@@ -324,7 +327,16 @@ namespace Tests
 				((XmlElement)config.SelectSingleNode("Config/ReportPacks/ReportPack[@id='FakePack']")).SetAttribute("language", "De");
 				Home.Save(config, Home.Path("Config.xml"));
 				form = Open(null);
-				Assert.Equal(2, ((ComboBox)Get(form, "cmbProductSelection")).Items.Count);
+				products = (ComboBox)Get(form, "cmbProductSelection");
+				Assert.Equal(2, products.Items.Count);
+				products.SelectedIndex = 1;
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				Assert.Contains("SetLanguageId:De", Fake(form, "FakePack").Requests);
+				TreeView options = Tree(form, "toolsTreeOptions");
+				ShowPane(form, "paneOptions");
+				options.SelectedNode = options.Nodes[0].Nodes[1];
+				ShowPane(form, "paneOptions");
+				Assert.Same(options.Nodes[0].Nodes[1], options.SelectedNode);
 				form.Close();
 			}
 		}

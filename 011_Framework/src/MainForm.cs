@@ -1022,6 +1022,7 @@ namespace Framework
 				if (!System.IO.File.Exists(sDLL))
 				{
 					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Plugin DLL file does not exist in current directory <{0}>.", System.IO.Directory.GetCurrentDirectory());
+					// The pack's nodes are still built; the plugin entry is left out below.
 				}
 				TreeNode tNode					= new TreeNode(sPluginName);
 				tNode.ImageIndex		= GetImageIndex(pi, "TREE_MAIN");
@@ -1042,10 +1043,9 @@ namespace Framework
 				FrameworkPlugin	fPlugin			= frameworkComm.AddPlugin(sObjectId, sDLL, toolMain.GetProperty("parameters"));
 				if (fPlugin != null)
 				{
-				fPlugin.HasMultipleInstances	= false;
-
-				fPlugin.TreeNode				= tNode;
-				tNode.Tag						= fPlugin;
+					fPlugin.HasMultipleInstances	= false;
+					fPlugin.TreeNode				= tNode;
+					tNode.Tag						= fPlugin;
 					// select plugin language
 					fPlugin.Instance.OnRequest(null, "SetLanguageId", languageId);
 					// A plugin icon replaces the TREE_MAIN image. The same image index is given to
@@ -2458,10 +2458,10 @@ namespace Framework
 			try
 			{
 				GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "-");
-				// The last combo item is treated as "All products". Selections made there go to
+				// The combo item after the packs is "All products" (when offered). Selections made there go to
 				// m_aAllSelectedNodes, and all others go to the pack's row of m_aRPSelectedNodes.
 				// A combo index of -1 means the current combo selection.
-				int iAllIndex			= cmbProductSelection.Items.Count-1;
+				int iAllIndex			= m_saMainPluginIds.Length;
 				if (iComboIndex == -1) iComboIndex					= cmbProductSelection.SelectedIndex;
 				if (iComboIndex == iAllIndex) m_aAllSelectedNodes[iPaneIndex] 	=selectedNode;
 				else m_aRPSelectedNodes[iComboIndex, iPaneIndex]				=selectedNode;
@@ -2550,7 +2550,7 @@ namespace Framework
 				HistoryEntry historyEntry				= _History[_HistoryPosition] as HistoryEntry;
 				// The selection slot ("All products" or per pack) is restored before the combo and
 				// pane switch, so barReports_SelectedPaneChanged reselects the history node.
-				if (historyEntry.ProductSelection == cmbProductSelection.Items.Count-1)
+				if (historyEntry.ProductSelection == m_saMainPluginIds.Length)
 					m_aAllSelectedNodes[historyEntry.PaneIndex] = historyEntry.Node;
 				else m_aRPSelectedNodes[historyEntry.ProductSelection, historyEntry.PaneIndex] = historyEntry.Node;
 				m_iLastPaneSelected[historyEntry.ProductSelection]    = historyEntry.PaneIndex;
@@ -2575,7 +2575,7 @@ namespace Framework
 				_HistoryPosition++;
 				_HistoryChange							= true;
 				HistoryEntry historyEntry				= _History[_HistoryPosition] as HistoryEntry;
-				if (historyEntry.ProductSelection == cmbProductSelection.Items.Count-1)
+				if (historyEntry.ProductSelection == m_saMainPluginIds.Length)
 					m_aAllSelectedNodes[historyEntry.PaneIndex] = historyEntry.Node;
 				else m_aRPSelectedNodes[historyEntry.ProductSelection, historyEntry.PaneIndex] = historyEntry.Node;
 				m_iLastPaneSelected[historyEntry.ProductSelection]    = historyEntry.PaneIndex;
@@ -2714,6 +2714,7 @@ namespace Framework
 		{
 			this.languageId							= reporterTORLETRA.Config.GetReportPackLanguage(repId);
 			m_resStrings							= new reporterTORLETRA.ResStrings(true, this.languageId);
+			m_resStrings.SetModule("General");
 			Thread.CurrentThread.CurrentUICulture	= new System.Globalization.CultureInfo(this.languageId);
 			UpdateLanguageMainForm					();
 		}
