@@ -60,7 +60,8 @@ namespace ADODB
 				pg.Database = Value(cs, "Initial Catalog");
 				pg.Timeout = Math.Min(ConnectionTimeout, 1024);
 				pg.CommandTimeout = CommandTimeout;
-				if (Value(cs, "Integrated Security").ToUpper() == "SSPI" || Value(cs, "Integrated Security").ToLower() == "true")
+				string sIntegrated = Value(cs, "Integrated Security").ToLower();
+				if (sIntegrated == "sspi" || sIntegrated == "true")
 					pg.Username = Environment.UserName;
 				else
 				{
