@@ -33,8 +33,8 @@ namespace Tests
 				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Reports></Configuration>");
 			File.WriteAllText(PlugData, "<Configuration><Tools><tool toolId=\"repPlugInCustomers\"><Filters /></tool><tool toolId=\"repPlugInOrders\"><Filters>"
 				+ "<filter id=\"filterPlugInBig\" name=\"Big orders\"><tabGeneral minAmount=\"100\" /></filter></Filters></tool></Tools></Configuration>");
-			File.WriteAllText(PlugConfig, "<Configuration><ToolsTree><tool id=\"repPlugInCustomers\" name=\"Customers\" favorite=\"0\" />"
-				+ "<tool id=\"repPlugInOrders\" name=\"Orders\" favorite=\"1\" /></ToolsTree></Configuration>");
+			File.WriteAllText(PlugConfig, "<Configuration><ToolsTree><tool id=\"repPlugInCustomers\" name=\"Customers\" favorite=\"0\" parentId=\"appSampleReports\" visible=\"1\" />"
+				+ "<tool id=\"repPlugInOrders\" name=\"Orders\" favorite=\"1\" parentId=\"appSampleReports\" visible=\"1\" /></ToolsTree></Configuration>");
 			File.WriteAllText(ConnStr, "Q29ubg==\n");
 			return keep;
 		}
@@ -291,6 +291,7 @@ namespace Tests
 				Assert.Equal(2, doc.SelectNodes("ExportFile/Export").Count);
 
 				// The pack's Options > Import/Export page sends ReportPackSelect: the pack alone.
+				TreeNode favourite = comm.Plugins.Find("favrepPlugInOrders").TreeNode;
 				File.WriteAllText(PlugConfig, File.ReadAllText(PlugConfig).Replace("favorite=\"1\"", "favorite=\"0\""));
 				seen = RunGui(() => Assert.Equal(1, comm.SendRequest(null, "ImportExport", "ReportPackSelect", false, 1, Pack)));
 				Assert.Equal("RP", seen[0]);
@@ -299,6 +300,12 @@ namespace Tests
 				Assert.Equal("box", seen.Last());
 				Assert.Equal(0, tool.getCurrentErrorCode());
 				Assert.Contains("favorite=\"1\"", File.ReadAllText(PlugConfig));
+				// The host rebuilds the pack's nodes from the imported files: one favourite, a new node.
+				Application.DoEvents();
+				TreeNode rebuilt = comm.Plugins.Find("favrepPlugInOrders").TreeNode;
+				Assert.NotSame(favourite, rebuilt);
+				Assert.Null(favourite.TreeView);
+				Assert.Single(rebuilt.Parent.Nodes.Cast<TreeNode>().Where(n => n.Text == rebuilt.Text));
 				form.Close();
 			}
 		}

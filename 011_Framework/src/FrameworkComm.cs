@@ -10,6 +10,8 @@ namespace Framework
 		public  MainForm					formMain;
 		private FrameworkPlugins			frameworkPlugins = new FrameworkPlugins();
 		private System.Collections.Hashtable m_Repository;
+		/// <summary>Pack id of each plug-in that added sub-nodes, so they can be loaded again.</summary>
+		private Hashtable m_htSubnodeParents = new Hashtable();
 
 		public FrameworkComm()
 		{
@@ -126,6 +128,7 @@ namespace Framework
 				if(plugin != null)
 				{
 					plugin.HasMultipleInstances = true;
+					m_htSubnodeParents[parentId] = sMainPluginId;
 					
 					TreeNode tn = new TreeNode(pluginName);
 
@@ -170,6 +173,24 @@ namespace Framework
 			{
 				GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, e.Message, new object[]{} );
 			}
+		}
+
+		/// <summary>
+		/// Drops the report, custom report and favourite nodes the plug-ins added, and has each of
+		/// those plug-ins add them again from its (imported) files.
+		/// </summary>
+		private void RefreshSubnodes()
+		{
+			foreach(FrameworkPlugin subnode in new ArrayList(frameworkPlugins))
+			{
+				if(subnode.Instance != null && subnode.Instance.PluginID != subnode.PluginID && m_htSubnodeParents.ContainsKey(subnode.Instance.PluginID))
+				{
+					subnode.TreeNode.Remove();
+					frameworkPlugins.Remove(subnode);
+				}
+			}
+			foreach(DictionaryEntry parent in new Hashtable(m_htSubnodeParents))
+				SendRequest(null, (string)parent.Key, "addSubNodes", false, parent.Value, new reporterTORLETRA.PluginConfig((string)parent.Value).ImagesFolder + "\\");
 		}
 
 		public void AddFavoriteNode(CommInterface.IPlugin sender, string pluginName, string pluginId, string sIconPath,string sSelectedIconPath, string sMainPluginId)
@@ -308,6 +329,10 @@ namespace Framework
 							}
 							break;
 						}
+						// Sent from the import's worker thread once settings were imported.
+						case "RefreshImportedNodes":
+							formMain.BeginInvoke(new MethodInvoker(RefreshSubnodes));
+							break;
 						case "ReplyBuildsAvailable":
 							formMain.m_alNewBuildsAvailable = (ArrayList) list[0];
 							break;
