@@ -16,7 +16,7 @@ namespace Tests
 		const string Pack = "MainPluginSample";
 
 		/// <summary>A host that records what the plug-ins send it.</summary>
-		class Host : IFramework
+		internal class Host : IFramework
 		{
 			public List<object[]> Sent = new List<object[]>();
 			public object[] Last(string method) { return Sent.FindLast(s => (string)s[1] == method); }
@@ -37,7 +37,7 @@ namespace Tests
 			int IPlugin.OnRequest(IPlugin sender, string method, params object[] list) { Method = method; List = list; return 0; }
 		}
 
-		static IPlugin Start(Host host)
+		internal static IPlugin Start(Host host)
 		{
 			IPlugin plugin = new PropertiesInfo.PropertiesInfoPlugin();
 			plugin.Framework = host;
@@ -49,7 +49,7 @@ namespace Tests
 		static string Templates(string file) { return Home.Path("ReportPacks/Sample/Templates/" + file); }
 		static string PackData(string file) { return Home.Path("ReportPacks/Sample/Data/" + file); }
 
-		static string Page(IPlugin plugin, string key)
+		internal static string Page(IPlugin plugin, string key)
 		{
 			File.Delete(Templates("OptionsInfo.html"));
 			plugin.OnRequest(null, "RequestBrowserPage", key);
@@ -68,7 +68,7 @@ namespace Tests
 		}
 
 		/// <summary>Runs act on each window opened, until the request returns; after 20 s all are closed.</summary>
-		static void Drive(Action<Form> act, Action request)
+		internal static void Drive(Action<Form> act, Action request)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 100;
@@ -130,16 +130,22 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ALinkClickAsksTheHostToSelectThatNode()
+		public void ALinkClickInAPageSelectsThatNodeInTheMainWindow()
 		{
-			Host host = new Host();
-			IPlugin plugin = Start(host);
-			Control control = plugin.PluginControl;
-			MethodInfo navigating = control.GetType().GetMethod("webBrowser_Navigating", BindingFlags.NonPublic | BindingFlags.Instance);
-			navigating.Invoke(control, new object[] { null, new WebBrowserNavigatingEventArgs(new Uri("http://link_id_appSampleReports/"), "") });
-			object[] sent = host.Last("Select");
-			Assert.Equal("appsamplereports", sent[0]);
-			Assert.True((bool)sent[2]);
+			using (Home.Keep(Home.Path("Data/frameSettings.xml")))
+			using (Home.Keep(PackData("pluginFramework.xml")))
+			{
+				BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+				global::Framework.MainForm form = (global::Framework.MainForm)Activator.CreateInstance(typeof(global::Framework.MainForm), any, null, new object[] { Pack }, null);
+				form.Show();
+				Application.DoEvents();
+				global::Framework.FrameworkComm comm = (global::Framework.FrameworkComm)typeof(global::Framework.MainForm).GetField("frameworkComm", any).GetValue(form);
+				Control control = comm.Plugins.Find(Pack).Instance.PluginControl;
+				MethodInfo navigating = control.GetType().GetMethod("webBrowser_Navigating", any);
+				navigating.Invoke(control, new object[] { null, new WebBrowserNavigatingEventArgs(new Uri("http://link_id_repPlugInOrders/"), "") });
+				Assert.Equal("Orders", ((TreeView)typeof(global::Framework.MainForm).GetField("currentTreeView", any).GetValue(form)).SelectedNode.Text);
+				form.Close();
+			}
 		}
 
 		[Fact]
@@ -216,10 +222,21 @@ namespace Tests
 		}
 
 		/// <summary>Closes a message box and keeps its text.</summary>
-		static void Dismiss(Form box, List<string> messages)
+		internal static void Dismiss(Form box, List<string> messages)
 		{
 			messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
 			box.Close();
+		}
+
+		[Fact]
+		public void ImportExportAndDefaultSchedulingAreForwardedToTheirPlugins()
+		{
+			Host host = new Host();
+			IPlugin plugin = Start(host);
+			plugin.OnRequest(null, "TREE_OPTIONS_IMPEX", null);
+			plugin.OnRequest(null, "TREE_OPTIONS_DEFSCHED", null);
+			Assert.Equal(new object[] { "ImportExport", "ReportPackSelect", false, new object[] { 1, Pack } }, host.Sent[0]);
+			Assert.Equal(new object[] { "ScheduledReport", "ShowDefaultOptions", false, new object[] { Pack } }, host.Sent[1]);
 		}
 
 		[Fact]
