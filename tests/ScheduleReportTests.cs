@@ -314,33 +314,41 @@ namespace Tests
 			start.RedirectStandardOutput = true;
 			Process sink = Process.Start(start);
 			sink.StandardOutput.ReadLine();
-			using (Home.Keep(Config.ScheduledReportsFile))
+			try
 			{
-				File.WriteAllText(Config.ScheduledReportsFile, File.ReadAllText(Config.ScheduledReportsFile).Replace("port=\"2525\"", "port=\"" + port + "\""));
-				// what the scheduling service does for a due schedule
-				PluginConfig pack = new PluginConfig("MainPluginSample");
-				IPlugin main = Create(Home.Path("PropertiesInfo.dll"), "MainPluginSample");
-				IPlugin report = Create(Home.Path("ReportPacks/Sample/SampleReports.dll"), "appSampleReports");
-				ResStrings strings = new ResStrings(Config.ModuleStringsFile);
-				strings.SetModule("Scheduler");
-				object[] request = { "sched0", Config.ScheduledReportsFile, "", main, strings, pack.PluginDataFile, pack.PluginConfigFile };
-				report.OnRequest(null, "SetItemId", "sched0");
-				Assert.Equal(0, report.OnRequest(null, "GenerateScheduledReport", request));
-				PropertyInfo messages = report.GetType().GetProperty("SchedulingActivityMessages");
-				string file = messages.GetValue(report).ToString().Split('?')[2].TrimEnd('+');
-				Assert.Contains("Alfreds", File.ReadAllText(file));
-				File.Delete(file);
-				string eml = File.ReadAllText(Directory.GetFiles(mail, "*.eml")[0]);
-				Assert.Contains("To: reports@localhost", eml);
-				Assert.Contains("Subject: Scheduled report: Daily customers", eml);
-				Assert.Contains("filename=\"" + Path.GetFileName(file) + "\"", eml);
+				using (Home.Keep(Config.ScheduledReportsFile))
+				{
+					File.WriteAllText(Config.ScheduledReportsFile, File.ReadAllText(Config.ScheduledReportsFile).Replace("port=\"2525\"", "port=\"" + port + "\""));
+					// what the scheduling service does for a due schedule
+					PluginConfig pack = new PluginConfig("MainPluginSample");
+					IPlugin main = Create(Home.Path("PropertiesInfo.dll"), "MainPluginSample");
+					IPlugin report = Create(Home.Path("ReportPacks/Sample/SampleReports.dll"), "appSampleReports");
+					ResStrings strings = new ResStrings(Config.ModuleStringsFile);
+					strings.SetModule("Scheduler");
+					object[] request = { "sched0", Config.ScheduledReportsFile, "", main, strings, pack.PluginDataFile, pack.PluginConfigFile };
+					report.OnRequest(null, "SetItemId", "sched0");
+					Assert.Equal(0, report.OnRequest(null, "GenerateScheduledReport", request));
+					PropertyInfo messages = report.GetType().GetProperty("SchedulingActivityMessages");
+					string file = messages.GetValue(report).ToString().Split('?')[2].TrimEnd('+');
+					Assert.Contains("Alfreds", File.ReadAllText(file));
+					File.Delete(file);
+					string eml = File.ReadAllText(Directory.GetFiles(mail, "*.eml")[0]);
+					Assert.Contains("To: reports@localhost", eml);
+					Assert.Contains("Subject: Scheduled report: Daily customers", eml);
+					Assert.Contains("filename=\"" + Path.GetFileName(file) + "\"", eml);
 
-				sink.Kill();
-				sink.WaitForExit();
-				Assert.Equal(-1, report.OnRequest(null, "GenerateScheduledReport", request));
-				Assert.Contains("?error?There was a problem sending the report.", messages.GetValue(report).ToString());
-				foreach (string saved in Directory.GetFiles(Path.GetDirectoryName(file), "Daily customers_*"))
-					File.Delete(saved);
+					sink.Kill();
+					sink.WaitForExit();
+					Assert.Equal(-1, report.OnRequest(null, "GenerateScheduledReport", request));
+					Assert.Contains("?error?There was a problem sending the report.", messages.GetValue(report).ToString());
+					foreach (string saved in Directory.GetFiles(Path.GetDirectoryName(file), "Daily customers_*"))
+						File.Delete(saved);
+				}
+			}
+			finally
+			{
+				if (!sink.HasExited)
+					sink.Kill();
 			}
 		}
 	}
