@@ -306,7 +306,7 @@ namespace Tests
 				Assert.Equal("Sample Report Pack", Tree(form, "toolsTreeCustom").Nodes[0].Text);
 				Assert.Equal("Default reports|Custom reports", texts("toolsTreeFavorite"));
 				Assert.Equal("Scheduled reports|Scheduling activity", texts("toolsTreeScheduled"));
-				Assert.Equal("Database source|Import/Export|Version information|Licensing", texts("toolsTreeOptions"));
+				Assert.Equal("Database source|Import/Export|Default scheduling options|Version information|Licensing", texts("toolsTreeOptions"));
 				Assert.Equal("Quick reference guide", texts("toolsTreeHelp"));
 				ArrayList images = (ArrayList)Get(form, "m_alImageNames");
 				Assert.Equal(images.Count, ((ImageList)Get(form, "imageListMain")).Images.Count);

@@ -1283,6 +1283,12 @@ namespace Framework
 				schildImportExport.ImageIndex	= GetImageIndex(null, reporterTORLETRA.Config.GeneralFolder + "\\import.ico");
 				schildImportExport.SelectedImageIndex = schildImportExport.ImageIndex;
 				options.Nodes.Add(schildImportExport);
+				// Default scheduling options (the pack's main plug-in has this page and its action)
+				TreeNode schildDefSched			= new TreeNode(m_resStrings.GetString("IDS_TREE_OPTIONS_DEFSCHED"));
+				schildDefSched.Tag				= sPluginId + ":TREE_OPTIONS_DEFSCHED";
+				schildDefSched.ImageIndex		= GetImageIndex(pi, "TREE_SCHEDULED_SCHEDULEDREPORT");
+				schildDefSched.SelectedImageIndex = schildDefSched.ImageIndex;
+				options.Nodes.Add(schildDefSched);
 
 				reporterTORLETRA.Framework		torletraFramework	= new reporterTORLETRA.Framework(reporterTORLETRA.Config.FrameConfigFile);
 				FxTool					toolVI	= torletraFramework.MainPlugin.FindTool("VersionInfo");
