@@ -391,6 +391,43 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnImportAddsEachPlugInsNodesAgainOnce()
+		{
+			using (new Installed("En", ""))
+			using (Home.Keep(Home.Path("ReportPacks/Sample/Data/pluginData.xml")))
+			{
+				MainForm form = Open("MainPluginSample");
+				Func<string, string> texts = name => string.Join("|", Tree(form, name).Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")"));
+				string data = Home.Path("ReportPacks/Sample/Data/pluginData.xml");
+				File.WriteAllText(data, new System.Text.RegularExpressions.Regex("<Filters>").Replace(File.ReadAllText(data), "<Filters><filter id='filterPlugInrepPlugInCustomersAll' name='All customers' visible='1'/>", 1));
+				((FrameworkComm)Get(form, "frameworkComm")).SendRequest(null, "MainApp", "RefreshImportedNodes", false);
+				Application.DoEvents();
+				Assert.Equal("Sample Reports(Customers,Orders)", texts("toolsTreeDefault"));
+				Assert.Equal("All customers()|Big orders()", texts("toolsTreeCustom"));
+				Assert.Equal("Default reports(Orders)|Custom reports()", texts("toolsTreeFavorite"));
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void APageLinkShowsItsNodesPaneAndSelectsIt()
+		{
+			using (new Installed("En", ""))
+			{
+				MainForm form = Open("MainPluginSample");
+				FrameworkComm comm = (FrameworkComm)Get(form, "frameworkComm");
+				ShowPane(form, "paneCustomReports");
+				Tree(form, "toolsTreeCustom").SelectedNode = comm.Plugins.Find("filterPlugInrepPlugInOrdersBig").TreeNode;
+				// The custom report's "Based on" link, as GeneralInfo sends it (ids lower-cased).
+				comm.SendRequest(null, "repplugInorders", "Select", true);
+				Assert.Same(Get(form, "paneDefaultReports"), ((TD.Eyefinder.NavigationBar)Get(form, "barReports")).SelectedPane);
+				Assert.Equal("Orders", Tree(form, "toolsTreeDefault").SelectedNode.Text);
+				Assert.Contains("<h1>Orders</h1>", File.ReadAllText(Home.Path("ReportPacks/Sample/Templates/ReportInfo.html")));
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void SubnodesFavouritesRenameAndDeleteKeepTreesAndIdsInStep()
 		{
 			using (new Installed("En", ""))

@@ -10,7 +10,7 @@ namespace Framework
 		public  MainForm					formMain;
 		private FrameworkPlugins			frameworkPlugins = new FrameworkPlugins();
 		private System.Collections.Hashtable m_Repository;
-		/// <summary>Pack id of each plug-in that added sub-nodes, so they can be loaded again.</summary>
+		/// <summary>Pack id of each plug-in that added sub-nodes, by the plug-in's id, so they can be loaded again.</summary>
 		private Hashtable m_htSubnodeParents = new Hashtable();
 
 		public FrameworkComm()
@@ -128,7 +128,7 @@ namespace Framework
 				if(plugin != null)
 				{
 					plugin.HasMultipleInstances = true;
-					m_htSubnodeParents[parentId] = sMainPluginId;
+					m_htSubnodeParents[sender.PluginID] = sMainPluginId;
 					
 					TreeNode tn = new TreeNode(pluginName);
 
@@ -348,7 +348,12 @@ namespace Framework
 						{
 							TreeNode tn = lPlugin.TreeNode;
 							if(tn != null)
+							{
+								// The node's pane is shown first, which makes its tree the current one.
+								if(tn.TreeView.Parent is TD.Eyefinder.NavigationPane)
+									formMain.barReports.SelectedPane = (TD.Eyefinder.NavigationPane)tn.TreeView.Parent;
 								formMain.currentTreeView.SelectedNode = tn;
+							}
 						}
 
 						// Send a message to the plugin.
