@@ -37,7 +37,13 @@ namespace TD.SandBar
 			int top = 0;
 			foreach (Control c in bars)
 			{
-				int height = c.GetPreferredSize(new Size(Width, 0)).Height;
+				// The strip's own preferred height grows with its current height under Mono: the
+				// tallest item and the strip's padding give it.
+				ToolStrip strip = (ToolStrip)c;
+				int height = 0;
+				foreach (ToolStripItem item in strip.Items)
+					height = Math.Max(height, item.GetPreferredSize(Size.Empty).Height + item.Margin.Vertical);
+				height += strip.Padding.Vertical;
 				c.SetBounds(0, top, Width, height);
 				top += height;
 			}
