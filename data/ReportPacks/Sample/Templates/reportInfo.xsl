@@ -21,7 +21,7 @@
             <p id="description"><xsl:value-of select="$tool/@description" /></p>
           </xsl:otherwise>
         </xsl:choose>
-        <p>Category: <a href="http://link_id_{$tool/@parentId}"><xsl:value-of select="$tool/@parentId" /></a></p>
+        <p>Category: <a href="http://link_id_{$tool/@parentId}"><xsl:value-of select="document('../Data/pluginFramework.xml')//tool[@id=$tool/@parentId]/@name" /></a></p>
       </body>
     </html>
   </xsl:template>
