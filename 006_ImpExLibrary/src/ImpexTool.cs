@@ -1470,7 +1470,7 @@ namespace ImpExLibrary
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Opening intermediary file <" + m_sFile + ">");
 				// Export never reuses an existing file: both export branches rebuild it from
 				// scratch. Only import (action 1) loads an existing file, and import with no file
-				// fails here with no error code set.
+				// fails here with error -30.
 				if (!File.Exists(m_sFile))
 				{
 					if (m_iAction == 2)

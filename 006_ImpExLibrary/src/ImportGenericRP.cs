@@ -912,7 +912,7 @@ namespace ImpExLibrary
                 string sExpRPBuild = m_nodeProduct.Attributes["build"].Value;
                 string rpCode = m_nodeProduct.ParentNode.Attributes["name"].Value.Replace("_EXPORT", "");
                 // A build value that is missing or not numeric throws an exception. That case is
-                // reported with the errorCheckRp text rather than errorImport.
+                // reported with -17 and the errorCheckRp text rather than -7.
                 if (int.Parse(Config.GetReportPackBuild(rpCode)) < int.Parse(sExpRPBuild))
                 {
                     LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The Report Pack nodes in the xml file to be imported were created with a newer RP build then the currently installed one. Settings for this RP will not be imported.");
