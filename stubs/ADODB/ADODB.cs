@@ -17,9 +17,9 @@ using NpgsqlTypes;
 namespace ADODB
 {
 	public enum ObjectStateEnum { adStateClosed = 0, adStateOpen = 1 }
-	public enum CursorTypeEnum { adOpenUnspecified = -1, adOpenForwardOnly = 0, adOpenKeyset = 1, adOpenDynamic = 2, adOpenStatic = 3 }
-	public enum LockTypeEnum { adLockUnspecified = -1, adLockReadOnly = 1, adLockPessimistic = 2, adLockOptimistic = 3, adLockBatchOptimistic = 4 }
-	public enum DataTypeEnum { adInteger = 3, adDouble = 5, adDate = 7, adVarWChar = 202 }
+	public enum CursorTypeEnum { adOpenForwardOnly = 0 }
+	public enum LockTypeEnum { adLockReadOnly = 1 }
+	public enum DataTypeEnum { adVarWChar = 202 }
 	public enum ParameterDirectionEnum { adParamInput = 1 }
 
 	public class Connection
@@ -91,10 +91,6 @@ namespace ADODB
 
 	public class Parameter
 	{
-		public string Name;
-		public DataTypeEnum Type;
-		public ParameterDirectionEnum Direction;
-		public int Size;
 		public object Value;
 	}
 
@@ -118,7 +114,7 @@ namespace ADODB
 		public Parameter CreateParameter(string Name = "", DataTypeEnum Type = DataTypeEnum.adVarWChar, ParameterDirectionEnum Direction = ParameterDirectionEnum.adParamInput, int Size = 0, object Value = null)
 		{
 			Parameter p = new Parameter();
-			p.Name = Name; p.Type = Type; p.Direction = Direction; p.Size = Size; p.Value = Value;
+			p.Value = Value;
 			return p;
 		}
 
@@ -200,26 +196,15 @@ namespace ADODB
 		internal string[] m_names = new string[0];
 		internal List<object[]> m_rows = new List<object[]>();
 		internal int m_pos;
-		private bool m_open;
 
-		public int State { get { return m_open ? (int)ObjectStateEnum.adStateOpen : (int)ObjectStateEnum.adStateClosed; } }
 		public bool EOF { get { return m_pos >= m_rows.Count; } }
-		public int RecordCount { get { return m_rows.Count; } }
 		public Fields Fields { get { return new Fields(this); } }
 
-		/// <summary>Source is SQL text run on ActiveConnection, or a Command.</summary>
-		public void Open(object Source, object ActiveConnection, CursorTypeEnum CursorType = CursorTypeEnum.adOpenUnspecified, LockTypeEnum LockType = LockTypeEnum.adLockUnspecified, int Options = -1)
+		/// <summary>Source is a Command, run on its ActiveConnection.</summary>
+		public void Open(object Source, object ActiveConnection, CursorTypeEnum CursorType, LockTypeEnum LockType, int Options)
 		{
-			Command cmd = Source as Command;
-			if (cmd == null)
-			{
-				cmd = new Command();
-				cmd.CommandText = Convert.ToString(Source);
-				cmd.ActiveConnection = ActiveConnection as Connection;
-				if (cmd.ActiveConnection != null)
-					cmd.CommandTimeout = cmd.ActiveConnection.CommandTimeout;
-			}
-			using (DbCommand dbCmd = cmd.Prepare(cmd.ActiveConnection ?? ActiveConnection as Connection))
+			Command cmd = (Command)Source;
+			using (DbCommand dbCmd = cmd.Prepare(cmd.ActiveConnection))
 			using (DbDataReader reader = dbCmd.ExecuteReader())
 			{
 				m_names = new string[reader.FieldCount];
@@ -234,15 +219,12 @@ namespace ADODB
 				}
 			}
 			m_pos = 0;
-			m_open = true;
 		}
 
 		public void MoveNext() { if (!EOF) m_pos++; }
-		public void MoveFirst() { m_pos = 0; }
 
 		public void Close()
 		{
-			m_open = false;
 			m_rows.Clear();
 		}
 	}
