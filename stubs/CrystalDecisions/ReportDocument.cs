@@ -20,15 +20,11 @@ namespace CrystalDecisions.CrystalReports.Engine
 	public class Subreports : IEnumerable
 	{
 		internal List<ReportDocument> m_list = new List<ReportDocument>();
-		public int Count { get { return m_list.Count; } }
-		public ReportDocument this[int index] { get { return m_list[index]; } }
-		public ReportDocument this[string name] { get { return m_list.Find(delegate(ReportDocument d) { return d.Name == name; }); } }
 		public IEnumerator GetEnumerator() { return m_list.GetEnumerator(); }
 	}
 
 	public class ReportDocument : Component
 	{
-		private string m_sFileName = "";
 		private SummaryInfo m_summary = new SummaryInfo();
 		private Subreports m_subreports = new Subreports();
 		internal DataTable m_data;
@@ -37,8 +33,6 @@ namespace CrystalDecisions.CrystalReports.Engine
 		internal Dictionary<string, object> m_paramValues = new Dictionary<string, object>();
 
 		public string Name { get; internal set; }
-		public string FileName { get { return m_sFileName; } }
-		public bool IsLoaded { get { return m_sFileName.Length > 0; } }
 		public SummaryInfo SummaryInfo { get { return m_summary; } }
 		public Subreports Subreports { get { return m_subreports; } }
 
@@ -66,7 +60,6 @@ namespace CrystalDecisions.CrystalReports.Engine
 					m_subreports.m_list.Add(sub);
 				}
 			}
-			m_sFileName = filename;
 			Name = Path.GetFileNameWithoutExtension(sFile);
 		}
 
@@ -115,7 +108,6 @@ namespace CrystalDecisions.CrystalReports.Engine
 
 		public virtual void Close()
 		{
-			m_sFileName = "";
 			m_data = null;
 			m_paramNames.Clear();
 			m_paramValues.Clear();
@@ -131,5 +123,5 @@ namespace CrystalDecisions.CrystalReports.Engine
 
 namespace CrystalDecisions.Shared
 {
-	public enum ExportFormatType { NoFormat = 0, CrystalReport = 1, RichText = 2, WordForWindows = 3, Excel = 4, PortableDocFormat = 5, HTML32 = 6, HTML40 = 7 }
+	public enum ExportFormatType { NoFormat = 0 }
 }
