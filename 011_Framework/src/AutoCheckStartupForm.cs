@@ -9,8 +9,6 @@ namespace Framework
 	/// </summary>
 	public class AutoCheckStartupForm : MessageListForm
 	{
-		private string	m_languageId;
-
 		public AutoCheckStartupForm(ArrayList alBuilds, string sLanguageId)
 		{
 			SetItems(alBuilds);
@@ -20,10 +18,8 @@ namespace Framework
 		/// <summary>The language of the texts: "En", "De", ...</summary>
 		public string LanguageId
 		{
-			get { return m_languageId; }
 			set
 			{
-				m_languageId	= value;
 				ResStrings res	= new ResStrings(true, value);
 				res.SetModule("General");
 				Text			= res.GetString("IDS_MsgBox_Title");

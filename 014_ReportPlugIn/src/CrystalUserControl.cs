@@ -23,7 +23,6 @@ namespace ReportPlugIn
 	public class CrystalUserControl : UserControl
 	{
 		private IPlugin m_owner;
-		private IFramework m_framework;
 		private CrystalReportViewer m_viewer = new CrystalReportViewer();
 		private _CrystalReportDocument m_reportDocument;
 		private string m_sSubReportSQL;
@@ -46,7 +45,6 @@ namespace ReportPlugIn
 		public CrystalUserControl(IPlugin owner, IFramework fw)
 		{
 			m_owner = owner;
-			m_framework = fw;
 			m_viewer.Dock = DockStyle.Fill;
 			Controls.Add(m_viewer);
 		}
