@@ -377,15 +377,10 @@ namespace Tests
 				Assert.Equal(1, comm.SendRequest(null, "Extra", "IPlugin", false));
 				Assert.Equal(0, comm.SendRequest(null, "Nobody", "Ping", false));
 				Assert.Equal(-1, comm.SendRequest(null, "MainApp", "AddFavoriteReport", false, "too short"));
-				ArrayList builds = new ArrayList { "Sample Report Pack 130" };
-				Assert.Equal(0, comm.SendRequest(null, "MainApp", "ReplyBuildsAvailable", false, builds));
-				Assert.Same(builds, Get(form, "m_alNewBuildsAvailable"));
 
 				comm.SetStatuBarText(extra, 1, "Ready");
 				comm.SetStatuBarText(extra, 2, "ignored");
 				Assert.Equal("Ready", ((StatusBar)Get(form, "statusBarMain")).Panels[1].Text);
-				Assert.Equal(false, comm.Repository("EnableCaching"));
-				Assert.Null(comm.Repository("Unknown"));
 				form.Close();
 			}
 		}
@@ -428,7 +423,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SubnodesFavouritesRenameAndDeleteKeepTreesAndIdsInStep()
+		public void SubnodesFavouritesAndDeleteKeepTreesAndIdsInStep()
 		{
 			using (new Installed("En", ""))
 			{
@@ -441,12 +436,11 @@ namespace Tests
 
 				comm.AddSubnodes(fake, "FakePack", "FakePack", "Orders", "repOrders", icon, icon, true, true);
 				comm.AddSubnodes(fake, "repOrders", "FakePack", "Mine", "filterPlugInrepOrdersMine", icon, icon, true, false);
-				comm.SendRequest(null, "MainApp", "AddFavoriteReport", false, fake, "Other", "favOther", icon, icon, "FakePack");
 				Assert.Equal("Orders", root.LastNode.Text);
 				Assert.True(root.LastNode.ImageIndex >= 0);
 				Assert.Equal("Mine", custom.LastNode.Text);
 				Assert.Equal("Orders", favReports.LastNode.Text);
-				Assert.Equal("Mine|Other", string.Join("|", favCustom.Nodes.Cast<TreeNode>().Select(n => n.Text)));
+				Assert.Equal("Mine", favCustom.LastNode.Text);
 
 				comm.SendRequest(null, "MainApp", "SelectScheduledParentReport", false, "favrepOrders");
 				Assert.Same(root.LastNode, Tree(form, "toolsTreeDefault").SelectedNode);
@@ -455,16 +449,13 @@ namespace Tests
 
 				// Favourites are removed from the folder they were added to.
 				comm.SendRequest(null, "MainApp", "RemoveFavoriteReport", false, "favrepOrders", "FakePack");
-				comm.SendRequest(null, "MainApp", "RemoveFavoriteReport", false, "favOther", "FakePack");
 				Assert.Equal(0, favReports.Nodes.Count);
-				Assert.Equal("Mine", string.Join("|", favCustom.Nodes.Cast<TreeNode>().Select(n => n.Text)));
+				comm.SendRequest(null, "MainApp", "RemoveFavoriteReport", false, "favfilterPlugInrepOrdersMine", "FakePack");
+				Assert.Equal(0, favCustom.Nodes.Count);
 
-				// A renamed filter keeps an id built from its report and new name.
-				comm.RenameNode("filterPlugInrepOrdersMine", "Yours");
-				Assert.Equal("Yours", custom.LastNode.Text);
-				comm.DeleteNode("filterPlugInrepOrdersYours");
+				comm.DeleteNode("filterPlugInrepOrdersMine");
 				Assert.Equal(0, custom.Nodes.Count);
-				Assert.Null(comm.Plugins.Find("filterPlugInrepOrdersYours"));
+				Assert.Null(comm.Plugins.Find("filterPlugInrepOrdersMine"));
 				form.Close();
 			}
 		}

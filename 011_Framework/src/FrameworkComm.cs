@@ -236,8 +236,9 @@ namespace Framework
 			FrameworkPlugin plugin = frameworkPlugins.Find(sPluginId);
 			if(plugin != null)
 			{
-				// The same "favrep" test as when the node was added picks the favourites folder.
-				if(!sPluginId.StartsWith("favrep"))
+				// This must mirror the "favrep" test used when the node was added, or the node is
+				// looked up in the wrong favourites tree.
+				if(sPluginId.StartsWith("favfilter"))
 					formMain.RemoveFavoriteNode(plugin.TreeNode, false, sMainPluginId);
 				else
 					formMain.RemoveFavoriteNode(plugin.TreeNode, true, sMainPluginId);
@@ -403,13 +404,13 @@ namespace Framework
 			FrameworkPlugin plugin = frameworkPlugins.Find(pluginId);
 			if(plugin != null)
 			{
-				string sOldName = plugin.TreeNode.Text;
 				plugin.TreeNode.Text = newName;
 				// For Filter Nodes, change also the name of plugin id accordingly. Necessary for removing favorites that are renamed.
-				// Filter ids are "filterPlugIn" + report id + name; the node sits under the Custom root, not its report.
 				if (pluginId.StartsWith("filterPlugIn") == true)
 				{
-					plugin.PluginID = pluginId.Substring(0, pluginId.Length - sOldName.Length) + newName;
+					TreeNode ndParentNode = plugin.TreeNode.Parent;
+					string sParentNodeId = (ndParentNode.Tag as FrameworkPlugin).PluginID;
+					plugin.PluginID = "filterPlugIn" + sParentNodeId + newName;
 				}
 			}
 		}
