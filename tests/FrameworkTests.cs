@@ -413,8 +413,8 @@ namespace Tests
 				FrameworkComm comm = (FrameworkComm)Get(form, "frameworkComm");
 				ShowPane(form, "paneCustomReports");
 				Tree(form, "toolsTreeCustom").SelectedNode = comm.Plugins.Find("filterPlugInrepPlugInOrdersBig").TreeNode;
-				// The custom report's "Based on" link, as GeneralInfo sends it (ids lower-cased).
-				comm.SendRequest(null, "repplugInorders", "Select", true);
+				// The custom report's page, its "Based on" link clicked.
+				Call(form.panelPlugin.Controls[0], "webBrowser_Navigating", null, new WebBrowserNavigatingEventArgs(new Uri("http://link_id_repPlugInOrders/"), ""));
 				Assert.Same(Get(form, "paneDefaultReports"), ((TD.Eyefinder.NavigationBar)Get(form, "barReports")).SelectedPane);
 				Assert.Equal("Orders", Tree(form, "toolsTreeDefault").SelectedNode.Text);
 				Assert.Contains("<h1>Orders</h1>", File.ReadAllText(Home.Path("ReportPacks/Sample/Templates/ReportInfo.html")));

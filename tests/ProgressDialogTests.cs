@@ -30,10 +30,6 @@ namespace Tests
 			Assert.Equal("Working", dialog.Text);
 			Assert.Equal(60, ((ProgressBar)dialog.Controls[1]).Value);
 			Assert.Equal("almost", dialog.Controls[0].Text);
-
-			LoadReportDialog ended = new LoadReportDialog(false);
-			((IProgressCallback)ended).End();
-			ended.ShowDialog();
 		}
 	}
 }

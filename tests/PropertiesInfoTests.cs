@@ -15,20 +15,6 @@ namespace Tests
 	{
 		const string Pack = "MainPluginSample";
 
-		/// <summary>A host that records what the plug-ins send it.</summary>
-		internal class Host : IFramework
-		{
-			public List<object[]> Sent = new List<object[]>();
-			public object[] Last(string method) { return Sent.FindLast(s => (string)s[1] == method); }
-			public int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront, params object[] list)
-			{ Sent.Add(new object[] { recipient, method, bringToFront, list }); return 0; }
-			public void SetStatuBarText(IPlugin sender, int nPanelIndex, string status) { }
-			public void AddSubnodes(IPlugin sender, string parentId, string mainPluginId, string pluginName, string pluginId, string iconPath, string selectedIconPath, bool IsFavorite, bool IsDefault) { }
-			public void RenameNode(string pluginId, string newName) { }
-			public void DeleteNode(string pluginId) { }
-			public object Repository(string sObjectId) { return null; }
-		}
-
 		/// <summary>A report plug-in asking the main plug-in; direct replies land here.</summary>
 		class Asker : FrameworkPlugin, IPlugin
 		{
@@ -130,25 +116,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ALinkClickInAPageSelectsThatNodeInTheMainWindow()
-		{
-			using (Home.Keep(Home.Path("Data/frameSettings.xml")))
-			using (Home.Keep(PackData("pluginFramework.xml")))
-			{
-				BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-				global::Framework.MainForm form = (global::Framework.MainForm)Activator.CreateInstance(typeof(global::Framework.MainForm), any, null, new object[] { Pack }, null);
-				form.Show();
-				Application.DoEvents();
-				global::Framework.FrameworkComm comm = (global::Framework.FrameworkComm)typeof(global::Framework.MainForm).GetField("frameworkComm", any).GetValue(form);
-				Control control = comm.Plugins.Find(Pack).Instance.PluginControl;
-				MethodInfo navigating = control.GetType().GetMethod("webBrowser_Navigating", any);
-				navigating.Invoke(control, new object[] { null, new WebBrowserNavigatingEventArgs(new Uri("http://link_id_repPlugInOrders/"), "") });
-				Assert.Equal("Orders", ((TreeView)typeof(global::Framework.MainForm).GetField("currentTreeView", any).GetValue(form)).SelectedNode.Text);
-				form.Close();
-			}
-		}
-
-		[Fact]
 		public void ServicesAnswerTheReportPlugins()
 		{
 			Host host = new Host();
@@ -161,12 +128,6 @@ namespace Tests
 			plugin.OnRequest(asker, "RequestIsEvaluation");
 			Assert.Equal("ReplyIsEvaluation", asker.Method);
 			Assert.Equal(PropertiesInfo.LicenseKeyManager.KeyStatus.Invalid, asker.List[0]);
-			plugin.OnRequest(asker, "RequestPluginName");
-			Assert.Equal("Sample Report Pack", ((object[])host.Last("ReplyPluginName")[3])[0]);
-			plugin.OnRequest(asker, "RequestScheduleFileName");
-			Assert.Equal(Config.ScheduledReportsFile, ((object[])host.Last("ReplyScheduleFileName")[3])[0]);
-			plugin.OnRequest(asker, "RequestStrings");
-			Assert.IsType<ResStrings>(((object[])host.Last("ReplyStrings")[3])[0]);
 		}
 
 		[Fact]

@@ -16,32 +16,6 @@ namespace Tests
 	/// </summary>
 	public class ReportsTests
 	{
-		/// <summary>The host's side: routes requests to the loaded plug-ins and records the tree.</summary>
-		class Host : IFramework
-		{
-			public Dictionary<string, IPlugin> Plugins = new Dictionary<string, IPlugin>();
-			public List<string> Nodes = new List<string>();
-			public List<string> MainApp = new List<string>();
-			public bool Caching;
-
-			public int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront = false, params object[] list)
-			{
-				if (recipient == "MainApp")
-					MainApp.Add(method);
-				else if (Plugins.ContainsKey(recipient))
-					return Plugins[recipient].OnRequest(sender, method, list);
-				return 0;
-			}
-			public void SetStatuBarText(IPlugin sender, int nPanelIndex, string status) { }
-			public void AddSubnodes(IPlugin sender, string parentId, string mainPluginId, string pluginName, string pluginId, string iconPath, string selectedIconPath, bool IsFavorite, bool IsDefault)
-			{
-				Nodes.Add(parentId + "/" + pluginId + ":" + pluginName + (IsFavorite ? " fav" : "") + (IsDefault ? " default" : ""));
-			}
-			public void RenameNode(string pluginId, string newName) { }
-			public void DeleteNode(string pluginId) { }
-			public object Repository(string sObjectId) { return sObjectId == "EnableCaching" ? (object)Caching : null; }
-		}
-
 		Host m_host = new Host();
 		IPlugin m_main = new PropertiesInfo.PropertiesInfoPlugin();
 		IPlugin m_reports;
@@ -110,7 +84,7 @@ namespace Tests
 				"appSampleReports/repPlugInCustomers:Customers default",
 				"appSampleReports/repPlugInOrders:Orders fav",
 				"repPlugInOrders/filterPlugInrepPlugInOrdersBig:Big orders" }, m_host.Nodes);
-			Assert.Equal(new[] { "BeginUpdateDefault", "EndUpdateDefault" }, m_host.MainApp);
+			Assert.Equal(new[] { "MainApp BeginUpdateDefault ", "MainApp EndUpdateDefault " }, m_host.Lines.FindAll(l => l.StartsWith("MainApp")));
 		}
 		[Fact]
 		public void GenerateShowsTheReportsRowsAndTheCustomReportsWithItsFilter()
@@ -118,14 +92,14 @@ namespace Tests
 			DataGridView rows = Rows(Generate("favrepPlugInOrders"));
 			Assert.Equal(4, rows.RowCount);
 			Assert.Equal("Bottom Dollar", rows[1, 1].Value);
-			Assert.Contains("RefreshNode", m_host.MainApp);
+			Assert.NotNull(m_host.Last("RefreshNode"));
 
 			rows = Rows(Generate("filterPlugInrepPlugInOrdersBig"));
 			Assert.Equal(2, rows.RowCount);
 			Assert.Equal(new object[] { 11L, 12L }, new[] { rows[0, 0].Value, rows[0, 1].Value });
 			Assert.Contains("ReportTitle: Big orders", ((ReportPlugIn.CrystalUserControl)m_reports.PluginControl).Viewer.HeaderText);
 		}
-			[Fact]
+		[Fact]
 		public void CachingKeepsGeneratedReportsAndOffKeepsOnlyTheLast()
 		{
 			m_host.Caching = true;
@@ -170,7 +144,7 @@ namespace Tests
 			m_host.SendRequest(null, "appSampleReports", "SetItemId", false, "repPlugInOrders");
 			List<string> shown = CloseMessageBoxes(() => m_reports.ContextMenuActions.Find("Rename").DoAction());
 			Assert.Equal(new[] { "Invalid licence key: Sample Report Pack is not licensed. Enter a valid licence key to use this feature." }, shown);
-			Assert.DoesNotContain("RenameNode", m_host.MainApp);
+			Assert.Null(m_host.Last("RenameNode"));
 			Assert.Equal(config, System.IO.File.ReadAllText(Home.Path("ReportPacks/Sample/Data/pluginConfig.xml")));
 		}
 	}

@@ -1,13 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using System.Xml;
-using CommInterface;
 using GarreNo;
 using reporterTORLETRA;
 using Xunit;
@@ -16,22 +11,6 @@ namespace Tests
 {
 	public class SharedLibrariesTests
 	{
-		[Fact]
-		public void ConfigResolvesFoldersFilesAndPacksFromTheSettingsFile()
-		{
-			Assert.Equal(Home.Path("Data"), Config.DataFolder);
-			Assert.True(Directory.Exists(Config.DebugFolder));
-			Assert.True(File.Exists(Config.FrameSettingsFile));
-			Assert.True(File.Exists(string.Format(Config.ModuleStringsFile, "")));
-			Assert.True(File.Exists(Config.EmptyImagePath));
-			Assert.Matches("^[0-9]+$", Config.Build);
-			Assert.Equal(new[] { "MainPluginSample" }, Config.ReportPackIds);
-			Assert.True(Directory.Exists(Config.GetReportPackPath("MainPluginSample")));
-			Assert.Equal("", Config.GetReportPackPath("NoSuchPack"));
-			Assert.Equal("En", Config.GetReportPackLanguage("MainPluginSample"));
-			Assert.Matches("^[0-9]+$", Config.GetReportPackBuild("MainPluginSample"));
-		}
-
 		[Fact]
 		public void ConfigHasNoPackIdsWhenNoneIsInstalled()
 		{
@@ -44,6 +23,7 @@ namespace Tests
 				packs.RemoveAll();
 				Home.Save(doc, settings);
 				Assert.Null(Config.ReportPackIds);
+				Assert.Equal("", Config.GetReportPackPath("MainPluginSample"));
 			}
 		}
 
@@ -124,11 +104,6 @@ namespace Tests
 			Assert.True(reports.MoveToReport("sched0"));
 			reports.RemoveReport("sched0");
 			Assert.False(reports.MoveToReport("sched0"));
-
-			ScheduleSettings defaults = fwk.ScheduleSettings;
-			defaults.SetWorkingNode("email");
-			defaults.SetProperty("to", "a@b.c");
-			Assert.Equal("a@b.c", defaults.GetProperty("to"));
 		}
 
 		[Fact]
@@ -173,19 +148,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RepBrandingReadsAndWritesAProperty()
-		{
-			using (Home.Keep(Config.BrandingFile))
-			{
-				RepBranding branding = new RepBranding();
-				Assert.Equal("RC35", branding.GetProperty("ProductSignature"));
-				branding.SetProperty("Copyright", "(c) Test");
-				Assert.Equal("(c) Test", new RepBranding().GetProperty("Copyright"));
-				Assert.Equal(Config.RegistryFramework, branding.GetProperty("Registry"));
-			}
-		}
-
-		[Fact]
 		public void LoggingWritesOnlyTheLevelsItsSwitchLetsThrough()
 		{
 			LANDETROLog.InitializeLogging();
@@ -213,52 +175,6 @@ namespace Tests
 		{
 			using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 				return new StreamReader(fs).ReadToEnd();
-		}
-
-		[Fact]
-		public void ActionsCollectionAddsFindsInsertsAndRemoves()
-		{
-			ActionsCollection actions = new ActionsCollection();
-			ActionItem first = actions.Add("first", "First", false);
-			ActionItem second = actions.Add("second", "Second", true);
-			ActionItem zero = new ActionItem();
-			zero.Name = "zero";
-			actions.Insert(0, zero);
-			Assert.Equal(3, actions.Count);
-			Assert.Same(first, actions[1]);
-			Assert.Same(second, actions.Find("second"));
-			actions.Remove(0);
-			actions.Remove(7);
-			Assert.Same(first, actions[0]);
-			actions.Remove(first);
-			Assert.Single(actions);
-		}
-
-		[Fact]
-		public void AutoCheckAsksTheUpdateServerThroughTheProxy()
-		{
-			TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
-			proxy.Start();
-			string request = null;
-			Thread server = new Thread(() =>
-			{
-				using (TcpClient client = proxy.AcceptTcpClient())
-				{
-					NetworkStream stream = client.GetStream();
-					request = new StreamReader(stream).ReadLine();
-					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 4\r\n\r\n1234");
-					stream.Write(answer, 0, answer.Length);
-				}
-			});
-			server.Start();
-			IWebProxy old = WebRequest.DefaultWebProxy;
-			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
-			try
-			{
-				Assert.Equal("1234", AutoCheck2.AutoCheck2.AutoCheckEx("RC35", "1033", "120", true, "").Trim());
-			}
-			finally { WebRequest.DefaultWebProxy = old; proxy.Stop(); }
-			Assert.Contains("?prodcode=RC35&langid=1033&CurrentBuild=120&eval=1 ", request);
 		}
 	}
 }

@@ -37,7 +37,7 @@ namespace Tests
 		{
 			using (Home.Keep(Dta))
 			{
-				IPlugin plugin = PropertiesInfoTests.Start(new PropertiesInfoTests.Host());
+				IPlugin plugin = PropertiesInfoTests.Start(new Host());
 				List<string> messages = new List<string>();
 				string[] servers = null, databases = null;
 				PropertiesInfoTests.Drive(form =>

@@ -30,13 +30,13 @@ namespace Tests
 			{
 				Assert.Equal(1, plugin.OnRequest(null, "CheckOnStartup", new string[] { "MainPluginSample" }));
 				plugin.OnRequest(null, "RequestBuildsAvailable");
-				Assert.Equal("Sample Report Pack: build 130 is available (installed: 100)", Assert.Single(host.Builds));
+				Assert.Equal("Sample Report Pack: build 130 is available (installed: 100)", Assert.Single(Builds(host)));
 			}
 			using (new Proxy("RC35", "120", "RCSAMPLE", "100"))
 			{
 				Assert.Equal(0, plugin.OnRequest(null, "CheckOnStartup", new string[] { "MainPluginSample" }));
 				plugin.OnRequest(null, "RequestBuildsAvailable");
-				Assert.Empty(host.Builds);
+				Assert.Empty(Builds(host));
 			}
 		}
 
@@ -76,6 +76,11 @@ namespace Tests
 			Assert.Equal(new uint[] { 120, 0, 0 }, data[1]);
 		}
 
+		static ArrayList Builds(Host host)
+		{
+			return (ArrayList)((object[])host.Last("ReplyBuildsAvailable")[3])[0];
+		}
+
 		static IPlugin Load(IFramework host)
 		{
 			IPlugin plugin = new VersionInfo();
@@ -84,23 +89,6 @@ namespace Tests
 			plugin.Initialize();
 			plugin.OnRequest(null, "SetLanguageId", "En");
 			return plugin;
-		}
-
-		/// <summary>Keeps what the plug-in sends to the host.</summary>
-		class Host : IFramework
-		{
-			public ArrayList Builds;
-			public int SendRequest(IPlugin sender, string recipient, string method, bool bringToFront, params object[] list)
-			{
-				if (recipient == "MainApp" && method == "ReplyBuildsAvailable")
-					Builds = (ArrayList)list[0];
-				return 0;
-			}
-			public void SetStatuBarText(IPlugin sender, int nPanelIndex, string status) { }
-			public void AddSubnodes(IPlugin sender, string parentId, string mainPluginId, string pluginName, string pluginId, string iconPath, string selectedIconPath, bool IsFavorite, bool IsDefault) { }
-			public void RenameNode(string pluginId, string newName) { }
-			public void DeleteNode(string pluginId) { }
-			public object Repository(string sObjectId) { return null; }
 		}
 
 		/// <summary>The web proxy while it lives: answers each product's latest build and keeps the request lines.</summary>
