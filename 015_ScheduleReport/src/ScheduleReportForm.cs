@@ -706,7 +706,7 @@ namespace ScheduleReport
 		{
 			subMenuOpened = true;
 			menuType = "Enable";
-			// The action itself runs in WorkerThread. subMenuOpened stays set until that action's
+			// The action runs once WorkerThread holds the lock. subMenuOpened stays set until that action's
 			// finally clears it, which keeps outside reloads away meanwhile.
 			m_LoadReportDialog = new LoadReportDialog(true);
 			try
@@ -737,7 +737,7 @@ namespace ScheduleReport
 		{
 			// Runs on its own foreground thread while the modal progress dialog blocks the UI
 			// thread. menuType, set by the click handler that started it, decides which action
-			// runs once the shared lock is held.
+			// RunAction runs once the shared lock is held.
 			mut = new MutexClass();
 			
 			IProgressCallback callback=m_LoadReportDialog;
@@ -807,6 +807,13 @@ namespace ScheduleReport
 				if (callback != null)
 					callback.End();
 			}
+			// The reload and the action change the list, so they run on the form's thread, which
+			// paints it; only the wait for the mutex above runs on this one.
+			Invoke(new MethodInvoker(RunAction));
+		}
+
+		private void RunAction()
+		{
 			// forceLoad is needed here because the click handler left subMenuOpened set, which
 			// would otherwise make this reload return at once.
 			LoadScheduledReports(null, true, true);//update
