@@ -161,6 +161,7 @@ namespace Tests
 				WaitIdle(view);
 				double due = Convert.ToDouble(Attr("sched0", "date"), System.Globalization.CultureInfo.GetCultureInfo("en-US"));
 				Assert.InRange(DateTime.Now - DateTime.FromOADate(due), TimeSpan.Zero, TimeSpan.FromMinutes(1));
+				Assert.Equal(DateTime.FromOADate(due).ToString(), list.SelectedItems[0].SubItems[4].Text);
 
 				// Delete asks first; the answer Yes removes the schedule and its filter.
 				Select(list, "sched1");

@@ -1057,10 +1057,10 @@ namespace ScheduleReport
 						// loading parses.
 						settings.SetProperty("date", smallDate.ToOADate().ToString(culture));
 						settings.SaveConfigFile(m_strConfigFile);
+						SetListViewData(settings);
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Generating scheduled report now, " +
 							"data updated successfully to xml file:" + m_strConfigFile);
 						subMenuOpened = false;
-						listViewReports.Refresh();
 					}
 				}
 			} 
