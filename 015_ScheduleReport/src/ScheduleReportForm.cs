@@ -612,9 +612,9 @@ namespace ScheduleReport
 			// menu is up.
 			contextMenuOpened = true;
 			if (e != null)
-				contextMenu.Show(this, new System.Drawing.Point(e.X, e.Y));
+				contextMenu.Show(listViewReports, new System.Drawing.Point(e.X, e.Y));
 			else if (listViewReports.SelectedItems.Count > 0)
-				contextMenu.Show(this, new Point(listViewReports.SelectedItems[0].Bounds.Left+10, (listViewReports.SelectedItems[0].Bounds.Top+listViewReports.SelectedItems[0].Bounds.Bottom)/2));
+				contextMenu.Show(listViewReports, new Point(listViewReports.SelectedItems[0].Bounds.Left+10, (listViewReports.SelectedItems[0].Bounds.Top+listViewReports.SelectedItems[0].Bounds.Bottom)/2));
 			contextMenuOpened = false;
 		}
 
