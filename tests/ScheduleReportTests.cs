@@ -326,23 +326,26 @@ namespace Tests
 					IPlugin report = Create(Home.Path("ReportPacks/Sample/SampleReports.dll"), "appSampleReports");
 					ResStrings strings = new ResStrings(Config.ModuleStringsFile);
 					strings.SetModule("Scheduler");
-					object[] request = { "sched0", Config.ScheduledReportsFile, "", main, strings, pack.PluginDataFile, pack.PluginConfigFile };
-					report.OnRequest(null, "SetItemId", "sched0");
+					object[] request = { "sched2", Config.ScheduledReportsFile, "", main, strings, pack.PluginDataFile, pack.PluginConfigFile };
+					report.OnRequest(null, "SetItemId", "sched2");
 					Assert.Equal(0, report.OnRequest(null, "GenerateScheduledReport", request));
 					PropertyInfo messages = report.GetType().GetProperty("SchedulingActivityMessages");
 					string file = messages.GetValue(report).ToString().Split('?')[2].TrimEnd('+');
-					Assert.Contains("Alfreds", File.ReadAllText(file));
+					// the schedule's own filter: its title and minimum amount (100), not the report's
+					Assert.Contains("ReportTitle: Monthly orders", File.ReadAllText(file));
+					Assert.Contains("Bottom Dollar", File.ReadAllText(file));
+					Assert.DoesNotContain("Alfreds", File.ReadAllText(file));
 					File.Delete(file);
 					string eml = File.ReadAllText(Directory.GetFiles(mail, "*.eml")[0]);
 					Assert.Contains("To: reports@localhost", eml);
-					Assert.Contains("Subject: Scheduled report: Daily customers", eml);
+					Assert.Contains("Subject: Scheduled report: Monthly orders", eml);
 					Assert.Contains("filename=\"" + Path.GetFileName(file) + "\"", eml);
 
 					sink.Kill();
 					sink.WaitForExit();
 					Assert.Equal(-1, report.OnRequest(null, "GenerateScheduledReport", request));
 					Assert.Contains("?error?There was a problem sending the report.", messages.GetValue(report).ToString());
-					foreach (string saved in Directory.GetFiles(Path.GetDirectoryName(file), "Daily customers_*"))
+					foreach (string saved in Directory.GetFiles(Path.GetDirectoryName(file), "Monthly orders_*"))
 						File.Delete(saved);
 				}
 			}

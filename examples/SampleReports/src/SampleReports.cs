@@ -98,7 +98,7 @@ namespace SampleReports
 
 		public string[,] GetParametersValues(ScheduleSettings schedSettings, string sRunCondition, Filter filter)
 		{
-			return GetParametersValues(filter, sRunCondition);
+			return GetParametersValues(ScheduleFilter(schedSettings, filter), sRunCondition);
 		}
 
 		/// <summary>The query's condition: the minimum order amount.</summary>
@@ -110,7 +110,17 @@ namespace SampleReports
 
 		public string[] GetDataParam(AppPlugIn p_appPlugIn, ScheduleSettings p_schedSettings, string p_sConnectionString, string p_sDatabaseType, Filter filter)
 		{
-			return GetDataParam(p_appPlugIn, filter);
+			return GetDataParam(p_appPlugIn, ScheduleFilter(p_schedSettings, filter));
+		}
+
+		/// <summary>The schedule's own filter (filterPlugIn + report id + schedule id) when the pack's data has one, else the given one.</summary>
+		private Filter ScheduleFilter(ScheduleSettings schedSettings, Filter filter)
+		{
+			string sFilterId = "filterPlugIn" + schedSettings.GetProperty("reportid") + schedSettings.GetProperty("id");
+			FilterFramework data = new Framework(new PluginConfig("MainPluginSample").PluginDataFile).LNSSData;
+			data.MoveToTool(sFilterId);
+			Filter own = data.FindFilter(sFilterId);
+			return own != null ? own : filter;
 		}
 
 		public void ProcessMessage(string p_strMessage, params object[] list)
