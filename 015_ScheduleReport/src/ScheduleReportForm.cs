@@ -422,12 +422,11 @@ namespace ScheduleReport
 								double dLastDate = System.Convert.ToDouble(strLastDate, culture.NumberFormat);
 								LVI.SubItems.Add(System.DateTime.FromOADate(dLastDate).ToString(culture.NumberFormat));
 							}
-							// Like lastgenerated, a schedule without "date" shows an empty cell.
-							string strDate = settings.GetProperty("date");
-							if (strDate == null || strDate.Length == 0)
-								LVI.SubItems.Add("");
-							else
-								LVI.SubItems.Add(System.DateTime.FromOADate(System.Convert.ToDouble(strDate, culture)).ToString(culture.NumberFormat));
+							// Unlike lastgenerated, "date" has no empty check. A missing (null)
+							// value converts to 0 and shows as 30 Dec 1899, and an empty string
+							// throws.
+							double dDate = System.Convert.ToDouble(settings.GetProperty("date"),culture);
+							LVI.SubItems.Add(System.DateTime.FromOADate(dDate).ToString(culture.NumberFormat));
 							LVI.SubItems.Add(settings.GetProperty("description"));
 							LVI.SubItems.Add(settings.GetProperty("applicationname"));
                             // The Tag carries the scheduled report id, and every lookup into
@@ -1067,7 +1066,6 @@ namespace ScheduleReport
 			catch (Exception ex)
 			{
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
-				subMenuOpened = false;
 			}
 			finally
 			{

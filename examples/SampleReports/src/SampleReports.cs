@@ -35,7 +35,10 @@ namespace SampleReports
 			get { return GetPluginControl(); }
 		}
 
-		/// <summary>The strings are asked for once the host has set the framework.</summary>
+		/// <summary>
+		/// The strings are asked for once the host has set the framework; this also sets the
+		/// pack-language strings that LoadReport uses, even when the main plug-in's reply is lost.
+		/// </summary>
 		public void Initialize()
 		{
 			ResStrings res = Strings;
