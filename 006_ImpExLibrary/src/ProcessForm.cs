@@ -75,6 +75,9 @@ namespace ImpExLibrary
 			Controls.AddRange(new Control[] { m_lblMessage, m_lblSubMessage, m_tvSteps, m_lblDetails, m_lblWarning, m_lblMain, m_btnClose });
 		}
 
+		// the thread that made the form, which shows it
+		private System.Threading.Thread m_owner = System.Threading.Thread.CurrentThread;
+
 		/// <summary>Runs on the form's thread; kept until the window exists.</summary>
 		private void Run(MethodInvoker action)
 		{
@@ -86,7 +89,8 @@ namespace ImpExLibrary
 					return;
 				}
 			}
-			if (InvokeRequired)
+			// Mono reports InvokeRequired false for a moment after the handle exists
+			if (System.Threading.Thread.CurrentThread != m_owner)
 				BeginInvoke(action);
 			else
 				action();
