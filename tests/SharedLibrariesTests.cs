@@ -117,6 +117,36 @@ namespace Tests
 			Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=x.mdb", new PluginSettings(null, file).ConnectionString);
 		}
 
+		const string HelperXml = "<Configuration><Tools><tool /><tool toolId='rep1' /><tool toolId='rep2'><filter><tabGeneral reportTitle='Report 2' /><tabOther /></filter></tool></Tools></Configuration>";
+
+		[Fact]
+		public void XmlFileHelperKeepsItsCursorOnTheNodeItFindsMovesToEditsAndSaves()
+		{
+			string file = Home.Temp("data.xml", HelperXml);
+			XmlFileHelper helper = new XmlFileHelper();
+			Assert.True(helper.LoadFile(file) && helper.SetParentNode("Configuration/Tools"));
+			// The first tool has no toolId; the finds pass over it and leave the index one past the node found.
+			Assert.NotNull(helper.GetNodeWithAttribute("toolId", "rep2"));
+			Assert.True(helper.FindNodeWithAttribute("toolId", "rep1") && helper.MoveNextChildNode());
+			Assert.Equal("rep2", helper.GetAttribute("toolId"));
+			Assert.True(helper.MovePreviousChildNode() && helper.MovePreviousChildNode() && helper.MoveNextChildNode());
+			Assert.Equal("rep1", helper.GetAttribute("toolId"));
+
+			// As the rename does: the second same-named tool, its first child, and its tabGeneral, still current after saving.
+			Assert.True(helper.MoveNextChildNode() && helper.SetCurrentNodeAsParent());
+			Assert.True(helper.MoveNextChildNode() && helper.SetCurrentNodeAsParent());
+			Assert.True(helper.MoveNextChildNode() && helper.SetAttribute("reportTitle", "Renamed") && helper.SaveFile());
+			Assert.Equal("tabGeneral", helper.CurrentNode.Name);
+
+			// Deletes, appends and replaces all act on that same parent.
+			Assert.True(helper.MoveNextChildNode() && helper.DeleteNode());
+			Assert.True(helper.AppendNode(helper.CreateNode("tabA")) && helper.AppendNode(helper.CreateNode("tabB")) && helper.SaveFile());
+			Assert.True(helper.ReplaceNode(helper.CreateNode("tabR")) && helper.AppendNode(helper.CreateNode("tabC")) && helper.SaveFile());
+			XmlDocument saved = new XmlDocument();
+			saved.Load(file);
+			Assert.Equal(HelperXml.Replace("'", "\"").Replace("Report 2", "Renamed").Replace("<tabOther />", "<tabR /><tabB /><tabC />"), saved.OuterXml);
+		}
+
 		[Fact]
 		public void ResStringsGivesModuleStringsForALanguage()
 		{

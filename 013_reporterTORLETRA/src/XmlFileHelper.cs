@@ -124,10 +124,11 @@ namespace reporterTORLETRA
             {
                 string sXPath = m_sParentXPath;
 
-                // This builds the new path from the parent path and the current node's name. When
-                // siblings share a name, it selects the first of them, not necessarily the current
-                // node.
-                if (SetParentNode(sXPath + "/" + m_currentNode.Name) == true)
+                // This builds the new path from the parent path and the current node's name, with
+                // its position among the siblings that share that name, so it selects the current
+                // node itself.
+                int iPosition = m_currentNode.SelectNodes("preceding-sibling::" + m_currentNode.Name).Count + 1;
+                if (SetParentNode(sXPath + "/" + m_currentNode.Name + "[" + iPosition + "]") == true)
                 {
                     m_iIndex = 0;
                     return true;
@@ -186,7 +187,7 @@ namespace reporterTORLETRA
         /// <summary>
         /// MoveNextChildNode leaves the index one past the current node, so stepping back by 2
         /// lands on the previous node. For example, after reading nodes 0 and 1 the index is 2, and
-        /// going back gives node 0.
+        /// going back gives node 0 and leaves the index at 1, one past it again.
         /// </summary>
         public bool MovePreviousChildNode()
         {
@@ -195,7 +196,7 @@ namespace reporterTORLETRA
                 if (m_iIndex-2 < 0) return false;
 
                 m_iIndex -= 2;
-                m_currentNode   = m_nodes[m_iIndex];
+                m_currentNode   = m_nodes[m_iIndex++];
                 return true;
             }
             catch(Exception)
@@ -266,9 +267,8 @@ namespace reporterTORLETRA
             {
                 for (int i = 0; i < m_iChildNodesCount; i++)
                 {
-                    // A child without this attribute throws, which ends the whole search with null
-                    // even if a later child would match.
-                    if (m_nodes[i].Attributes[sAttribute].Value == sValue)
+                    // A child without this attribute is passed over.
+                    if (m_nodes[i].Attributes[sAttribute] != null && m_nodes[i].Attributes[sAttribute].Value == sValue)
                         return m_nodes[i];
                 }
                 return null; // not found
@@ -285,12 +285,11 @@ namespace reporterTORLETRA
             {
                 for (int i = 0; i < m_iChildNodesCount; i++)
                 {
-                    if (m_nodes[i].Attributes[sAttribute].Value == sValue)
+                    if (m_nodes[i].Attributes[sAttribute] != null && m_nodes[i].Attributes[sAttribute].Value == sValue)
                     {
                         m_currentNode   = m_nodes[i];
-                        // Unlike MoveNextChildNode, this leaves the index on the found node rather
-                        // than after it.
-                        m_iIndex        = i;
+                        // As MoveNextChildNode does, this leaves the index one past the found node.
+                        m_iIndex        = i + 1;
                         return true; 
                     }
                 }
@@ -374,9 +373,8 @@ namespace reporterTORLETRA
         {
             try
             {
-                // AppendChild returns the appended node, so after this call the parent field
-                // points at the new child, not at the original parent.
-                m_parentNode = m_parentNode.AppendChild(newNode);
+                // The parent stays the same, so further nodes are appended beside this one.
+                m_parentNode.AppendChild(newNode);
                 return true;
             }
             catch(Exception)
@@ -389,10 +387,8 @@ namespace reporterTORLETRA
         {
             try
             {
-                // RemoveChild returns the removed node, so the parent field then holds a detached
-                // node. Later appends or deletes act on that node until SetParentNode is called
-                // again.
-                m_parentNode = m_parentNode.RemoveChild(m_currentNode);
+                // The parent stays the same, so later appends or deletes still act on it.
+                m_parentNode.RemoveChild(m_currentNode);
                 return true;
             }
             catch(Exception)
@@ -410,7 +406,7 @@ namespace reporterTORLETRA
         {
             try
             {
-                m_parentNode = m_parentNode.ReplaceChild(newNode, m_currentNode);
+                m_parentNode.ReplaceChild(newNode, m_currentNode);
                 return true;
             }
             catch(Exception)
@@ -434,12 +430,13 @@ namespace reporterTORLETRA
                 // in the cursor.
                 if (SetParentNode(m_sParentXPath) == false) return false;
 
-                // After deleting the last child, the index is pulled back to the new last node. If
-                // no children remain, the index becomes -1 and the next line throws, so the method
-                // returns false after the file has already been saved.
-                if (m_iIndex >= m_iChildNodesCount)
+                // The index stays one past the current node. After deleting the last child, it is
+                // pulled back to the new last node. An index of 0 (no child read yet, or none left)
+                // leaves the current node as it was.
+                if (m_iIndex > m_iChildNodesCount)
                     m_iIndex--;
-                m_currentNode = m_nodes[m_iIndex];
+                if (m_iIndex > 0)
+                    m_currentNode = m_nodes[m_iIndex - 1];
 
                 return true;
             }
