@@ -92,7 +92,11 @@ namespace Tests
 			reports.SetProperty("name", "B");
 			reports.SetEncryptProperty("password", "secret");
 			Assert.NotEqual("secret", reports.GetProperty("password"));
+			reports.createRPSettingsNode("pack1");
 			reports.SaveConfigFile(file);
+			XmlDocument saved = new XmlDocument();
+			saved.Load(file);
+			Assert.Equal("<email isUsed=\"1\" /><folder isUsed=\"1\" />", saved.SelectSingleNode("//ReportPack[@id='pack1']").InnerXml);
 
 			reports = new reporterTORLETRA.Framework(file).ScheduleReports;
 			Assert.True(reports.MoveFirstReport());

@@ -165,7 +165,7 @@ namespace reporterTORLETRA
 			node.AppendChild( subNode );
 
 			subNode = m_xmlDoc.CreateNode( "element", "folder", "" );
-			subNode.Attributes.Append( attr );
+			subNode.Attributes.Append( (XmlAttribute)attr.Clone() );
 			node.AppendChild( subNode );
 
 			m_xmlRoot.AppendChild( node );
