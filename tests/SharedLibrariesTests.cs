@@ -119,6 +119,15 @@ namespace Tests
 			writer.SaveConnectionString();
 			Assert.DoesNotContain("Jet", File.ReadAllText(file));
 			Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=x.mdb", new PluginSettings(null, file).ConnectionString);
+
+			// The create prefixes encrypt a plain file in place.
+			string plain = Home.Temp("plain.dta", "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=y.mdb");
+			Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=y.mdb", new PluginSettings(null, "CCSF|" + plain).ConnectionString);
+			Assert.DoesNotContain("Jet", File.ReadAllText(plain));
+			Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=y.mdb", new PluginSettings(null, plain).ConnectionString);
+			string settings = Home.Temp("settings.dta", "<ReportPackConfiguration><Settings><param1>7</param1><param4>1</param4></Settings></ReportPackConfiguration>");
+			Assert.Equal(7, new PluginSettings("CSDF|" + settings, null).ProductId);
+			Assert.Equal(1, new PluginSettings(settings, null).EditDatabaseName);
 		}
 
 		const string HelperXml = "<Configuration><Tools><tool /><tool toolId='rep1' /><tool toolId='rep2'><filter><tabGeneral reportTitle='Report 2' /><tabOther /></filter></tool></Tools></Configuration>";

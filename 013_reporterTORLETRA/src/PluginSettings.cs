@@ -375,6 +375,12 @@ namespace reporterTORLETRA
 		/// </summary>
 		private void CreateEncryptedConnectionStringFile()
 		{
+			// A plain connection string already in the file is encrypted in place
+			if (File.Exists(m_sConnectionStringFile))
+			{
+				this.EncryptSettings(File.ReadAllText(m_sConnectionStringFile), m_sConnectionStringFile);
+				return;
+			}
 			//Write file
 			Encoding oCharacterEncoding = Encoding.GetEncoding("UTF-8");
 			StreamWriter w = new StreamWriter(m_sConnectionStringFile, false, oCharacterEncoding);		
