@@ -93,6 +93,7 @@ namespace reporterTORLETRA
 			{
 				GarreNo.LANDETROLog.LogEntry( GarreNo.LANDETROLogType.gfilogError,
 					e.Message );
+				throw;
 			}
 			finally
 			{

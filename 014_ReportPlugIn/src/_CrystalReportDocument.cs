@@ -15,7 +15,6 @@ namespace ReportPlugIn
         {
             this.Dispose(true);
             GC.SuppressFinalize(this);
-            base.Dispose(true);
         }
         private void CleanGlobalEvents()
         {
