@@ -85,7 +85,7 @@ namespace Tests
 		{
 			using (Home.Keep(Dta))
 			{
-				PluginSettings settings = new PluginSettings(null, "CCSF|" + Dta);
+				PluginSettings settings = new PluginSettings(null, Dta);
 				settings.ConnectionString = "Provider=SQLOLEDB.1;Password=" + Password + ";Persist Security Info=True;User ID=" + User + ";Initial Catalog=Sample;Data Source=localhost;";
 				settings.SaveConnectionString();
 				DataGridView rows = ReportsTests.Rows(new ReportsTests().Generate("filterPlugInrepPlugInOrdersBig"));
