@@ -32,7 +32,7 @@ namespace Tests
 			File.WriteAllText(Sched, "<Configuration><Settings><Default><folder isUsed=\"1\" folder=\"SavedReports\" /></Default></Settings><Reports>"
 				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Reports></Configuration>");
 			File.WriteAllText(PlugData, "<Configuration><Tools><tool toolId=\"repPlugInCustomers\"><Filters /></tool><tool toolId=\"repPlugInOrders\"><Filters>"
-				+ "<filter id=\"filterPlugInBig\" name=\"Big orders\"><tabGeneral minAmount=\"100\" /></filter></Filters></tool></Tools></Configuration>");
+				+ "<filter id=\"filterPlugInBig\" name=\"Big orders\"><tabGeneral minAmount=\"100\" /></filter><filter id=\"filterPlugInAll\" name=\"All orders\" /></Filters></tool></Tools></Configuration>");
 			File.WriteAllText(PlugConfig, "<Configuration><ToolsTree><tool id=\"repPlugInCustomers\" name=\"Customers\" favorite=\"0\" parentId=\"appSampleReports\" visible=\"1\" />"
 				+ "<tool id=\"repPlugInOrders\" name=\"Orders\" favorite=\"1\" parentId=\"appSampleReports\" visible=\"1\" /></ToolsTree></Configuration>");
 			File.WriteAllText(ConnStr, "Q29ubg==\n");
@@ -146,11 +146,13 @@ namespace Tests
 				+ "<Category name=\"CustomReports\">"
 				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInBig\" name=\"Big orders\" />"
 				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"Big orders\" />"
-				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInBig\" name=\"Small orders\" />"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInAll0\" name=\"orders\" />"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInAll\" name=\"Small orders\" />"
 				+ "<filter toolId=\"repMissing\" id=\"filterPlugInX\" name=\"X\" /></Category>"
 				+ "<Category name=\"ScheduledReports\">"
 				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" />"
-				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Weekly\" applicationid=\"MainPluginSample\" />"
+				+ "<report id=\"sched0\" parentID=\"repPlugInCustomers\" name=\"Monthly\" applicationid=\"MainPluginSample\" />"
+				+ "<report id=\"sched1\" parentID=\"filterPlugInAll\" name=\"Weekly\" applicationid=\"MainPluginSample\" />"
 				+ "<report id=\"sched9\" parentID=\"repPlugInCustomers\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Category>"
 				+ "<Category name=\"FavoriteDefaultReports\"><DefaultReport id=\"repPlugInCustomers\" name=\"Customers\" /><DefaultReport id=\"repMissing\" name=\"M\" /></Category>"
 				+ "<Category name=\"ConnectionString\"><![CDATA[bmV3]]></Category></Product></Export>");
@@ -163,12 +165,13 @@ namespace Tests
 				cfg.Load(PlugConfig);
 				string[] filters = data.SelectNodes("//tool[@toolId='repPlugInOrders']/Filters/filter").Cast<XmlNode>()
 					.Select(n => n.Attributes["id"].Value + "=" + n.Attributes["name"].Value).ToArray();
-				Assert.Equal(new[] { "filterPlugInBig=Big orders", "filterPlugInNew=Big orders0", "filterPlugInBig0=Small orders" }, filters);
+				// Ids and names taken earlier in the same import count as taken; "orders" is not "All orders".
+				Assert.Equal(new[] { "filterPlugInBig=Big orders", "filterPlugInAll=All orders", "filterPlugInNew=Big orders0", "filterPlugInAll0=orders", "filterPlugInAll1=Small orders" }, filters);
 				Assert.Null(data.SelectSingleNode("//filter[@id='filterPlugInX']"));
 				string[] reports = sched.SelectNodes("//report").Cast<XmlNode>()
 					.Select(n => n.Attributes["id"].Value + ":" + n.Attributes["parentID"].Value + ":" + n.Attributes["name"].Value).ToArray();
-				Assert.Equal(new[] { "sched1:filterPlugInBig:Daily big", "sched0:filterPlugInBig0:Weekly", "sched9:repPlugInCustomers:Daily big(1)" }, reports);
-				Assert.Equal("Small orders", sched.SelectSingleNode("//report[@id='sched0']/@reportname").Value);
+				Assert.Equal(new[] { "sched1:filterPlugInBig:Daily big", "sched0:repPlugInCustomers:Monthly", "sched2:filterPlugInAll1:Weekly", "sched9:repPlugInCustomers:Daily big(1)" }, reports);
+				Assert.Equal("Small orders", sched.SelectSingleNode("//report[@id='sched2']/@reportname").Value);
 				Assert.Equal("1", cfg.SelectSingleNode("//tool[@id='repPlugInCustomers']/@favorite").Value);
 				Assert.Equal("bmV3", File.ReadAllText(ConnStr));
 			}

@@ -66,7 +66,8 @@ namespace ImpExLibrary
                 xmlDocPluginData.Load(m_plugin.PluginDataFile);
 
                 XmlNodeList nodeFiltersExistCustom = xmlDocPluginData.SelectNodes("Configuration/Tools/tool/Filters/filter");
-                string sListOfDefExistFilters = "";
+                // The name list also starts with ';', so that a name is looked up whole as ";value;".
+                string sListOfDefExistFilters = ";";
                 m_sCustomIds = "";
                 m_alChangedCustomReps.Clear();
                 //Create list with custom reports currently in the plugindata file
@@ -110,7 +111,7 @@ namespace ImpExLibrary
                     }
                     // The name test runs after the id test so that a clash on both can be
                     // recognised and skipped before any renaming.
-                    if (sListOfDefExistFilters.IndexOf(sRepName + ";") > -1)
+                    if (sListOfDefExistFilters.IndexOf(";" + sRepName + ";") > -1)
                     {
                         if (bIDChanged)
                         {
@@ -176,6 +177,7 @@ namespace ImpExLibrary
                         {
                             nodeNewReport.SetAttribute("name", sRepName);
                         }
+                        sListOfDefExistFilters += sRepName + ";";
 
                         string sSuffix = "";
                         string sRepId2;
@@ -189,6 +191,7 @@ namespace ImpExLibrary
                         else
                         {
                             sRepId2 = sRepId;
+                            m_sCustomIds += sRepId + ";";
                         }
 
                         // An empty id means the helper caught an exception and already set the
@@ -537,12 +540,12 @@ namespace ImpExLibrary
                     //because two sched reports may not have the same parentID and name
                     bool bIsNameTenantIDDuplicated = false;
 
-                    // A report is skipped only when both its parent and its name match an existing
-                    // report. A matching name under a different parent continues and is renamed
-                    // further down.
+                    // A report is skipped only when both its parent, as mapped through this run's
+                    // filter id changes, and its name match an existing report. A matching name
+                    // under a different parent continues and is renamed further down.
                     for (int i = 0; i < arrSchedReps.GetLength(0); i++)
                     {
-                        if (sPrntId == arrSchedReps[i, 0] &&
+                        if (CheckReportId(sPrntId) == arrSchedReps[i, 0] &&
                             sRepName == arrSchedReps[i, 1])
                         {
                             bIsNameTenantIDDuplicated = true;
@@ -961,13 +964,16 @@ namespace ImpExLibrary
         {
             try
             {
-                // With no existing scheduled reports, every id is kept.
+                // A free id is kept, and like a new one it is added to the list so that later
+                // reports in the same run cannot receive it again.
                 if (m_sSchedIds.Length == 0)
                 {
+                    m_sSchedIds += sSchedId + ";";
                     return sSchedId;
                 }
                 if (m_sSchedIds.IndexOf(sSchedId + ";") == -1)
                 {
+                    m_sSchedIds += sSchedId + ";";
                     return sSchedId;
                 }
                 int i = -1;
@@ -1014,7 +1020,7 @@ namespace ImpExLibrary
                     // attempt, giving "Sales0", "Sales1" and so on.
                     sFilterName = sOrgFilterName + i.ToString();
                 }
-                while (sListOfFilterNames.IndexOf(sFilterName + ";") > -1);
+                while (sListOfFilterNames.IndexOf(";" + sFilterName + ";") > -1);
        
 
                 return sFilterName;
@@ -1044,6 +1050,9 @@ namespace ImpExLibrary
                     sFilterId = sOrgFilterId + i.ToString();
                 }
                 while (m_sCustomIds.IndexOf( sFilterId + ";") > -1);
+                // The new id is added to the list so that later reports in the same run cannot
+                // receive it again.
+                m_sCustomIds += sFilterId + ";";
                 // Records "original id + separator + suffix" so CheckReportId can map old ids to
                 // new ones later. With id "filter5", separator "#" and suffix 0, this stores
                 // "filter5#0", which CheckReportId turns back into the new id "filter50".
