@@ -180,9 +180,9 @@ namespace Tests
 		[Fact]
 		public void FailedImportStepsReturnTheirCodeAndRestoreTheFiles()
 		{
-			string noConnStr = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\">"
+			string noName = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\">"
 				+ "<Category name=\"CustomReports\"><filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"New\" /></Category>"
-				+ "<Category name=\"ScheduledReports\"><report id=\"sched5\" parentID=\"repPlugInOrders\" name=\"New\" applicationid=\"MainPluginSample\" /></Category>"
+				+ "<Category name=\"ScheduledReports\"><report id=\"sched5\" parentID=\"repPlugInOrders\" applicationid=\"MainPluginSample\" /></Category>"
 				+ "<Category name=\"FavoriteDefaultReports\"><DefaultReport id=\"repPlugInCustomers\" name=\"Customers\" /></Category></Product></Export>");
 			string newerRc = Xml("<Export name=\"RC35_EXPORT\"><Product name=\"RC35\" build=\"999999\"><Category name=\"DefaultSchedulingOptions\" /></Product></Export>");
 			string newerRp = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"999\" /></Export>");
@@ -190,13 +190,18 @@ namespace Tests
 			{
 				string[] files = { Sched, PlugData, PlugConfig, ConnStr };
 				string[] before = files.Select(File.ReadAllText).ToArray();
-				Assert.Equal(-18, Import(noConnStr, 2));
+				Assert.Equal(-15, Import(noName, 2));
 				Assert.Equal(-6, Import(newerRc, 3));
 				Assert.Equal(before, files.Select(File.ReadAllText).ToArray());
 				Assert.Equal(-7, Import(newerRp, 2));
 				Assert.Equal(-30, Import(Path.Combine(Path.GetTempPath(), "nodir", "x.xml"), 3));
 				Assert.Equal(before, files.Select(File.ReadAllText).ToArray());
 				Assert.False(File.Exists(PlugData + ".bak"));
+				// Without a ConnectionString category the rest is imported and the current one kept.
+				Assert.Equal(0, Import(Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\"><Category name=\"CustomReports\">"
+					+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"New\" /></Category></Product></Export>"), 2));
+				Assert.Contains("filterPlugInNew", File.ReadAllText(PlugData));
+				Assert.Equal(before[3], File.ReadAllText(ConnStr));
 			}
 		}
 

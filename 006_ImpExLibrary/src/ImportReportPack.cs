@@ -510,7 +510,7 @@ namespace ImpExLibrary
 				m_Tool.SetError(-29, ex.Message);
 				if ( !bIsConsole )
 				{
-					m_ProcessForm.setMessage(0, m_resStrings.GetString("IDS_Error_ExportNode"));
+					m_ProcessForm.addDebugMessage(1, ImpExLibrary.Properties.Resources.msgRestoreFiles, ImpExLibrary.Properties.Resources.failedStr, ex.Message);
 					m_ProcessForm.setLastTreeNode(0, 2);
 				}
 				return false;
@@ -523,14 +523,16 @@ namespace ImpExLibrary
 			{
 				LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Importing connection string..." );
 				XmlNode nodeConnStr = m_nodeProduct.SelectSingleNode("Category[@name='ConnectionString']");
-				// Empty or missing text leaves the current file untouched. emptyConnStr tells the
-				// caller this is not an error.
-				if ( nodeConnStr.FirstChild != null && nodeConnStr.FirstChild.InnerText != null && nodeConnStr.FirstChild.InnerText != "" ) // Conn String is empty, don't do anything, keep current setting
+				// A missing category, or empty or missing text, leaves the current file untouched.
+				// emptyConnStr tells the caller this is not an error.
+				if ( nodeConnStr != null && nodeConnStr.FirstChild != null && nodeConnStr.FirstChild.InnerText != null && nodeConnStr.FirstChild.InnerText != "" ) // Conn String is empty, don't do anything, keep current setting
 				{
 					// This overwrites the whole connection string file with the node text.
-					StreamWriter sw = new StreamWriter( m_plugin.ConnectionStringFile, false );
-					sw.Write( nodeConnStr.FirstChild.InnerText ); 
-					sw.Close();
+					using (StreamWriter sw = new StreamWriter( m_plugin.ConnectionStringFile, false ))
+					{
+						sw.Write( nodeConnStr.FirstChild.InnerText ); 
+						sw.Close();
+					}
 					LANDETROLog.LogEntry( LANDETROLogType.gfilogInformation, "Connection string imported successfully." );
 					return true;
 				}
