@@ -109,6 +109,13 @@ namespace Tests
 				Assert.Contains("Export finished", output);
 				doc.Load(file);
 				Assert.Equal(1, doc.SelectNodes("ExportFile/Export").Count);
+				// A pack whose add-in throws while exporting fails the export.
+				using (Home.Keep(Home.Path("ReportPacks/Sample/Data/pluginFramework.xml")))
+				{
+					string fw = Home.Path("ReportPacks/Sample/Data/pluginFramework.xml");
+					File.WriteAllText(fw, File.ReadAllText(fw).Replace("impExpDll=\"\"", "impExpDll=\"../../Tests.dll\""));
+					Assert.Equal(-30, new ImpexTool().SetProcess(true, 2, file, 2, null));
+				}
 				File.Delete(file);
 
 				// A missing folder is a failure, not "Export finished".
@@ -317,5 +324,17 @@ namespace Tests
 				form.Close();
 			}
 		}
+	}
+
+	/// <summary>A pack's import/export add-in whose export throws.</summary>
+	public class ThrowingAddIn : IImpExp
+	{
+		public bool ImportCustomReports(ImpexTool t, PluginConfig p, XmlNode n, string sep) { return true; }
+		public bool ImportScheduledReports(ImpexTool t, PluginConfig p, XmlNode n) { return true; }
+		public bool ImportFavoriteDefaultReports(ImpexTool t, PluginConfig p, XmlNode n) { return true; }
+		public bool ImportAdditionalSettings(ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { return true; }
+		public bool ExportAdditionalSettings(XmlDocument d, ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { throw new IOException("add-in failed"); }
+		public int GetError(ref string info) { return 0; }
+		public bool WasSkippedNode() { return false; }
 	}
 }

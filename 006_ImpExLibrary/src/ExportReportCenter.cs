@@ -61,6 +61,7 @@ namespace ImpExLibrary
 			catch(Exception ex)
 			{
 				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
+				m_Tool.SetError(-30, ex.Message);
 			}
 		}
 
@@ -89,6 +90,7 @@ namespace ImpExLibrary
 			catch(Exception ex)
 			{
 				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
+				m_Tool.SetError(-30, ex.Message);
 			}
 		}
 		#endregion

@@ -55,8 +55,8 @@ namespace ImpExLibrary
 
         /// <summary>
         /// Runs the export steps in a fixed order and stops at the first failing step; the product
-        /// node is saved only if every step gets through. Any exception is logged and swallowed, so
-        /// callers learn of failure only through the error code on m_Tool.
+        /// node is saved only if every step gets through. Any exception is logged and set as error -30,
+        /// so callers learn of failure only through the error code on m_Tool.
         /// </summary>
         public void StartExporting_Console()
         {
@@ -126,6 +126,7 @@ namespace ImpExLibrary
             catch(Exception ex)
             {
                 GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogError, ex.Message);
+                m_Tool.SetError(-30, ex.Message);
             }
         }
 
