@@ -1475,7 +1475,7 @@ namespace ImpExLibrary
 				{
 					if (m_iAction == 2)
 					{
-						CreateIntermediaryFile();
+						if (!CreateIntermediaryFile()) return false;
 					}
 					else
 					{
@@ -1492,7 +1492,7 @@ namespace ImpExLibrary
 				{
 					// The file exists but the action is not import, so it is overwritten with a
 					// fresh root, which discards earlier exports in it.
-					CreateIntermediaryFile();
+					if (!CreateIntermediaryFile()) return false;
 				}
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Intermediary file opened successfully.");
 				return true;

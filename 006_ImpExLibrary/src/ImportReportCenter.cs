@@ -69,6 +69,7 @@ namespace ImpExLibrary
 			// filename + ".bak" back and would throw if it were absent.
 			if (!BackupOriginalFiles())
 			{
+				m_ProcessForm.setLastTreeNode(0, 3);
 				m_ProcessForm.addDebugMessage(1, Resources.msgBackingOriginal, Resources.failedStr, currentError);
 				return; //no need to generate error message since ERROR_EC_8 is already error generated inside BackupOriginalFiles()
 			}
