@@ -261,7 +261,8 @@ namespace RCImpExConsole
                     return false;
                 }
             }
-            return true;
+            // operation, path and processitems are required.
+            return formattedArgs[0] != null && formattedArgs[1] != null && formattedArgs[2] != null;
         }
 
         /// <summary>
@@ -353,7 +354,7 @@ namespace RCImpExConsole
                     return false;
                 }
             }
-            return true;
+            return formattedArgs[0] != null && formattedArgs[1] != null && formattedArgs[2] != null;
         }
     }
 }
