@@ -214,8 +214,6 @@ namespace GeneralInfo
 					XPathDocument doc = new XPathDocument(sXmlFile);
 					string sTargetFile = m_sTemplatesPath + "\\ReportInfo.html";
 
-					// FileMode.Create overwrites the page left by the previous selection.
-					FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create);
 					XslCompiledTransform xslFile = new XslCompiledTransform();
 					// XsltSettings(true, false) enables the document() function and keeps embedded
 					// script blocks disabled.
@@ -227,8 +225,12 @@ namespace GeneralInfo
 					argList.AddParam("customReportName", "", sCustomReportName);
 					argList.AddParam("customReportDescription", "", sCustomReportDescription);
 
-					xslFile.Transform(sXmlFile, argList, myFileStream);
-					myFileStream.Close();
+					// FileMode.Create overwrites the page left by the previous selection.
+					using (FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create))
+					{
+						xslFile.Transform(sXmlFile, argList, myFileStream);
+						myFileStream.Close();
+					}
 					webBrowser.Navigate(m_sTemplatesPath + "\\ReportInfo.html");
 				}//if
 				else if(sXmlFile != null) 
@@ -338,12 +340,14 @@ namespace GeneralInfo
 					//load the document
 					XPathDocument doc = new XPathDocument(sXmlFile);
 					
-					FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create);
 					XslCompiledTransform xslFile = new XslCompiledTransform();
 
 					xslFile.Load(sTransformInFile, new XsltSettings(true, false), null);
-					xslFile.Transform(doc, argList, myFileStream);
-					myFileStream.Close();
+					using (FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create))
+					{
+						xslFile.Transform(doc, argList, myFileStream);
+						myFileStream.Close();
+					}
 
 					if(bDeleteTempFile) 
 					{
@@ -429,9 +433,8 @@ namespace GeneralInfo
 				StringReader stream = new StringReader( "<Root></Root>" );
 				XmlTextReader reader = new XmlTextReader(stream);
 					
-				//create a file stream to output transform
+				//the file the transform writes
 				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
-				FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create);
 				// The option templates are loaded with default XSLT settings, unlike the report
 				// templates.
 				XslCompiledTransform xslFile = new XslCompiledTransform();
@@ -452,9 +455,12 @@ namespace GeneralInfo
 				argList.AddParam("FootNote", "", oResStrings.GetString("IDS_FootNote")); 
 
 				//transform
-				xslFile.Transform(reader, argList, myFileStream);
-				//close file stream
-				myFileStream.Close();
+				using (FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create))
+				{
+					xslFile.Transform(reader, argList, myFileStream);
+					//close file stream
+					myFileStream.Close();
+				}
 				//navigate browser to local file
 				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
 
@@ -468,9 +474,8 @@ namespace GeneralInfo
 				XmlDocument docTemp = new XmlDocument();
 					
 				docTemp.LoadXml(sXmlData);
-				//create a file stream to output transform
+				//the file the transform writes
 				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
-				FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create);
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
 				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
@@ -526,9 +531,12 @@ namespace GeneralInfo
 				argList.AddParam("FootNote", "", oResStrings.GetString("IDS_FootNote")); 
 
 				//transform
-				xslFile.Transform(docTemp, argList, myFileStream);
-				//close file stream
-				myFileStream.Close();
+				using (FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create))
+				{
+					xslFile.Transform(docTemp, argList, myFileStream);
+					//close file stream
+					myFileStream.Close();
+				}
 				//navigate browser to local file
 				webBrowser.Navigate(m_sTemplatesPath + "\\OptionsInfo_main.html");
 
@@ -541,9 +549,8 @@ namespace GeneralInfo
 				XmlDocument docTemp = new XmlDocument();
 					
 				docTemp.LoadXml(sXmlData);
-				//create a file stream to output transform
+				//the file the transform writes
 				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
-				FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create);
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
 				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
@@ -560,9 +567,12 @@ namespace GeneralInfo
 				argList.AddParam("FootNote", "", oResStrings.GetString("IDS_FootNote")); 
 
 				//transform
-				xslFile.Transform(docTemp, argList, myFileStream);
-				//close file stream
-				myFileStream.Close();
+				using (FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create))
+				{
+					xslFile.Transform(docTemp, argList, myFileStream);
+					//close file stream
+					myFileStream.Close();
+				}
 				//navigate browser to local file
 				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
 			}
@@ -574,9 +584,8 @@ namespace GeneralInfo
 				XmlDocument docTemp = new XmlDocument();
 					
 				docTemp.LoadXml(sXmlData);
-				//create a file stream to output transform
+				//the file the transform writes
 				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
-				FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create);
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
 				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
@@ -593,9 +602,12 @@ namespace GeneralInfo
 				argList.AddParam("FootNote", "", oResStrings.GetString("IDS_FootNote")); 
 
 				//transform
-				xslFile.Transform(docTemp, argList, myFileStream);
-				//close file stream
-				myFileStream.Close();
+				using (FileStream myFileStream = new FileStream(sTargetFile, FileMode.Create))
+				{
+					xslFile.Transform(docTemp, argList, myFileStream);
+					//close file stream
+					myFileStream.Close();
+				}
 				//navigate browser to local file
 				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
 			}
