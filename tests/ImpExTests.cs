@@ -109,12 +109,13 @@ namespace Tests
 				Assert.Contains("Export finished", output);
 				doc.Load(file);
 				Assert.Equal(1, doc.SelectNodes("ExportFile/Export").Count);
-				// A pack whose add-in throws while exporting fails the export.
+				// A pack whose add-in throws while exporting or importing fails the run.
 				using (Home.Keep(Home.Path("ReportPacks/Sample/Data/pluginFramework.xml")))
 				{
 					string fw = Home.Path("ReportPacks/Sample/Data/pluginFramework.xml");
 					File.WriteAllText(fw, File.ReadAllText(fw).Replace("impExpDll=\"\"", "impExpDll=\"../../Tests.dll\""));
 					Assert.Equal(-30, new ImpexTool().SetProcess(true, 2, file, 2, null));
+					Assert.Equal(-30, Import(Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\" /></Export>"), 2));
 				}
 				File.Delete(file);
 
@@ -326,13 +327,13 @@ namespace Tests
 		}
 	}
 
-	/// <summary>A pack's import/export add-in whose export throws.</summary>
+	/// <summary>A pack's import/export add-in whose export and additional import throw.</summary>
 	public class ThrowingAddIn : IImpExp
 	{
 		public bool ImportCustomReports(ImpexTool t, PluginConfig p, XmlNode n, string sep) { return true; }
 		public bool ImportScheduledReports(ImpexTool t, PluginConfig p, XmlNode n) { return true; }
 		public bool ImportFavoriteDefaultReports(ImpexTool t, PluginConfig p, XmlNode n) { return true; }
-		public bool ImportAdditionalSettings(ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { return true; }
+		public bool ImportAdditionalSettings(ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { throw new IOException("add-in failed"); }
 		public bool ExportAdditionalSettings(XmlDocument d, ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { throw new IOException("add-in failed"); }
 		public int GetError(ref string info) { return 0; }
 		public bool WasSkippedNode() { return false; }

@@ -250,6 +250,7 @@ namespace ImpExLibrary
 			catch(Exception ex)
 			{
 				LANDETROLog.LogEntry( LANDETROLogType.gfilogError, ex.Message );
+				m_Tool.SetError(-30, ex.Message);
 			}
 		}
 
