@@ -32,7 +32,7 @@ namespace Tests
 			File.WriteAllText(Sched, "<Configuration><Settings><Default><folder isUsed=\"1\" folder=\"SavedReports\" /></Default></Settings><Reports>"
 				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Reports></Configuration>");
 			File.WriteAllText(PlugData, "<Configuration><Tools><tool toolId=\"repPlugInCustomers\"><Filters /></tool><tool toolId=\"repPlugInOrders\"><Filters>"
-				+ "<filter id=\"filterPlugInBig\" name=\"Big orders\"><tabGeneral minAmount=\"100\" /></filter></Filters></tool></Tools></Configuration>");
+				+ "<filter id=\"filterPlugInBig\" name=\"Big orders\"><tabGeneral minAmount=\"100\" /></filter><filter id=\"filterPlugInAll\" name=\"All orders\" /></Filters></tool></Tools></Configuration>");
 			File.WriteAllText(PlugConfig, "<Configuration><ToolsTree><tool id=\"repPlugInCustomers\" name=\"Customers\" favorite=\"0\" parentId=\"appSampleReports\" visible=\"1\" />"
 				+ "<tool id=\"repPlugInOrders\" name=\"Orders\" favorite=\"1\" parentId=\"appSampleReports\" visible=\"1\" /></ToolsTree></Configuration>");
 			File.WriteAllText(ConnStr, "Q29ubg==\n");
@@ -109,6 +109,14 @@ namespace Tests
 				Assert.Contains("Export finished", output);
 				doc.Load(file);
 				Assert.Equal(1, doc.SelectNodes("ExportFile/Export").Count);
+				// A pack whose add-in throws while exporting or importing fails the run.
+				using (Home.Keep(Home.Path("ReportPacks/Sample/Data/pluginFramework.xml")))
+				{
+					string fw = Home.Path("ReportPacks/Sample/Data/pluginFramework.xml");
+					File.WriteAllText(fw, File.ReadAllText(fw).Replace("impExpDll=\"\"", "impExpDll=\"../../Tests.dll\""));
+					Assert.Equal(-30, new ImpexTool().SetProcess(true, 2, file, 2, null));
+					Assert.Equal(-30, Import(Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\" /></Export>"), 2));
+				}
 				File.Delete(file);
 
 				// A missing folder is a failure, not "Export finished".
@@ -146,11 +154,13 @@ namespace Tests
 				+ "<Category name=\"CustomReports\">"
 				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInBig\" name=\"Big orders\" />"
 				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"Big orders\" />"
-				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInBig\" name=\"Small orders\" />"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInAll0\" name=\"orders\" />"
+				+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInAll\" name=\"Small orders\" />"
 				+ "<filter toolId=\"repMissing\" id=\"filterPlugInX\" name=\"X\" /></Category>"
 				+ "<Category name=\"ScheduledReports\">"
 				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Daily big\" applicationid=\"MainPluginSample\" />"
-				+ "<report id=\"sched1\" parentID=\"filterPlugInBig\" name=\"Weekly\" applicationid=\"MainPluginSample\" />"
+				+ "<report id=\"sched0\" parentID=\"repPlugInCustomers\" name=\"Monthly\" applicationid=\"MainPluginSample\" />"
+				+ "<report id=\"sched1\" parentID=\"filterPlugInAll\" name=\"Weekly\" applicationid=\"MainPluginSample\" />"
 				+ "<report id=\"sched9\" parentID=\"repPlugInCustomers\" name=\"Daily big\" applicationid=\"MainPluginSample\" /></Category>"
 				+ "<Category name=\"FavoriteDefaultReports\"><DefaultReport id=\"repPlugInCustomers\" name=\"Customers\" /><DefaultReport id=\"repMissing\" name=\"M\" /></Category>"
 				+ "<Category name=\"ConnectionString\"><![CDATA[bmV3]]></Category></Product></Export>");
@@ -163,12 +173,13 @@ namespace Tests
 				cfg.Load(PlugConfig);
 				string[] filters = data.SelectNodes("//tool[@toolId='repPlugInOrders']/Filters/filter").Cast<XmlNode>()
 					.Select(n => n.Attributes["id"].Value + "=" + n.Attributes["name"].Value).ToArray();
-				Assert.Equal(new[] { "filterPlugInBig=Big orders", "filterPlugInNew=Big orders0", "filterPlugInBig0=Small orders" }, filters);
+				// Ids and names taken earlier in the same import count as taken; "orders" is not "All orders".
+				Assert.Equal(new[] { "filterPlugInBig=Big orders", "filterPlugInAll=All orders", "filterPlugInNew=Big orders0", "filterPlugInAll0=orders", "filterPlugInAll1=Small orders" }, filters);
 				Assert.Null(data.SelectSingleNode("//filter[@id='filterPlugInX']"));
 				string[] reports = sched.SelectNodes("//report").Cast<XmlNode>()
 					.Select(n => n.Attributes["id"].Value + ":" + n.Attributes["parentID"].Value + ":" + n.Attributes["name"].Value).ToArray();
-				Assert.Equal(new[] { "sched1:filterPlugInBig:Daily big", "sched0:filterPlugInBig0:Weekly", "sched9:repPlugInCustomers:Daily big(1)" }, reports);
-				Assert.Equal("Small orders", sched.SelectSingleNode("//report[@id='sched0']/@reportname").Value);
+				Assert.Equal(new[] { "sched1:filterPlugInBig:Daily big", "sched0:repPlugInCustomers:Monthly", "sched2:filterPlugInAll1:Weekly", "sched9:repPlugInCustomers:Daily big(1)" }, reports);
+				Assert.Equal("Small orders", sched.SelectSingleNode("//report[@id='sched2']/@reportname").Value);
 				Assert.Equal("1", cfg.SelectSingleNode("//tool[@id='repPlugInCustomers']/@favorite").Value);
 				Assert.Equal("bmV3", File.ReadAllText(ConnStr));
 			}
@@ -177,9 +188,9 @@ namespace Tests
 		[Fact]
 		public void FailedImportStepsReturnTheirCodeAndRestoreTheFiles()
 		{
-			string noConnStr = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\">"
+			string noName = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\">"
 				+ "<Category name=\"CustomReports\"><filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"New\" /></Category>"
-				+ "<Category name=\"ScheduledReports\"><report id=\"sched5\" parentID=\"repPlugInOrders\" name=\"New\" applicationid=\"MainPluginSample\" /></Category>"
+				+ "<Category name=\"ScheduledReports\"><report id=\"sched5\" parentID=\"repPlugInOrders\" applicationid=\"MainPluginSample\" /></Category>"
 				+ "<Category name=\"FavoriteDefaultReports\"><DefaultReport id=\"repPlugInCustomers\" name=\"Customers\" /></Category></Product></Export>");
 			string newerRc = Xml("<Export name=\"RC35_EXPORT\"><Product name=\"RC35\" build=\"999999\"><Category name=\"DefaultSchedulingOptions\" /></Product></Export>");
 			string newerRp = Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"999\" /></Export>");
@@ -187,13 +198,18 @@ namespace Tests
 			{
 				string[] files = { Sched, PlugData, PlugConfig, ConnStr };
 				string[] before = files.Select(File.ReadAllText).ToArray();
-				Assert.Equal(-18, Import(noConnStr, 2));
+				Assert.Equal(-15, Import(noName, 2));
 				Assert.Equal(-6, Import(newerRc, 3));
 				Assert.Equal(before, files.Select(File.ReadAllText).ToArray());
 				Assert.Equal(-7, Import(newerRp, 2));
 				Assert.Equal(-30, Import(Path.Combine(Path.GetTempPath(), "nodir", "x.xml"), 3));
 				Assert.Equal(before, files.Select(File.ReadAllText).ToArray());
 				Assert.False(File.Exists(PlugData + ".bak"));
+				// Without a ConnectionString category the rest is imported and the current one kept.
+				Assert.Equal(0, Import(Xml("<Export name=\"MainPluginSample_EXPORT\"><Product name=\"MainPluginSample\" build=\"100\"><Category name=\"CustomReports\">"
+					+ "<filter toolId=\"repPlugInOrders\" id=\"filterPlugInNew\" name=\"New\" /></Category></Product></Export>"), 2));
+				Assert.Contains("filterPlugInNew", File.ReadAllText(PlugData));
+				Assert.Equal(before[3], File.ReadAllText(ConnStr));
 			}
 		}
 
@@ -309,5 +325,17 @@ namespace Tests
 				form.Close();
 			}
 		}
+	}
+
+	/// <summary>A pack's import/export add-in whose export and additional import throw.</summary>
+	public class ThrowingAddIn : IImpExp
+	{
+		public bool ImportCustomReports(ImpexTool t, PluginConfig p, XmlNode n, string sep) { return true; }
+		public bool ImportScheduledReports(ImpexTool t, PluginConfig p, XmlNode n) { return true; }
+		public bool ImportFavoriteDefaultReports(ImpexTool t, PluginConfig p, XmlNode n) { return true; }
+		public bool ImportAdditionalSettings(ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { throw new IOException("add-in failed"); }
+		public bool ExportAdditionalSettings(XmlDocument d, ImpexTool t, PluginConfig p, XmlNode n, string id, object[] x) { throw new IOException("add-in failed"); }
+		public int GetError(ref string info) { return 0; }
+		public bool WasSkippedNode() { return false; }
 	}
 }
