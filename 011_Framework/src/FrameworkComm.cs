@@ -238,7 +238,7 @@ namespace Framework
 			{
 				// This must mirror the "favrep" test used when the node was added, or the node is
 				// looked up in the wrong favourites tree.
-				if(sPluginId.StartsWith("favfilter"))
+				if(!sPluginId.StartsWith("favrep"))
 					formMain.RemoveFavoriteNode(plugin.TreeNode, false, sMainPluginId);
 				else
 					formMain.RemoveFavoriteNode(plugin.TreeNode, true, sMainPluginId);
