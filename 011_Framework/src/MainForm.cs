@@ -950,7 +950,7 @@ namespace Framework
 				cmbProductSelection.SelectedIndex = iSelectedPluginId;
 
 				// other standard toolbar settings
-				m_nDefaultImagesCnt				= imageListMain.Images.Count;
+				m_nDefaultImagesCnt				= imageListToolbar.Images.Count;
 				barReports.SelectedPane			= paneDefaultReports;
 
 			}
@@ -2398,7 +2398,7 @@ namespace Framework
 					toolbarConfiguration.OnUpdate += new EventOnUpdate(this.UpdateToolbar);
 				for (int i = toolBarMain.Items.Count-1; i >= m_nDefaultBtnCnt; i--)
 					toolBarMain.Items.RemoveAt(i);
-				for (int i = imageListToolbar.Images.Count-1; i > m_nDefaultImagesCnt; i--)
+				for (int i = imageListToolbar.Images.Count-1; i >= m_nDefaultImagesCnt; i--)
 					imageListToolbar.Images.RemoveAt(i);
 				if (toolbarConfiguration != null && toolbarConfiguration.Count > 0)
 				{
