@@ -41,7 +41,7 @@ namespace Tests
 		public UserControl PluginControl { get { return Control; } }
 		public IFramework Framework { get; set; }
 		public string PluginID { get; set; }
-		public Bitmap Icon { get { return null; } }
+		public Bitmap Icon { get { return Parameters == "icon" ? new Bitmap(16, 16) : null; } }
 		public string Parameters { get; set; }
 		public ActionsCollection ToolbarActions { get { return Toolbar; } }
 		public ActionsCollection ContextMenuActions { get { return Context; } }
@@ -425,12 +425,16 @@ namespace Tests
 		[Fact]
 		public void SubnodesFavouritesAndDeleteKeepTreesAndIdsInStep()
 		{
-			using (new Installed("En", ""))
+			using (Installed installed = new Installed("En", ""))
 			{
+				// The pack's plug-in has an icon of its own.
+				string file = Path.Combine(installed.Folder, "Data", "pluginFramework.xml");
+				File.WriteAllText(file, File.ReadAllText(file).Replace("expanded='1'", "expanded='1' parameters='icon'"));
 				MainForm form = Open("FakePack");
 				FrameworkComm comm = (FrameworkComm)Get(form, "frameworkComm");
 				FakePackPlugin fake = Fake(form, "FakePack");
-				string icon = Home.Path("General/empty.ico");
+				string icon = Path.Combine(Path.GetDirectoryName(Home.Temp("readme.txt", "")), "new.ico");
+				File.Copy(Home.Path("General/empty.ico"), icon);
 				TreeNode root = Tree(form, "toolsTreeDefault").Nodes[0], custom = Tree(form, "toolsTreeCustom").Nodes[0];
 				TreeNode favReports = Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[0], favCustom = Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[1];
 
@@ -438,6 +442,7 @@ namespace Tests
 				comm.AddSubnodes(fake, "repOrders", "FakePack", "Mine", "filterPlugInrepOrdersMine", icon, icon, true, false);
 				Assert.Equal("Orders", root.LastNode.Text);
 				Assert.True(root.LastNode.ImageIndex >= 0);
+				Assert.Equal(((ImageList)Get(form, "imageListMain")).Images.Count - 1, root.LastNode.ImageIndex);
 				Assert.Equal("Mine", custom.LastNode.Text);
 				Assert.Equal("Orders", favReports.LastNode.Text);
 				Assert.Equal("Mine", favCustom.LastNode.Text);

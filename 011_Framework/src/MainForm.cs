@@ -251,8 +251,11 @@ namespace Framework
 				// m_alImageNames.
 				if (!m_alImageNames.Contains(sValue))
 				{
-					m_alImageNames.Add(sValue);
 					Image img = Image.FromFile(sValue.Replace('\\', Path.DirectorySeparatorChar));
+					// Plug-in icons are added to imageListMain without a name; their places are kept
+					// empty here, so a name's position stays its image's index.
+					while (m_alImageNames.Count < imageListMain.Images.Count) m_alImageNames.Add(null);
+					m_alImageNames.Add(sValue);
 					imageListMain.Images.Add(img);
 				}
   				// The position in the name list is returned as the tree image index.
