@@ -338,6 +338,17 @@ namespace Tests
 				ShowPane(form, "paneOptions");
 				Assert.Same(options.Nodes[0].Nodes[1], options.SelectedNode);
 				form.Close();
+
+				// A pack language that names no culture is shown in English.
+				((XmlElement)config.SelectSingleNode("Config/ReportPacks/ReportPack[@id='FakePack']")).SetAttribute("language", "Jp");
+				Home.Save(config, Home.Path("Config.xml"));
+				form = Open("FakePack");
+				products = (ComboBox)Get(form, "cmbProductSelection");
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				products.SelectedIndex = 0;
+				products.SelectedIndex = 1;
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				form.Close();
 			}
 		}
 

@@ -1595,7 +1595,7 @@ namespace Framework
 			// check for new updates
 			m_thCheckUpdates				= new Thread(new ThreadStart(CheckForUpdatesOnStartup));
 			m_thCheckUpdates.Name			= "CheckForUpdatesFrameworkThread";
-			m_thCheckUpdates.CurrentUICulture = new System.Globalization.CultureInfo(this.languageId);
+			m_thCheckUpdates.CurrentUICulture = new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 			// VersionInfo is loaded before the thread starts because CheckForUpdatesOnStartup
 			// calls m_ipluginVIStartup. If that load failed, the field is null and the thread only
 			// logs the error.
@@ -2724,7 +2724,7 @@ namespace Framework
 			this.languageId							= reporterTORLETRA.Config.GetReportPackLanguage(repId);
 			m_resStrings							= new reporterTORLETRA.ResStrings(true, this.languageId);
 			m_resStrings.SetModule("General");
-			Thread.CurrentThread.CurrentUICulture	= new System.Globalization.CultureInfo(this.languageId);
+			Thread.CurrentThread.CurrentUICulture	= new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 			UpdateLanguageMainForm					();
 		}
 		private void UpdateLanguageMainForm()
@@ -2734,7 +2734,7 @@ namespace Framework
 			frameworkComm.SendRequest(null, "ScheduledActivity", "ResetLanguageId", false, languageId);
 			frameworkComm.SendRequest(null, "ImportExport", "SetLanguageId", false, languageId);
 			
-			System.Globalization.CultureInfo ci	= new System.Globalization.CultureInfo(this.languageId);
+			System.Globalization.CultureInfo ci	= new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
 			reporterTORLETRA.ResStrings res				= new reporterTORLETRA.ResStrings(true, this.languageId);
 			res.SetModule("Translations");
@@ -2863,7 +2863,7 @@ namespace Framework
 						m_LoadReportPackForm	= new LoadReportPackForm();
 						m_iLoadRPIndex			= i;								
 						 System.Threading.Thread         thLoadReportPack	= new System.Threading.Thread(new ThreadStart(this.LoadReportPackThread));
-						thLoadReportPack.CurrentUICulture              =new System.Globalization.CultureInfo(this.languageId);
+						thLoadReportPack.CurrentUICulture              =new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 						thLoadReportPack.Name	= "LoadReportPackThread";
 						thLoadReportPack.IsBackground= true;
 						thLoadReportPack.Start	();
