@@ -30,6 +30,7 @@ namespace Tests
 		public ActionsCollection Context = new ActionsCollection();
 		public int Initialized;
 		public bool Disposed;
+		public Thread MadeOn = Thread.CurrentThread;
 
 		public FakePackPlugin()
 		{
@@ -317,6 +318,7 @@ namespace Tests
 				products.SelectedIndex = 1;
 				Assert.Equal("Fake Pack", Tree(form, "toolsTreeOptions").Nodes[0].Text);
 				Assert.Contains("SetLanguageId:En", Fake(form, "FakePack").Requests);
+				Assert.Same(Thread.CurrentThread, Fake(form, "FakePack").MadeOn);
 				products.SelectedIndex = 2;
 				Assert.Equal("Sample Report Pack|Fake Pack", string.Join("|", Tree(form, "toolsTreeHelp").Nodes.Cast<TreeNode>().Select(n => n.Text)));
 				form.Close();
@@ -348,6 +350,28 @@ namespace Tests
 				products.SelectedIndex = 0;
 				products.SelectedIndex = 1;
 				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void APackWhoseConfigurationFailsToReadEndsItsLoadingDialog()
+		{
+			using (Installed installed = new Installed("En", ""))
+			{
+				MainForm form = Open(null);
+				File.Delete(Path.Combine(installed.Folder, "Data", "pluginFramework.xml"));
+				bool forced = false;
+				System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer();
+				guard.Interval = 5000;
+				guard.Tick += delegate
+				{
+					foreach (Form dialog in Application.OpenForms.OfType<LoadReportPackForm>().ToArray()) { forced = true; dialog.Close(); }
+				};
+				guard.Start();
+				((ComboBox)Get(form, "cmbProductSelection")).SelectedIndex = 1;
+				guard.Stop();
+				Assert.False(forced);
 				form.Close();
 			}
 		}

@@ -2840,13 +2840,16 @@ namespace Framework
 				string          spluginId               =sMainPluginIdArray[1];
 				PluginConfig    pluginConfigRep         = new PluginConfig(spluginId);
 				torletraFramework.SetXMLFileName			(pluginConfigRep.PluginFramework);
-				LoadMainPlugin							(torletraFramework.MainPlugin, m_iLoadRPIndex);
+				// The pack's nodes, images and plug-ins are made on the form's thread (in the
+				// dialog's loop); this thread waits for them.
+				EndInvoke(BeginInvoke(new MethodInvoker(delegate { LoadMainPlugin(torletraFramework.MainPlugin, m_iLoadRPIndex); })));
 				// Closing the form ends the ShowDialog call waiting on the UI thread.
 				m_LoadReportPackForm.Close				();
 			}
 			catch (Exception ex)
 			{
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
+				m_LoadReportPackForm.Close				();
 			}
 		}
 		private void LoadAllProducts()
