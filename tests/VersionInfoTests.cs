@@ -3,8 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -74,6 +76,30 @@ namespace Tests
 			}
 			Assert.Equal(new uint[] { 120, 130, 0 }, data[0]);
 			Assert.Equal(new uint[] { 120, 0, 0 }, data[1]);
+		}
+
+		[Fact]
+		public void StartUpDialogOfNewerBuildsIsShownOnTheWindowsThread()
+		{
+			using (Home.Keep(Home.Path("Data/frameSettings.xml")))
+			using (Home.Keep(Home.Path("ReportPacks/Sample/Data/pluginFramework.xml")))
+			using (new Proxy("RC35", "120", "RCSAMPLE", "130"))
+			{
+				Thread ui = Thread.CurrentThread;
+				bool? onUi = null;
+				new Thread(() =>
+				{
+					Form dialog;
+					while ((dialog = Application.OpenForms.OfType<Framework.AutoCheckStartupForm>().FirstOrDefault()) == null) Thread.Sleep(50);
+					Thread.Sleep(300);
+					dialog.Invoke((MethodInvoker)delegate { onUi = Thread.CurrentThread == ui; dialog.DialogResult = DialogResult.OK; });
+				}) { IsBackground = true }.Start();
+				Form form = (Form)Activator.CreateInstance(typeof(Framework.MainForm), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null }, null);
+				form.Show();
+				for (int i = 0; i < 300 && onUi == null; i++) { Application.DoEvents(); Thread.Sleep(50); }
+				form.Close();
+				Assert.True(onUi);
+			}
 		}
 
 		static ArrayList Builds(Host host)

@@ -1623,7 +1623,8 @@ namespace Framework
 					return;
 				}
 
-				while (!m_bLoadNewBuildsAvailableDialog) System.Threading.Thread.Sleep(100);
+				// It also waits for the form's window, on whose thread the dialog is shown.
+				while (!m_bLoadNewBuildsAvailableDialog || !this.IsHandleCreated) System.Threading.Thread.Sleep(100);
 				System.Windows.Forms.Application.DoEvents();
 
 				// get new builds from [Version Info] current thread execution
@@ -1632,21 +1633,28 @@ namespace Framework
 				// request.
 				AutoCheckStartupForm		dlgMsg					= new AutoCheckStartupForm(m_alNewBuildsAvailable, this.languageId);
 				dlgMsg.LanguageId								= reporterTORLETRA.Config.GetReportPackLanguage(this.sSelectedPlugin);
-				// The main form stays disabled while the dialog is open. The finally block enables
-				// it again on every path, including the early "no builds" return.
-				this.Enabled									= false;
-				if (dlgMsg.ShowDialog(this) == DialogResult.OK)
+				// The form and its modal dialog are handled on the form's thread, and this thread
+				// waits until the dialog is closed. The main form stays disabled while the dialog
+				// is open; the finally block enables it again however the dialog ends.
+				EndInvoke(BeginInvoke(new MethodInvoker(delegate
 				{
-					dlgMsg.Close();
-				}
+					try
+					{
+						this.Enabled							= false;
+						if (dlgMsg.ShowDialog(this) == DialogResult.OK)
+						{
+							dlgMsg.Close();
+						}
+					}
+					finally
+					{
+						this.Enabled							= true;
+					}
+				})));
 			}
 			catch (Exception ex)
             {
                 GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
-            }
-            finally
-            {
-                this.Enabled									= true;
             }
 		}
 
