@@ -26,6 +26,7 @@ namespace AutoCheck2
             string str = "";
             strSend = "{0}?prodcode={1}&langid={2}&CurrentBuild={3}&eval={4}";
             strSendSerial = "{0}?prodcode={1}&langid={2}&CurrentBuild={3}&eval={4}&serial={5}";
+            HttpWebResponse response = null;
             try
             {
                 if (sLicenseKey == null)
@@ -38,7 +39,7 @@ namespace AutoCheck2
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(str);
 
                 // Execute the request
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                response = (HttpWebResponse)request.GetResponse();
 
                 Stream stream = response.GetResponseStream();
                 string tempString = null;
@@ -66,6 +67,12 @@ namespace AutoCheck2
             {
                 Console.WriteLine("AutoCheckEx(): " + e.Message);
                 str = "-1";
+            }
+            finally
+            {
+                // Closing the response also closes its stream and frees the connection.
+                if (response != null)
+                    response.Close();
             }
             return str;
         }
