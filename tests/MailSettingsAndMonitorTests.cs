@@ -72,6 +72,32 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MailSettingsSavesTheLoginGivenAloneOrBeforeAuthSmtp()
+		{
+			using (Home.Keep(Config.ScheduledReportsFile))
+			{
+				Run("ReporterMailSettings.exe", "/username:mailer", "/password:s3cret", "/authsmtp");
+				ScheduleSettings email = ReadSettings("email");
+				Assert.Equal("1", email.GetProperty("isSMTP"));
+				Assert.Equal("mailer", email.GetProperty("username"));
+				Assert.Equal("s3cret", email.GetEncryptProperty("password"));
+
+				Run("ReporterMailSettings.exe", "/password:n3w", "/username:other");
+				email = ReadSettings("email");
+				Assert.Equal("1", email.GetProperty("isSMTP"));
+				Assert.Equal("other", email.GetProperty("username"));
+				Assert.Equal("n3w", email.GetEncryptProperty("password"));
+
+				// Two other switches are no login: the saved one stays.
+				Run("ReporterMailSettings.exe", "/to:boss@example.org", "/port:2525");
+				email = ReadSettings("email");
+				Assert.Equal("1", email.GetProperty("isSMTP"));
+				Assert.Equal("other", email.GetProperty("username"));
+				Assert.Equal("n3w", email.GetEncryptProperty("password"));
+			}
+		}
+
+		[Fact]
 		public void MailSettingsStoresThePacksLicenceKeyAsGiven()
 		{
 			string file = new PluginConfig("MainPluginSample").LicensingFile;

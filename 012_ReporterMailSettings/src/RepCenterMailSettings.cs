@@ -124,11 +124,11 @@ namespace ReporterMailSettings
 						{
 							isSMTP = true;
 						}
-						else if(args[i].ToLower().StartsWith("/username:") && isSMTP != false)
+						else if(args[i].ToLower().StartsWith("/username:"))
 						{
 							sAuthUserName = ParseValueAfterColon(args[i]);
 						}
-						else if(args[i].ToLower().StartsWith("/password:") && isSMTP != false)
+						else if(args[i].ToLower().StartsWith("/password:"))
 						{
 							sAuthPassword = ParseValueAfterColon(args[i]);
 						}
@@ -165,9 +165,14 @@ namespace ReporterMailSettings
 						lic.SaveUpdates();
 					}
 
-					if(isSMTP)
+					// The login is saved with /authsmtp (anywhere among the arguments), or when the two
+					// arguments are the username and the password, in either order.
+					bool isLogin = isUserAndPassOnly && (args[0].ToLower().StartsWith("/username:") && args[1].ToLower().StartsWith("/password:")
+						|| args[0].ToLower().StartsWith("/password:") && args[1].ToLower().StartsWith("/username:"));
+					if(isSMTP || isLogin)
 					{
-						m_Settings.SetProperty("isSMTP", "1");
+						if(isSMTP)
+							m_Settings.SetProperty("isSMTP", "1");
 						m_Settings.SetProperty("username", sAuthUserName);
 						// The password is written through the encrypting setter, never as plain
 						// text.
