@@ -30,6 +30,7 @@ namespace Tests
 		public ActionsCollection Context = new ActionsCollection();
 		public int Initialized;
 		public bool Disposed;
+		public Thread MadeOn = Thread.CurrentThread;
 
 		public FakePackPlugin()
 		{
@@ -41,7 +42,7 @@ namespace Tests
 		public UserControl PluginControl { get { return Control; } }
 		public IFramework Framework { get; set; }
 		public string PluginID { get; set; }
-		public Bitmap Icon { get { return null; } }
+		public Bitmap Icon { get { return Parameters == "icon" ? new Bitmap(16, 16) : null; } }
 		public string Parameters { get; set; }
 		public ActionsCollection ToolbarActions { get { return Toolbar; } }
 		public ActionsCollection ContextMenuActions { get { return Context; } }
@@ -317,6 +318,7 @@ namespace Tests
 				products.SelectedIndex = 1;
 				Assert.Equal("Fake Pack", Tree(form, "toolsTreeOptions").Nodes[0].Text);
 				Assert.Contains("SetLanguageId:En", Fake(form, "FakePack").Requests);
+				Assert.Same(Thread.CurrentThread, Fake(form, "FakePack").MadeOn);
 				products.SelectedIndex = 2;
 				Assert.Equal("Sample Report Pack|Fake Pack", string.Join("|", Tree(form, "toolsTreeHelp").Nodes.Cast<TreeNode>().Select(n => n.Text)));
 				form.Close();
@@ -337,6 +339,39 @@ namespace Tests
 				options.SelectedNode = options.Nodes[0].Nodes[1];
 				ShowPane(form, "paneOptions");
 				Assert.Same(options.Nodes[0].Nodes[1], options.SelectedNode);
+				form.Close();
+
+				// A pack language that names no culture is shown in English.
+				((XmlElement)config.SelectSingleNode("Config/ReportPacks/ReportPack[@id='FakePack']")).SetAttribute("language", "Jp");
+				Home.Save(config, Home.Path("Config.xml"));
+				form = Open("FakePack");
+				products = (ComboBox)Get(form, "cmbProductSelection");
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				products.SelectedIndex = 0;
+				products.SelectedIndex = 1;
+				Assert.Equal("Fake Pack", Tree(form, "toolsTreeDefault").Nodes[0].Text);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void APackWhoseConfigurationFailsToReadEndsItsLoadingDialog()
+		{
+			using (Installed installed = new Installed("En", ""))
+			{
+				MainForm form = Open(null);
+				File.Delete(Path.Combine(installed.Folder, "Data", "pluginFramework.xml"));
+				bool forced = false;
+				System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer();
+				guard.Interval = 5000;
+				guard.Tick += delegate
+				{
+					foreach (Form dialog in Application.OpenForms.OfType<LoadReportPackForm>().ToArray()) { forced = true; dialog.Close(); }
+				};
+				guard.Start();
+				((ComboBox)Get(form, "cmbProductSelection")).SelectedIndex = 1;
+				guard.Stop();
+				Assert.False(forced);
 				form.Close();
 			}
 		}
@@ -425,12 +460,16 @@ namespace Tests
 		[Fact]
 		public void SubnodesFavouritesAndDeleteKeepTreesAndIdsInStep()
 		{
-			using (new Installed("En", ""))
+			using (Installed installed = new Installed("En", ""))
 			{
+				// The pack's plug-in has an icon of its own.
+				string file = Path.Combine(installed.Folder, "Data", "pluginFramework.xml");
+				File.WriteAllText(file, File.ReadAllText(file).Replace("expanded='1'", "expanded='1' parameters='icon'"));
 				MainForm form = Open("FakePack");
 				FrameworkComm comm = (FrameworkComm)Get(form, "frameworkComm");
 				FakePackPlugin fake = Fake(form, "FakePack");
-				string icon = Home.Path("General/empty.ico");
+				string icon = Path.Combine(Path.GetDirectoryName(Home.Temp("readme.txt", "")), "new.ico");
+				File.Copy(Home.Path("General/empty.ico"), icon);
 				TreeNode root = Tree(form, "toolsTreeDefault").Nodes[0], custom = Tree(form, "toolsTreeCustom").Nodes[0];
 				TreeNode favReports = Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[0], favCustom = Tree(form, "toolsTreeFavorite").Nodes[0].Nodes[1];
 
@@ -438,6 +477,7 @@ namespace Tests
 				comm.AddSubnodes(fake, "repOrders", "FakePack", "Mine", "filterPlugInrepOrdersMine", icon, icon, true, false);
 				Assert.Equal("Orders", root.LastNode.Text);
 				Assert.True(root.LastNode.ImageIndex >= 0);
+				Assert.Equal(((ImageList)Get(form, "imageListMain")).Images.Count - 1, root.LastNode.ImageIndex);
 				Assert.Equal("Mine", custom.LastNode.Text);
 				Assert.Equal("Orders", favReports.LastNode.Text);
 				Assert.Equal("Mine", favCustom.LastNode.Text);

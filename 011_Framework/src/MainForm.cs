@@ -251,8 +251,11 @@ namespace Framework
 				// m_alImageNames.
 				if (!m_alImageNames.Contains(sValue))
 				{
-					m_alImageNames.Add(sValue);
 					Image img = Image.FromFile(sValue.Replace('\\', Path.DirectorySeparatorChar));
+					// Plug-in icons are added to imageListMain without a name; their places are kept
+					// empty here, so a name's position stays its image's index.
+					while (m_alImageNames.Count < imageListMain.Images.Count) m_alImageNames.Add(null);
+					m_alImageNames.Add(sValue);
 					imageListMain.Images.Add(img);
 				}
   				// The position in the name list is returned as the tree image index.
@@ -950,7 +953,7 @@ namespace Framework
 				cmbProductSelection.SelectedIndex = iSelectedPluginId;
 
 				// other standard toolbar settings
-				m_nDefaultImagesCnt				= imageListMain.Images.Count;
+				m_nDefaultImagesCnt				= imageListToolbar.Images.Count;
 				barReports.SelectedPane			= paneDefaultReports;
 
 			}
@@ -1592,7 +1595,7 @@ namespace Framework
 			// check for new updates
 			m_thCheckUpdates				= new Thread(new ThreadStart(CheckForUpdatesOnStartup));
 			m_thCheckUpdates.Name			= "CheckForUpdatesFrameworkThread";
-			m_thCheckUpdates.CurrentUICulture = new System.Globalization.CultureInfo(this.languageId);
+			m_thCheckUpdates.CurrentUICulture = new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 			// VersionInfo is loaded before the thread starts because CheckForUpdatesOnStartup
 			// calls m_ipluginVIStartup. If that load failed, the field is null and the thread only
 			// logs the error.
@@ -1620,7 +1623,8 @@ namespace Framework
 					return;
 				}
 
-				while (!m_bLoadNewBuildsAvailableDialog) System.Threading.Thread.Sleep(100);
+				// It also waits for the form's window, on whose thread the dialog is shown.
+				while (!m_bLoadNewBuildsAvailableDialog || !this.IsHandleCreated) System.Threading.Thread.Sleep(100);
 				System.Windows.Forms.Application.DoEvents();
 
 				// get new builds from [Version Info] current thread execution
@@ -1629,21 +1633,28 @@ namespace Framework
 				// request.
 				AutoCheckStartupForm		dlgMsg					= new AutoCheckStartupForm(m_alNewBuildsAvailable, this.languageId);
 				dlgMsg.LanguageId								= reporterTORLETRA.Config.GetReportPackLanguage(this.sSelectedPlugin);
-				// The main form stays disabled while the dialog is open. The finally block enables
-				// it again on every path, including the early "no builds" return.
-				this.Enabled									= false;
-				if (dlgMsg.ShowDialog(this) == DialogResult.OK)
+				// The form and its modal dialog are handled on the form's thread, and this thread
+				// waits until the dialog is closed. The main form stays disabled while the dialog
+				// is open; the finally block enables it again however the dialog ends.
+				EndInvoke(BeginInvoke(new MethodInvoker(delegate
 				{
-					dlgMsg.Close();
-				}
+					try
+					{
+						this.Enabled							= false;
+						if (dlgMsg.ShowDialog(this) == DialogResult.OK)
+						{
+							dlgMsg.Close();
+						}
+					}
+					finally
+					{
+						this.Enabled							= true;
+					}
+				})));
 			}
 			catch (Exception ex)
             {
                 GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
-            }
-            finally
-            {
-                this.Enabled									= true;
             }
 		}
 
@@ -2398,7 +2409,7 @@ namespace Framework
 					toolbarConfiguration.OnUpdate += new EventOnUpdate(this.UpdateToolbar);
 				for (int i = toolBarMain.Items.Count-1; i >= m_nDefaultBtnCnt; i--)
 					toolBarMain.Items.RemoveAt(i);
-				for (int i = imageListToolbar.Images.Count-1; i > m_nDefaultImagesCnt; i--)
+				for (int i = imageListToolbar.Images.Count-1; i >= m_nDefaultImagesCnt; i--)
 					imageListToolbar.Images.RemoveAt(i);
 				if (toolbarConfiguration != null && toolbarConfiguration.Count > 0)
 				{
@@ -2721,7 +2732,7 @@ namespace Framework
 			this.languageId							= reporterTORLETRA.Config.GetReportPackLanguage(repId);
 			m_resStrings							= new reporterTORLETRA.ResStrings(true, this.languageId);
 			m_resStrings.SetModule("General");
-			Thread.CurrentThread.CurrentUICulture	= new System.Globalization.CultureInfo(this.languageId);
+			Thread.CurrentThread.CurrentUICulture	= new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 			UpdateLanguageMainForm					();
 		}
 		private void UpdateLanguageMainForm()
@@ -2731,7 +2742,7 @@ namespace Framework
 			frameworkComm.SendRequest(null, "ScheduledActivity", "ResetLanguageId", false, languageId);
 			frameworkComm.SendRequest(null, "ImportExport", "SetLanguageId", false, languageId);
 			
-			System.Globalization.CultureInfo ci	= new System.Globalization.CultureInfo(this.languageId);
+			System.Globalization.CultureInfo ci	= new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
 			reporterTORLETRA.ResStrings res				= new reporterTORLETRA.ResStrings(true, this.languageId);
 			res.SetModule("Translations");
@@ -2837,13 +2848,16 @@ namespace Framework
 				string          spluginId               =sMainPluginIdArray[1];
 				PluginConfig    pluginConfigRep         = new PluginConfig(spluginId);
 				torletraFramework.SetXMLFileName			(pluginConfigRep.PluginFramework);
-				LoadMainPlugin							(torletraFramework.MainPlugin, m_iLoadRPIndex);
+				// The pack's nodes, images and plug-ins are made on the form's thread (in the
+				// dialog's loop); this thread waits for them.
+				EndInvoke(BeginInvoke(new MethodInvoker(delegate { LoadMainPlugin(torletraFramework.MainPlugin, m_iLoadRPIndex); })));
 				// Closing the form ends the ShowDialog call waiting on the UI thread.
 				m_LoadReportPackForm.Close				();
 			}
 			catch (Exception ex)
 			{
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogError,ex.Message);
+				m_LoadReportPackForm.Close				();
 			}
 		}
 		private void LoadAllProducts()
@@ -2860,7 +2874,7 @@ namespace Framework
 						m_LoadReportPackForm	= new LoadReportPackForm();
 						m_iLoadRPIndex			= i;								
 						 System.Threading.Thread         thLoadReportPack	= new System.Threading.Thread(new ThreadStart(this.LoadReportPackThread));
-						thLoadReportPack.CurrentUICulture              =new System.Globalization.CultureInfo(this.languageId);
+						thLoadReportPack.CurrentUICulture              =new System.Globalization.CultureInfo(GetCultureName(this.languageId));
 						thLoadReportPack.Name	= "LoadReportPackThread";
 						thLoadReportPack.IsBackground= true;
 						thLoadReportPack.Start	();
