@@ -40,13 +40,18 @@ namespace Tests
 				IPlugin plugin = PropertiesInfoTests.Start(new Host());
 				List<string> messages = new List<string>();
 				string[] servers = null, databases = null;
+				// the lists and the check run on threads: what they change must be on the dialog's thread
+				Control.CheckForIllegalCrossThreadCalls = true;
 				PropertiesInfoTests.Drive(form =>
 				{
 					if (form is PropertiesInfo.DatabaseSourceDlg)
 					{
 						Find<ComboBox>(form, "cbType").SelectedIndex = 1;
 						ComboBox server = Find<ComboBox>(form, "cbServer"), dbname = Find<ComboBox>(form, "cbDbname");
+						// the user opens the server list while it is filled
+						server.DroppedDown = true;
 						WaitFor(() => server.Items.Count > 0);
+						server.DroppedDown = false;
 						servers = new string[server.Items.Count];
 						server.Items.CopyTo(servers, 0);
 						server.Text = servers[0];
@@ -68,6 +73,7 @@ namespace Tests
 					else if (form.GetType().Name == "MessageBoxForm")
 						PropertiesInfoTests.Dismiss(form, messages);
 				}, () => plugin.OnRequest(null, "TREE_OPTIONS_DBSOURCE"));
+				Control.CheckForIllegalCrossThreadCalls = false;
 				Assert.Equal(new[] { "localhost" }, servers);
 				Assert.Contains("Sample", databases);
 				Assert.Contains("postgres", databases);

@@ -292,7 +292,16 @@ namespace PropertiesInfo
 
 		private void EnumerateSQLServers()
 		{
-			cbServer.Items.AddRange(m_sqlInfoEnum.EnumerateSQLServers());
+			try
+			{
+				string[] arrServers = m_sqlInfoEnum.EnumerateSQLServers();
+				// The list belongs to the control's thread.
+				BeginInvoke(new MethodInvoker(delegate { cbServer.Items.AddRange(arrServers); }));
+			}
+			catch(Exception ex)
+			{
+				LANDETROLog.LogEntry(LANDETROLogType.gfilogError, ex.Message);
+			}
 		}
 
 		/// <summary>
@@ -333,6 +342,11 @@ namespace PropertiesInfo
 			{
 				try
 				{
+					// Each listing gets its own enumerator, so one still running keeps the values
+					// it started with.
+					SQLInfoEnumerator sqlInfoEnum = new SQLInfoEnumerator();
+					sqlInfoEnum.Password = m_sqlInfoEnum.Password;
+					m_sqlInfoEnum = sqlInfoEnum;
 					m_sqlInfoEnum.SQLServer = cbServer.Text;
 					m_sqlInfoEnum.Username = edUser.Text;
 					// While the initial password is unchanged the stored one is kept instead of
@@ -341,7 +355,7 @@ namespace PropertiesInfo
 						m_sqlInfoEnum.Password = edPassword.Text;
 					cbDbname.Items.Clear();
 
-					Thread thr = new Thread(new ThreadStart(EnumerateSQLServersDatabases));
+					Thread thr = new Thread(delegate() { EnumerateSQLServersDatabases(sqlInfoEnum); });
 					thr.Name = "EnumDatabasesThread";
 					thr.IsBackground = true;
 					thr.Start();
@@ -357,16 +371,17 @@ namespace PropertiesInfo
 
 		/// <summary>
 		/// A null result is taken as failed SQL authentication and only logged; the database list
-		/// stays empty.
+		/// stays empty. A listing that a later one replaced adds nothing.
 		/// </summary>
-		private void EnumerateSQLServersDatabases()
+		private void EnumerateSQLServersDatabases(SQLInfoEnumerator sqlInfoEnum)
 		{
 			try
 			{
-				string[] arrDbname = m_sqlInfoEnum.EnumerateSQLServersDatabases();
+				string[] arrDbname = sqlInfoEnum.EnumerateSQLServersDatabases();
 				if(arrDbname != null)
 				{
-					cbDbname.Items.AddRange(arrDbname);
+					// The list belongs to the control's thread.
+					BeginInvoke(new MethodInvoker(delegate { if(sqlInfoEnum == m_sqlInfoEnum) cbDbname.Items.AddRange(arrDbname); }));
 					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Db names obtained.");
 				}
 				else

@@ -174,9 +174,11 @@ namespace PropertiesInfo
 		private void ChangingDbDlg_Load(object sender, System.EventArgs e)
 		{
 			// The check ends in message boxes, DialogResult and Close, which belong to the
-			// dialog's own thread, so the worker hands the check over to it.
+			// dialog's own thread, so the worker hands the check over to it (BeginInvoke: Mono's
+			// Invoke runs it on the worker while it still reports InvokeRequired false just
+			// after the handle exists).
 			m_CheckDbThread = new System.Threading.Thread(
-				new ThreadStart(delegate { this.Invoke(new ThreadStart(CheckDatabaseThread)); }));
+				new ThreadStart(delegate { this.BeginInvoke(new ThreadStart(CheckDatabaseThread)); }));
 
 			// The check thread takes LanguageId as its UI culture, so LanguageId must be set
 			// before the dialog loads. A name that is not a valid culture makes the CultureInfo
