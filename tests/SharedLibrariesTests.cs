@@ -171,6 +171,22 @@ namespace Tests
 			Assert.Contains("error " + mark, lines[1]);
 		}
 
+		[Fact]
+		public void LogPast3MBGoesToItsBakFileAndStartsAgainWithTheHeader()
+		{
+			string file = Home.Temp("Log.csv", "");
+			using (LogFileStream log = new LogFileStream(file))
+				log.Write(new byte[3000001], 0, 3000001);
+			Assert.Equal(3000001, new FileInfo(file + ".bak").Length);
+			Assert.Equal("Date,Time,Milliseconds,Log Level,Process ID,Thread ID,Event Type,Source,Description\r\n", File.ReadAllText(file));
+		}
+
+		[Fact]
+		public void AnActionWithoutAHandlerDoesNothing()
+		{
+			new CommInterface.ActionsCollection().Add("open", "Open", false).DoAction();
+		}
+
 		static string ReadShared(string file)
 		{
 			using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))

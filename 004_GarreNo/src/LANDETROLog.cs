@@ -89,6 +89,8 @@ namespace GarreNo
 
         }
         
+        // One thread at a time, so two first entries do not both add a listener.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static void InitializeLogging()
         {
             if (!m_bInitialized)

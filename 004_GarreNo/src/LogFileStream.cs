@@ -23,12 +23,15 @@ namespace GarreNo
             {
                 try
                 {
-                    // The name is worked out again rather than taken from the stream. In the
-                    // fallback case it holds the current time, so it can differ from the open
-                    // file, and the copy then fails silently.
-                    string sFileName = GetLogFileName();
+                    // The copy is read through this stream from its own file: another open of it
+                    // is refused while this one writes, and a name worked out again (the
+                    // time-stamped fallback) can differ from it.
                     this.Flush();
-                    System.IO.File.Copy(sFileName, sFileName + ".bak", true);
+                    using (FileStream bak = new FileStream(Name + ".bak", FileMode.Create))
+                    {
+                        this.Position = 0;
+                        this.CopyTo(bak);
+                    }
                     // The file is truncated in place, which keeps this handle valid for later
                     // writes.
                     this.SetLength(0);
@@ -39,25 +42,6 @@ namespace GarreNo
                 catch (Exception)
                 {
                 }
-            }
-        }
-
-        private string GetLogFileName()
-        {
-            try
-            {
-                string sModuleName = System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName;
-                sModuleName = sModuleName.Remove(sModuleName.IndexOf(".exe"), 4);
-                return reporterTORLETRA.Config.DebugFolder + "\\Log" + sModuleName + ".csv";
-            }
-            catch (Exception)
-            {
-                //If  FRSLib is not installed catch exception.
-                DateTime curDate = DateTime.Now;
-                string shortDate = curDate.Year.ToString() + curDate.Month.ToString() + curDate.Day.ToString();
-                string shortTime = curDate.Hour.ToString() + curDate.Minute.ToString() + curDate.Second.ToString();
-                string sLogName = "DebugLogs\\Log_" + shortDate + "_" + shortTime + ".csv";
-                return sLogName.Replace(" ", "_");
             }
         }
     }
