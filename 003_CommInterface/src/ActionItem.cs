@@ -108,8 +108,9 @@ namespace CommInterface
 		public void DoAction()
 		{
 			// Passes this action as the sender, so one handler can serve several actions and tell
-			// them apart.
-			OnAction(this);
+			// them apart. An action without a handler does nothing.
+			if (OnAction != null)
+				OnAction(this);
 		}
 
 		#region private members
