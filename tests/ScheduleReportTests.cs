@@ -181,6 +181,8 @@ namespace Tests
 			Select(list, "sched0", "sched3");
 			Field<MenuItem>(view, "menuItemGenerate").PerformClick();
 
+			// the flag is polled on another thread: the list must be changed on its own
+			Control.CheckForIllegalCrossThreadCalls = true;
 			File.WriteAllText(Config.ScheduledReportsFile, Schedules.Replace("applicationid=\"OtherPack\"", "applicationid=\"MainPluginSample\""));
 			Flag(1);
 			// Views of earlier tests poll the same flag, so it is set again until this one has refreshed.
@@ -192,6 +194,7 @@ namespace Tests
 				Application.DoEvents();
 				Thread.Sleep(50);
 			}
+			Control.CheckForIllegalCrossThreadCalls = false;
 			Assert.Equal(0, Flag(-1));
 			Assert.Equal(4, list.Items.Count);
 		}

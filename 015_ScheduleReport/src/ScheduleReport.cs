@@ -37,6 +37,7 @@ namespace ScheduleReport
                     // Initialize or "ResetLanguageId" replaces it.
                     _PluginControl = new ScheduleReportForm(this);
                     _PluginControl.SetFramework(_Framework);
+                    _PluginControl.LanguageId = languageId;
                 }
                 return _PluginControl;
             }
@@ -96,6 +97,7 @@ namespace ScheduleReport
         {
             _PluginControl = new ScheduleReportForm(this);
             _PluginControl.SetFramework(_Framework);
+            _PluginControl.LanguageId = languageId;
         }
 
         #endregion
@@ -116,24 +118,31 @@ namespace ScheduleReport
                     return;
                 AutoResetEvent autoEvent = (AutoResetEvent)stateInfo;
 
-                RegistryKey rkPluginInfo = Registry.LocalMachine.OpenSubKey(Config.RegistryConfig, true);
-                if (null != rkPluginInfo)
+                // Closed also when the refresh or the reset throws.
+                using (RegistryKey rkPluginInfo = Registry.LocalMachine.OpenSubKey(Config.RegistryConfig, true))
                 {
-                    // A missing value converts to 0, so the refresh only happens when the flag is
-                    // exactly 1.
-                    if (1 == Convert.ToInt32(rkPluginInfo.GetValue("UpdateScheduled")))
+                    if (null != rkPluginInfo)
                     {
-                        // The refresh is put off while a menu is open or the view holds its mutex.
-                        // The flag stays at 1, so a later tick retries.
-                        if (!this._PluginControl.isContextMenuOpened() && !this._PluginControl.isSubMenuOpened() && !this._PluginControl.isHavingMutex())
+                        // A missing value converts to 0, so the refresh only happens when the flag is
+                        // exactly 1.
+                        if (1 == Convert.ToInt32(rkPluginInfo.GetValue("UpdateScheduled")))
                         {
-                            this._PluginControl.RefreshInfo();
-                            // The flag is cleared only after RefreshInfo returns; if it throws,
-                            // the flag stays set and the refresh is tried again.
-                            rkPluginInfo.SetValue("UpdateScheduled", 0);
+                            // The refresh is put off while a menu is open or the view holds its mutex.
+                            // The flag stays at 1, so a later tick retries.
+                            if (!this._PluginControl.isContextMenuOpened() && !this._PluginControl.isSubMenuOpened() && !this._PluginControl.isHavingMutex())
+                            {
+                                // The list belongs to the view's thread once its window exists.
+                                if (this._PluginControl.IsHandleCreated)
+                                    this._PluginControl.BeginInvoke(new MethodInvoker(this._PluginControl.RefreshInfo));
+                                else
+                                    this._PluginControl.RefreshInfo();
+                                // The flag is cleared only after the refresh is done or handed to the
+                                // view's thread; if that throws, the flag stays set and the refresh is
+                                // tried again.
+                                rkPluginInfo.SetValue("UpdateScheduled", 0);
+                            }
                         }
                     }
-                    rkPluginInfo.Close();
                 }
 
             }
@@ -153,6 +162,7 @@ namespace ScheduleReport
         {
             PropertiesPropertyPage prpProperties = new PropertiesPropertyPage(this.languageId);
             prpProperties.ShowDialog();
+            prpProperties.Dispose();
         }
 
         #endregion
@@ -180,8 +190,8 @@ namespace ScheduleReport
             if("SetLanguageId" == method && 0 < list.Length)
             {
                 this.languageId = ((string)list[0]);
-                // Only stores the language if no view exists yet; a later view gets it from this
-                // field only through "ResetLanguageId".
+                // A view that exists takes the language now; a later view gets it from this field
+                // when it is made.
                 if (null != _PluginControl)
                 {
                     _PluginControl.LanguageId = languageId;
@@ -207,6 +217,7 @@ namespace ScheduleReport
             {
                 PropertiesPropertyPage prpProperties = new PropertiesPropertyPage(this.languageId);
                 prpProperties.ShowDialog();
+                prpProperties.Dispose();
             }
             return 0;
         }
