@@ -580,7 +580,7 @@ namespace ScheduleReport
 					if (!bFound2)
 					{
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report with id= {0} in the scheduled reports lists, count = {1}!",
-							listViewReports.SelectedItems[0].Tag.ToString(), m_Reports.Count.ToString());
+							listViewReports.SelectedItems[i].Tag.ToString(), m_Reports.Count.ToString());
 
 						return;
 					}
@@ -1291,7 +1291,7 @@ namespace ScheduleReport
 						ListItem listItem = new ListItem();
 						foreach(ListItem items in m_Reports)
 						{
-							if (listViewReports.SelectedItems[0].Tag.ToString() == items.str_ScheduledReportId)
+							if (listViewReports.SelectedItems[j].Tag.ToString() == items.str_ScheduledReportId)
 							{
 								bFound = true;
 								listItem = items;
@@ -1302,7 +1302,7 @@ namespace ScheduleReport
 						if (!bFound)
 						{
 							LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Unable to find scheduled report with id = {0} in the scheduled reports lists!",
-								listViewReports.SelectedItems[0].Tag.ToString());
+								listViewReports.SelectedItems[j].Tag.ToString());
 							return;
 						}
 					}
