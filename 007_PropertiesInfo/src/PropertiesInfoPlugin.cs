@@ -84,33 +84,39 @@ namespace PropertiesInfo
 				// External resources referenced from the settings file are not resolved.
 				xmlRd.XmlResolver = null;
 
-				// Reading starts after the Configuration element whose Section is General and
-				// never stops, so every later element, whatever section it sits in, is taken as a
-				// setting.
-				while(xmlRd.Read())
+				try
 				{
-					if(bRead && xmlRd.NodeType == XmlNodeType.Element)
+					// Reading starts after the Configuration element whose Section is General and
+					// never stops, so every later element, whatever section it sits in, is taken as a
+					// setting.
+					while(xmlRd.Read())
 					{
-						// Each element's id becomes the key and the following node's value the
-						// setting. A repeated id makes Hashtable.Add throw, ending the read with
-						// the settings gathered so far. A Configuration element without a Section
-						// attribute throws on Equals in the same way.
-						setting = xmlRd.GetAttribute("id");
-						xmlRd.Read();
-						m_hRPOptions.Add(setting, xmlRd.Value);
-					}
-					else
-					{
-						if(xmlRd.NodeType == XmlNodeType.Element && 
-							xmlRd.Name == "Configuration" && 
-							xmlRd.GetAttribute("Section").Equals("General"))
+						if(bRead && xmlRd.NodeType == XmlNodeType.Element)
 						{
-							bRead = true;
+							// Each element's id becomes the key and the following node's value the
+							// setting. A repeated id makes Hashtable.Add throw, ending the read with
+							// the settings gathered so far. A Configuration element without a Section
+							// attribute throws on Equals in the same way.
+							setting = xmlRd.GetAttribute("id");
+							xmlRd.Read();
+							m_hRPOptions.Add(setting, xmlRd.Value);
+						}
+						else
+						{
+							if(xmlRd.NodeType == XmlNodeType.Element && 
+								xmlRd.Name == "Configuration" && 
+								xmlRd.GetAttribute("Section").Equals("General"))
+							{
+								bRead = true;
+							}
 						}
 					}
 				}
-				//close reader
-				xmlRd.Close();
+				finally
+				{
+					// closed also when a setting fails to read, so the file is not left open
+					xmlRd.Close();
+				}
 
 			}
 			catch(System.Exception ex)
@@ -169,6 +175,7 @@ namespace PropertiesInfo
 						DatabaseSourceDlg dlgRPDatabase = new DatabaseSourceDlg(m_databaseManager, languageId);
 						dlgRPDatabase.LanguageId = languageId;
 						dlgRPDatabase.ShowDialog();
+						dlgRPDatabase.Dispose();
 						break;
 					}
 					case "TREE_OPTIONS_DEFSCHED":
@@ -180,6 +187,7 @@ namespace PropertiesInfo
 					{
 						LicensingDlg dlgLicense = new LicensingDlg(m_licenseKeyManager, languageId);
 						dlgLicense.ShowDialog();
+						dlgLicense.Dispose();
 						break;
 					}
 					case "TREE_OPTIONS_IMPEX":
