@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native dbstruct.dll, the database-structure checker of the database
- * source dialog (ChangingDbDlg). Built by 007_PropertiesInfo/PropertiesInfo.csproj into
+ * source dialog (ChangingDbDlg). Built by PropertiesInfo/PropertiesInfo.csproj into
  * bin/libdbstruct.so, where Mono finds it for DllImport("dbstruct.dll").
  *
  * CheckDbStructureAccess: the Access-style database is an SQLite file named by the Data
