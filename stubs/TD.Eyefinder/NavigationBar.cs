@@ -1,5 +1,5 @@
 // Stand-in for the third-party TD.Eyefinder navigation bar (not available here): a small
-// working WinForms replacement with only the members that Framework calls. The bar shows
+// working WinForms replacement with only the members that Framework.exe calls. The bar shows
 // the selected pane's title at the top, the pane below it and one button a pane at the bottom
 // (the first ShowPanes panes as wide buttons, the rest as small icons); clicking a button
 // selects its pane.

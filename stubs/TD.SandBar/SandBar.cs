@@ -1,6 +1,6 @@
 // Stand-in for the third-party TD.SandBar menu bar and toolbar controls (not available here):
 // a small working replacement on WinForms' MenuStrip and ToolStrip with only the members that
-// Framework calls.
+// Framework.exe calls.
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -1,5 +1,5 @@
 // Stand-in for the third-party TD.SandDock docking windows (not available here): a small
-// working WinForms replacement with only the members that Framework calls. A dock
+// working WinForms replacement with only the members that Framework.exe calls. A dock
 // container shows one dockable window below a caption strip; the window can be closed and
 // opened again.
 using System;
