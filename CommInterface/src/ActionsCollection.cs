@@ -19,9 +19,9 @@ namespace CommInterface
         /// </summary>
         public ActionItem Add()
         {
-            ActionItem t = new ActionItem();
-            this.Add(t);
-            return (ActionItem)t;
+            ActionItem action = new ActionItem();
+            this.Add(action);
+            return action;
         }
         /// <summary>
         /// Add an action to the list.
@@ -41,24 +41,24 @@ namespace CommInterface
         }
         public ActionItem Add(string Name, string Caption, bool StartsGroup, EventOnAction OnClick)
         {
-            ActionItem t = new ActionItem();
-            Add(t);
-            t.Name = Name;
-            t.Caption = Caption;
-            t.StartsGroup = StartsGroup;
-            t.OnAction += OnClick;
-            return (ActionItem)t;
+            ActionItem action = new ActionItem();
+            Add(action);
+            action.Name = Name;
+            action.Caption = Caption;
+            action.StartsGroup = StartsGroup;
+            action.OnAction += OnClick;
+            return action;
         }
         public ActionItem Add(string Name, string Caption, bool StartsGroup, System.Drawing.Image image, EventOnAction OnClick)
         {
-            ActionItem t = new ActionItem();
-            Add(t);
-            t.Name = Name;
-            t.Caption = Caption;
-            t.StartsGroup = StartsGroup;
-            t.ItemImage = image;
-            t.OnAction += OnClick;
-            return (ActionItem)t;
+            ActionItem action = new ActionItem();
+            Add(action);
+            action.Name = Name;
+            action.Caption = Caption;
+            action.StartsGroup = StartsGroup;
+            action.ItemImage = image;
+            action.OnAction += OnClick;
+            return action;
         }
 
         /// <summary>
