@@ -77,8 +77,8 @@ namespace reporterTORLETRA
 
 		private static string PackValue(string sPackId, string name)
 		{
-			XmlNode pack = Load().SelectSingleNode("Config/ReportPacks/ReportPack[@id='" + sPackId + "']/@" + name);
-			return pack == null ? "" : pack.Value;
+			XmlNode attribute = Load().SelectSingleNode("Config/ReportPacks/ReportPack[@id='" + sPackId + "']/@" + name);
+			return attribute == null ? "" : attribute.Value;
 		}
 
 		/// <summary>"" when the pack is not installed.</summary>
