@@ -1014,8 +1014,7 @@ namespace ImpExLibrary
 				
 				// Returns null when no matching Export/Product pair exists. A null result can also
 				// mean an exception, which is told apart by the error code.
-				XmlNode output = m_expdoc.SelectSingleNode(szSelector);
-				return output;
+				return m_expdoc.SelectSingleNode(szSelector);
 			}
 			catch(Exception exc)
 			{
@@ -1102,7 +1101,7 @@ namespace ImpExLibrary
 					m_LoadReportDialog = new LoadReportDialog(true);
 				}
 
-				iProgress = (IProgressCallback)m_LoadReportDialog;
+				iProgress = m_LoadReportDialog;
 
 				// Progress calls need a window handle, so the thread waits until the dialog's
 				// handle exists.
