@@ -1316,16 +1316,16 @@ namespace ImpExLibrary
 									break;
 							}
 						}
-						Thread newThread2;
+						Thread newThread;
 						// this will start Import/Export Thread
-						newThread2 = new Thread(new ThreadStart(StartProcess));
-						newThread2.Name = "ImpexThread";
-					    newThread2.CurrentUICulture = new CultureInfo(languageId);
-						newThread2.IsBackground = true;
-						newThread2.Start();
+						newThread = new Thread(new ThreadStart(StartProcess));
+						newThread.Name = "ImpexThread";
+					    newThread.CurrentUICulture = new CultureInfo(languageId);
+						newThread.IsBackground = true;
+						newThread.Start();
 						// Console mode runs the same worker but waits for it, so the error code
 						// returned below is final.
-						newThread2.Join();
+						newThread.Join();
 
 						#endregion
 					}
