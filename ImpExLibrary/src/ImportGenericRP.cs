@@ -500,12 +500,12 @@ namespace ImpExLibrary
                 LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing scheduled reports...");
 
                 XmlNodeList nodesSchedReports = m_nodeProduct.SelectNodes("Category[@name='ScheduledReports']/report");
-                XmlDocument m_xmlDoc = new XmlDocument();
+                XmlDocument xmlDocPluginData = new XmlDocument();
 
                 //load the plugin data file
-                m_xmlDoc.Load(m_plugin.PluginDataFile);
-                XmlNodeList nodesFilter = m_xmlDoc.SelectNodes("Configuration/Tools/tool/Filters/filter");
-                XmlNodeList nodesTool = m_xmlDoc.SelectNodes("Configuration/Tools/tool");
+                xmlDocPluginData.Load(m_plugin.PluginDataFile);
+                XmlNodeList nodesFilter = xmlDocPluginData.SelectNodes("Configuration/Tools/tool/Filters/filter");
+                XmlNodeList nodesTool = xmlDocPluginData.SelectNodes("Configuration/Tools/tool");
 
                 XmlDocument xmlDocSchedReports = new XmlDocument(); //load the scheduled reports file
                 xmlDocSchedReports.Load(Config.ScheduledReportsFile);
@@ -599,7 +599,7 @@ namespace ImpExLibrary
 
                         // The parent changes only when it is a renamed custom filter, so its
                         // report name is read from that filter in the plugin data.
-                        XmlNode nfilter = m_xmlDoc.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sParentId + "']");
+                        XmlNode nfilter = xmlDocPluginData.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sParentId + "']");
                         // The filter is looked up by the mapped id, which the custom import added
                         // to the saved plugin data.
                         string sFilterName = nfilter.Attributes["name"].Value;
@@ -711,12 +711,12 @@ namespace ImpExLibrary
                 LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Importing scheduled reports...");
 
                 XmlNodeList nodesSchedReports = m_nodeProduct.SelectNodes("Category[@name='ScheduledReports']/report");
-                XmlDocument m_xmlDoc = new XmlDocument();
+                XmlDocument xmlDocPluginData = new XmlDocument();
 
                 //load the plugin data file
-                m_xmlDoc.Load(m_plugin.PluginDataFile);
-                XmlNodeList nodesFilter = m_xmlDoc.SelectNodes("Configuration/Tools/tool/Filters/filter");
-                XmlNodeList nodesTool = m_xmlDoc.SelectNodes("Configuration/Tools/tool");
+                xmlDocPluginData.Load(m_plugin.PluginDataFile);
+                XmlNodeList nodesFilter = xmlDocPluginData.SelectNodes("Configuration/Tools/tool/Filters/filter");
+                XmlNodeList nodesTool = xmlDocPluginData.SelectNodes("Configuration/Tools/tool");
 
                 XmlDocument xmlDocSchedReports = new XmlDocument(); //load the scheduled reports file
                 xmlDocSchedReports.Load(Config.ScheduledReportsFile);
@@ -767,7 +767,7 @@ namespace ImpExLibrary
                         nodeReport.SetAttribute("parentID", sParentId2);
                         LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "ParentId changed to <" + sParentId2 + ">");
 
-                        XmlNode nfilter = m_xmlDoc.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sParentId2 + "']");
+                        XmlNode nfilter = xmlDocPluginData.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sParentId2 + "']");
                         string sFilterName = nfilter.Attributes["name"].Value;
                         nodeReport.SetAttribute("reportname", sFilterName);
                     }
