@@ -538,7 +538,7 @@ namespace ImpExLibrary
                     string sRepName = nodeSchedReport.Attributes.GetNamedItem("name").Value;
 
                     //because two sched reports may not have the same parentID and name
-                    bool bIsNameTenantIDDuplicated = false;
+                    bool bIsNameParentIDDuplicated = false;
 
                     // A report is skipped only when both its parent, as mapped through this run's
                     // filter id changes, and its name match an existing report. A matching name
@@ -548,12 +548,12 @@ namespace ImpExLibrary
                         if (CheckReportId(sPrntId) == arrSchedReps[i, 0] &&
                             sRepName == arrSchedReps[i, 1])
                         {
-                            bIsNameTenantIDDuplicated = true;
+                            bIsNameParentIDDuplicated = true;
                             break;
                         }
                     }
 
-                    if (bIsNameTenantIDDuplicated)
+                    if (bIsNameParentIDDuplicated)
                     {
                         LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Scheduled report <" + sRepId + "> will NOT be imported due to duplicate parentID and name.");
                         m_wasNodeSkipped = true;
