@@ -180,34 +180,34 @@ namespace ImpExLibrary
                         sListOfDefExistFilters += sRepName + ";";
 
                         string sSuffix = "";
-                        string sRepId2;
+                        string sNewRepId;
                         if (bIDChanged)
                         {
                             LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Obtaining new filter Id...");
                             // A new id is requested only on a clash. Only then is the old-to-new
                             // mapping recorded for scheduled reports.
-                            sRepId2 = GetNewFilterId(sRepId, ref sSuffix);
+                            sNewRepId = GetNewFilterId(sRepId, ref sSuffix);
                         }
                         else
                         {
-                            sRepId2 = sRepId;
+                            sNewRepId = sRepId;
                             m_sCustomIds += sRepId + ";";
                         }
 
                         // An empty id means the helper caught an exception and already set the
                         // error. Returning here skips the save, so none of the filters added in
                         // memory during this call reach the file.
-                        if (sRepId2.Length == 0)
+                        if (sNewRepId.Length == 0)
                         {
                             return false;
                         }
 
                         LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "No errors after obtaining new filter Id...");
 
-                        if (sRepId2 != sRepId)
+                        if (sNewRepId != sRepId)
                         {
-                            nodeNewReport.SetAttribute("id", sRepId2);
-                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "FilterId changed to <" + sRepId2 + ">");
+                            nodeNewReport.SetAttribute("id", sNewRepId);
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "FilterId changed to <" + sNewRepId + ">");
                         }
 
 
@@ -350,17 +350,17 @@ namespace ImpExLibrary
                         // Here every filter goes through GetNewFilterId, even without a clash.
                         // That function always appends a counter, so "filter5" becomes "filter50"
                         // if that id is free, and the name gets "_0".
-                        string sRepId2 = GetNewFilterId(sRepId, ref sSuffix);
+                        string sNewRepId = GetNewFilterId(sRepId, ref sSuffix);
 
-                        if (sRepId2.Length == 0)
+                        if (sNewRepId.Length == 0)
                         {
                             return false;
                         }
 
-                        if (sRepId2 != sRepId)
+                        if (sNewRepId != sRepId)
                         {
-                            nodeNewReport.SetAttribute("id", sRepId2);
-                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "FilterId changed to <" + sRepId2 + ">");
+                            nodeNewReport.SetAttribute("id", sNewRepId);
+                            LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "FilterId changed to <" + sNewRepId + ">");
                             // The name suffix is the same counter used for the id, e.g. "Sales"
                             // with suffix 0 becomes "Sales_0".
                             sRepName = sRepName + "_" + sSuffix;
@@ -646,7 +646,7 @@ namespace ImpExLibrary
                     {
                         string sCurrReportName = nodeReport.Attributes["name"].Value;
                         bool bFoundDuplicate = true;
-                        int i2 = 1;
+                        int iNameSuffix = 1;
                         string sReportNameTemp = sCurrReportName;
                         while (bFoundDuplicate)
                         {
@@ -659,9 +659,9 @@ namespace ImpExLibrary
                                     // report has that name, e.g. "Daily" becomes "Daily(1)", and
                                     // "Daily(2)" if "Daily(1)" is also present. The scan is
                                     // repeated after each rename.
-                                    sCurrReportName = sReportNameTemp + "(" + i2 + ")";
+                                    sCurrReportName = sReportNameTemp + "(" + iNameSuffix + ")";
                                     bFoundDuplicate = true;
-                                    i2 = i2 + 1;
+                                    iNameSuffix = iNameSuffix + 1;
                                 }
                             }
                         }
@@ -758,16 +758,16 @@ namespace ImpExLibrary
                         LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "SchedId changed to <" + sSchedId + ">");
                     }
 
-                    string sParentId2 = CheckReportId(sParentId);
+                    string sNewParentId = CheckReportId(sParentId);
 
-                    if (sParentId2.Length == 0) return false;
+                    if (sNewParentId.Length == 0) return false;
 
-                    if (sParentId2 != sParentId)
+                    if (sNewParentId != sParentId)
                     {
-                        nodeReport.SetAttribute("parentID", sParentId2);
-                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "ParentId changed to <" + sParentId2 + ">");
+                        nodeReport.SetAttribute("parentID", sNewParentId);
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "ParentId changed to <" + sNewParentId + ">");
 
-                        XmlNode nfilter = xmlDocPluginData.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sParentId2 + "']");
+                        XmlNode nfilter = xmlDocPluginData.SelectSingleNode("Configuration/Tools/tool/Filters/filter[@id='" + sNewParentId + "']");
                         string sFilterName = nfilter.Attributes["name"].Value;
                         nodeReport.SetAttribute("reportname", sFilterName);
                     }
@@ -775,11 +775,11 @@ namespace ImpExLibrary
                     //Check for any filter/report with the parent report id
                     bool bParentReportFound = false;
 
-                    if (sParentId2.StartsWith("filter")) //search nodesFilter
+                    if (sNewParentId.StartsWith("filter")) //search nodesFilter
                     {
                         foreach (XmlNode nFilter in nodesFilter)
                         {
-                            if (nFilter.Attributes["id"].Value == sParentId2)
+                            if (nFilter.Attributes["id"].Value == sNewParentId)
                             {
                                 bParentReportFound = true;
                                 break;
@@ -790,7 +790,7 @@ namespace ImpExLibrary
                     {
                         foreach (XmlNode nTool in nodesTool)
                         {
-                            if (nTool.Attributes["toolId"].Value == sParentId2)
+                            if (nTool.Attributes["toolId"].Value == sNewParentId)
                             {
                                 bParentReportFound = true;
                                 break;
@@ -800,17 +800,17 @@ namespace ImpExLibrary
 
                     if (!bParentReportFound) //If the parent report was not found -> quit importing this report
                     {
-                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "A scheduled report's parent report with id <" + sParentId2 + "> could not be found. Scheduled report will be not imported.");
+                        LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "A scheduled report's parent report with id <" + sNewParentId + "> could not be found. Scheduled report will be not imported.");
                         m_wasNodeSkipped = true;
                         impExT.wasSkippedNode = true;
-                        impExT.addDebugMessage(2, string.Format(Properties.Resources.errorImportScheduleRep, sParentId2), "", "");
+                        impExT.addDebugMessage(2, string.Format(Properties.Resources.errorImportScheduleRep, sNewParentId), "", "");
                         continue;
                     }
                     else
                     {
                         string sCurrReportName = nodeReport.Attributes["name"].Value;
                         bool bFoundDuplicate = true;
-                        int i2 = 1;
+                        int iNameSuffix = 1;
                         string sReportNameTemp = sCurrReportName;
                         while (bFoundDuplicate)
                         {
@@ -819,9 +819,9 @@ namespace ImpExLibrary
                             {
                                 if (nodesExistSRep.Attributes["name"].Value == sCurrReportName)
                                 {
-                                    sCurrReportName = sReportNameTemp + "(" + i2 + ")";
+                                    sCurrReportName = sReportNameTemp + "(" + iNameSuffix + ")";
                                     bFoundDuplicate = true;
-                                    i2 = i2 + 1;
+                                    iNameSuffix = iNameSuffix + 1;
                                 }
                             }
                         }
