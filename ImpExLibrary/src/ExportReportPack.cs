@@ -305,11 +305,11 @@ namespace ImpExLibrary
                     {
                         XmlElement exp_node = m_expdoc.CreateElement("report");
                         GarreNo.LANDETROLog.LogEntry(GarreNo.LANDETROLogType.gfilogInformation, "Scheduled report <" + oNode.Attributes["id"].Value + ">");
-                        var enmrtr = oNode.Attributes.GetEnumerator();
+                        var enumAttributes = oNode.Attributes.GetEnumerator();
 
-                        while (enmrtr.MoveNext())
+                        while (enumAttributes.MoveNext())
                         {
-                            XmlAttribute attr = (XmlAttribute)enmrtr.Current;
+                            XmlAttribute attr = (XmlAttribute)enumAttributes.Current;
                             exp_node.SetAttribute(attr.Name, attr.Value);
                         }
 
@@ -366,10 +366,10 @@ namespace ImpExLibrary
                         // toolId is set before the filter's own attributes are copied, so a filter
                         // attribute named toolId would overwrite it.
                         exp_node.SetAttribute("toolId", oToolsNode.Attributes["toolId"].Value);
-                        var enmrtr = oNode.Attributes.GetEnumerator();
-                        while (enmrtr.MoveNext())
+                        var enumAttributes = oNode.Attributes.GetEnumerator();
+                        while (enumAttributes.MoveNext())
                         {
-                            XmlAttribute attr = (XmlAttribute)enmrtr.Current;
+                            XmlAttribute attr = (XmlAttribute)enumAttributes.Current;
                             exp_node.SetAttribute(attr.Name, attr.Value);
                         }
 
