@@ -29,7 +29,7 @@ namespace RCImpExConsole
         [STAThread]
         static int Main(string[] args)
         {
-        bool flag = false;
+        bool argsValid = false;
 
             // This must run before validation, because it decides whether validation may print
             // messages.
@@ -38,17 +38,17 @@ namespace RCImpExConsole
 
             if(!isConsoleActive)
             {
-                flag = ValidateArgsNoMessages(args);
+                argsValid = ValidateArgsNoMessages(args);
             }
             else
             {
                 // kernel32 is missing off Windows: the shell's console is used there.
                 try { AllocConsole(); } catch (Exception) { }
-                flag = ValidateArguments(args);
+                argsValid = ValidateArguments(args);
             }
 
 
-            if (flag)
+            if (argsValid)
             {
                 ImpExLibrary.ImpexTool impexTool = new ImpExLibrary.ImpexTool();
                 impexTool.isConsole = true;
