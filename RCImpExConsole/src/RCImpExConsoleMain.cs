@@ -53,7 +53,7 @@ namespace RCImpExConsole
                 ImpExLibrary.ImpexTool impexTool = new ImpExLibrary.ImpexTool();
                 impexTool.isConsole = true;
                 // Validation must have returned true first, since it is what fills formattedArgs.
-                int importResult = impexTool.OnRequest(null, "select", formattedArgs);
+                int processResult = impexTool.OnRequest(null, "select", formattedArgs);
 
                 if (isConsoleActive)
                 {
@@ -74,7 +74,7 @@ namespace RCImpExConsole
                 else
                 {
                     // Silent mode only: the library's result is the exit code.
-                    return importResult;
+                    return processResult;
                 }
             }
             else
