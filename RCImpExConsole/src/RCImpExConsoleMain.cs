@@ -123,8 +123,8 @@ namespace RCImpExConsole
                     {
 
                         // 8 is the length of "/silent:". For "/silent:1" this leaves "1".
-                        string console = args[x].ToString().Substring(8);
-                        if (console.Length > 0 && console == "1")
+                        string silentValue = args[x].Substring(8);
+                        if (silentValue.Length > 0 && silentValue == "1")
                         {
                             retVal = false;
                         }
