@@ -1014,8 +1014,7 @@ namespace ImpExLibrary
 				
 				// Returns null when no matching Export/Product pair exists. A null result can also
 				// mean an exception, which is told apart by the error code.
-				XmlNode output = m_expdoc.SelectSingleNode(szSelector);
-				return output;
+				return m_expdoc.SelectSingleNode(szSelector);
 			}
 			catch(Exception exc)
 			{
@@ -1102,7 +1101,7 @@ namespace ImpExLibrary
 					m_LoadReportDialog = new LoadReportDialog(true);
 				}
 
-				iProgress = (IProgressCallback)m_LoadReportDialog;
+				iProgress = m_LoadReportDialog;
 
 				// Progress calls need a window handle, so the thread waits until the dialog's
 				// handle exists.
@@ -1317,16 +1316,16 @@ namespace ImpExLibrary
 									break;
 							}
 						}
-						Thread newThread2;
+						Thread newThread;
 						// this will start Import/Export Thread
-						newThread2 = new Thread(new ThreadStart(StartProcess));
-						newThread2.Name = "ImpexThread";
-					    newThread2.CurrentUICulture = new CultureInfo(languageId);
-						newThread2.IsBackground = true;
-						newThread2.Start();
+						newThread = new Thread(new ThreadStart(StartProcess));
+						newThread.Name = "ImpexThread";
+					    newThread.CurrentUICulture = new CultureInfo(languageId);
+						newThread.IsBackground = true;
+						newThread.Start();
 						// Console mode runs the same worker but waits for it, so the error code
 						// returned below is final.
-						newThread2.Join();
+						newThread.Join();
 
 						#endregion
 					}

@@ -29,7 +29,7 @@ namespace RCImpExConsole
         [STAThread]
         static int Main(string[] args)
         {
-        bool flag = false;
+        bool argsValid = false;
 
             // This must run before validation, because it decides whether validation may print
             // messages.
@@ -38,22 +38,22 @@ namespace RCImpExConsole
 
             if(!isConsoleActive)
             {
-                flag = ValidateArgsNoMessages(args);
+                argsValid = ValidateArgsNoMessages(args);
             }
             else
             {
                 // kernel32 is missing off Windows: the shell's console is used there.
                 try { AllocConsole(); } catch (Exception) { }
-                flag = ValidateArguments(args);
+                argsValid = ValidateArguments(args);
             }
 
 
-            if (flag)
+            if (argsValid)
             {
                 ImpExLibrary.ImpexTool impexTool = new ImpExLibrary.ImpexTool();
                 impexTool.isConsole = true;
                 // Validation must have returned true first, since it is what fills formattedArgs.
-                int importResult = impexTool.OnRequest(null, "select", formattedArgs);
+                int processResult = impexTool.OnRequest(null, "select", formattedArgs);
 
                 if (isConsoleActive)
                 {
@@ -74,7 +74,7 @@ namespace RCImpExConsole
                 else
                 {
                     // Silent mode only: the library's result is the exit code.
-                    return importResult;
+                    return processResult;
                 }
             }
             else
@@ -123,8 +123,8 @@ namespace RCImpExConsole
                     {
 
                         // 8 is the length of "/silent:". For "/silent:1" this leaves "1".
-                        string console = args[x].ToString().Substring(8);
-                        if (console.Length > 0 && console == "1")
+                        string silentValue = args[x].Substring(8);
+                        if (silentValue.Length > 0 && silentValue == "1")
                         {
                             retVal = false;
                         }
