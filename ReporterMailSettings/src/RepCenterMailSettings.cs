@@ -89,7 +89,7 @@ namespace ReporterMailSettings
 				if(args != null)
 				{
 					// Two arguments are assumed to be the username and password pair, and this
-					// decides whether isSMTP is reset at line 172.
+					// decides whether isSMTP is reset below.
 					if(args.Length == 2)
 						isUserAndPassOnly = true;
 
