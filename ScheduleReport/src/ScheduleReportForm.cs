@@ -49,13 +49,13 @@ namespace ScheduleReport
 			public string str_ParentId;
 		}
 		private string m_strConfigFile = Config.ScheduledReportsFile;
-        private ColumnHeader columnHeader1;
-        private ColumnHeader columnHeader2;
-        private ColumnHeader columnHeader3;
-        private ColumnHeader columnHeader4;
-        private ColumnHeader columnHeader5;
+        private ColumnHeader columnHeaderApplication;
+        private ColumnHeader columnHeaderReport;
+        private ColumnHeader columnHeaderLastGenerated;
+        private ColumnHeader columnHeaderNextDate;
+        private ColumnHeader columnHeaderDescription;
         private ListView listViewReports;
-        private ColumnHeader columnHeader6;
+        private ColumnHeader columnHeaderName;
 
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace ScheduleReport
 		/// </summary>
 		private System.Collections.Hashtable m_contexMenuTable = new System.Collections.Hashtable();
 		private System.Windows.Forms.ImageList imageList;
-		private ColumnHeader columnHeader7;
+		private ColumnHeader columnHeaderIcon;
 		private ContextMenu contextMenu;
 		private MenuItem menuItemEnable;
 		private MenuItem menuItemEnableAll;
@@ -145,13 +145,13 @@ namespace ScheduleReport
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ScheduleReportForm));
             this.listViewReports = new System.Windows.Forms.ListView();
-            this.columnHeader7 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader6 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader4 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader5 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderIcon = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderName = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderReport = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderLastGenerated = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderNextDate = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderDescription = new System.Windows.Forms.ColumnHeader();
+            this.columnHeaderApplication = new System.Windows.Forms.ColumnHeader();
             this.imageList = new System.Windows.Forms.ImageList(this.components);
             this.contextMenu = new System.Windows.Forms.ContextMenu();
             this.menuItemGenerate = new System.Windows.Forms.MenuItem();
@@ -175,13 +175,13 @@ namespace ScheduleReport
             resources.ApplyResources(this.listViewReports, "listViewReports");
             this.listViewReports.BackgroundImage = null;
             this.listViewReports.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.columnHeader7,
-            this.columnHeader6,
-            this.columnHeader2,
-            this.columnHeader3,
-            this.columnHeader4,
-            this.columnHeader5,
-            this.columnHeader1});
+            this.columnHeaderIcon,
+            this.columnHeaderName,
+            this.columnHeaderReport,
+            this.columnHeaderLastGenerated,
+            this.columnHeaderNextDate,
+            this.columnHeaderDescription,
+            this.columnHeaderApplication});
             this.listViewReports.Font = null;
             this.listViewReports.FullRowSelect = true;
             this.listViewReports.LargeImageList = this.imageList;
@@ -195,33 +195,33 @@ namespace ScheduleReport
             this.listViewReports.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.listViewReports_ColumnClick);
             this.listViewReports.KeyDown += new System.Windows.Forms.KeyEventHandler(this.listViewReports_KeyDown);
             // 
-            // columnHeader7
+            // columnHeaderIcon
             // 
-            resources.ApplyResources(this.columnHeader7, "columnHeader7");
+            resources.ApplyResources(this.columnHeaderIcon, "columnHeaderIcon");
             // 
-            // columnHeader6
+            // columnHeaderName
             // 
-            resources.ApplyResources(this.columnHeader6, "columnHeader6");
+            resources.ApplyResources(this.columnHeaderName, "columnHeaderName");
             // 
-            // columnHeader2
+            // columnHeaderReport
             // 
-            resources.ApplyResources(this.columnHeader2, "columnHeader2");
+            resources.ApplyResources(this.columnHeaderReport, "columnHeaderReport");
             // 
-            // columnHeader3
+            // columnHeaderLastGenerated
             // 
-            resources.ApplyResources(this.columnHeader3, "columnHeader3");
+            resources.ApplyResources(this.columnHeaderLastGenerated, "columnHeaderLastGenerated");
             // 
-            // columnHeader4
+            // columnHeaderNextDate
             // 
-            resources.ApplyResources(this.columnHeader4, "columnHeader4");
+            resources.ApplyResources(this.columnHeaderNextDate, "columnHeaderNextDate");
             // 
-            // columnHeader5
+            // columnHeaderDescription
             // 
-            resources.ApplyResources(this.columnHeader5, "columnHeader5");
+            resources.ApplyResources(this.columnHeaderDescription, "columnHeaderDescription");
             // 
-            // columnHeader1
+            // columnHeaderApplication
             // 
-            resources.ApplyResources(this.columnHeader1, "columnHeader1");
+            resources.ApplyResources(this.columnHeaderApplication, "columnHeaderApplication");
             // 
             // imageList
             // 
