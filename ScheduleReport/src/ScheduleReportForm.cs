@@ -362,17 +362,17 @@ namespace ScheduleReport
 				if (m_Reports != null && m_Reports.Count > 0)
 					m_Reports.Clear();
 
-				int oSelCount = listViewReports.Items.Count;
+				int oItemCount = listViewReports.Items.Count;
 				System.Collections.ArrayList oSelectedIndices = new ArrayList();
 				// 1. Save slection ...
 				if (!maintainExactSelection)
 				{
-					if (oSelCount > 0 && listViewReports.SelectedIndices.Count > 0){
+					if (oItemCount > 0 && listViewReports.SelectedIndices.Count > 0){
 						foreach (int oSelIdx in listViewReports.SelectedIndices)
 							oSelectedIndices.Add(oSelIdx);
 					}
 				} else {
-					if (oSelCount > 0 && listViewReports.SelectedItems.Count > 0){
+					if (oItemCount > 0 && listViewReports.SelectedItems.Count > 0){
 						foreach(ListViewItem LVI in listViewReports.SelectedItems)
 							oSelectedIndices.Add(LVI.Tag.ToString());
 					}
@@ -445,7 +445,7 @@ namespace ScheduleReport
 				//3. Try to restore with the last selection ...
 				if (!maintainExactSelection)
 				{
-					if (oSelCount == listViewReports.Items.Count && oSelectedIndices != null) 
+					if (oItemCount == listViewReports.Items.Count && oSelectedIndices != null) 
 					{
 						foreach(ListViewItem lvi in listViewReports.Items)
 						{
@@ -756,11 +756,11 @@ namespace ScheduleReport
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Attempting to create mutex." );
 
 				FrameworkSettings settings = new FrameworkSettings("GlobalMutex");
-				string str = settings.GetValue(0);
+				string strMutexName = settings.GetValue(0);
 
 				// Any result other than 1 ends the thread here, before the reload and before any
 				// action, so nothing is changed or saved.
-				if (mut.createMutex(false, str) != 1)// warning error adding mutex
+				if (mut.createMutex(false, strMutexName) != 1)// warning error adding mutex
 				{
 					LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Error or locked mutex" );
 					subMenuOpened = false;
