@@ -116,7 +116,6 @@ namespace ScheduleReport
             {
                 if (null == _PluginControl)
                     return;
-                AutoResetEvent autoEvent = (AutoResetEvent)stateInfo;
 
                 // Closed also when the refresh or the reset throws.
                 using (RegistryKey rkPluginInfo = Registry.LocalMachine.OpenSubKey(Config.RegistryConfig, true))

@@ -722,7 +722,7 @@ namespace ScheduleReport
 				thread.IsBackground = false;
 				thread.Start();
 			
-				DialogResult res = m_LoadReportDialog.ShowDialog();
+				m_LoadReportDialog.ShowDialog();
 			}
 			catch(Exception ex)
 			{
@@ -954,7 +954,7 @@ namespace ScheduleReport
 				thread.IsBackground = false;
 				thread.Start();
 			
-				DialogResult res = m_LoadReportDialog.ShowDialog();
+				m_LoadReportDialog.ShowDialog();
 			}
 			catch(Exception ex)
 			{
@@ -1109,7 +1109,7 @@ namespace ScheduleReport
 				thread.IsBackground = false;
 				thread.Start();
 
-				DialogResult res = m_LoadReportDialog.ShowDialog();
+				m_LoadReportDialog.ShowDialog();
 			}
 			catch(Exception ex)
 			{
@@ -1457,7 +1457,7 @@ namespace ScheduleReport
 					thread.IsBackground = false;
 					thread.Start();
 			
-					DialogResult res = m_LoadReportDialog.ShowDialog();
+					m_LoadReportDialog.ShowDialog();
 				}
 				catch(Exception ex)
 				{
