@@ -190,7 +190,7 @@ namespace reporterTORLETRA {
             // m_nIndex point into the wrong list.
             XmlAttribute xmlnode = nodes[m_nIndex].Attributes[name];
             if (xmlnode == null) {
-                xmlnode = (XmlAttribute)m_xmlDoc.CreateAttribute(name);
+                xmlnode = m_xmlDoc.CreateAttribute(name);
                 nodes[m_nIndex].Attributes.Append(xmlnode);
             }
             xmlnode.Value = strValue;
@@ -208,7 +208,7 @@ namespace reporterTORLETRA {
 
             XmlAttribute xmlnode = nodes[m_nIndexOfSubNode].Attributes[name];
             if (xmlnode == null) {
-                xmlnode = (XmlAttribute)m_xmlDoc.CreateAttribute(name);
+                xmlnode = m_xmlDoc.CreateAttribute(name);
                 nodes[m_nIndexOfSubNode].Attributes.Append(xmlnode);
             }
             xmlnode.Value = strValue;
@@ -310,7 +310,7 @@ namespace reporterTORLETRA {
                 XmlNode nodePar = curNode.ParentNode;
                 XmlAttribute xmlnode = nodePar.Attributes[name];
                 if (xmlnode == null) {
-                    xmlnode = (XmlAttribute)m_xmlDoc.CreateAttribute(name);
+                    xmlnode = m_xmlDoc.CreateAttribute(name);
                     nodePar.Attributes.Append(xmlnode);
                 }
                 xmlnode.InnerText = strValue;
@@ -333,7 +333,7 @@ namespace reporterTORLETRA {
 
             XmlAttribute xmlnode = node.Attributes[name];
             if (xmlnode == null) {
-                xmlnode = (XmlAttribute)m_xmlDoc.CreateAttribute(name);
+                xmlnode = m_xmlDoc.CreateAttribute(name);
                 node.Attributes.Append(xmlnode);
             }
             xmlnode.InnerText = strValue;

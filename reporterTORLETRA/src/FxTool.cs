@@ -72,7 +72,7 @@ namespace reporterTORLETRA {
 			XmlAttribute xmlnode = curNode.Attributes[name];
 			if(xmlnode == null)
 			{
-				xmlnode = (XmlAttribute)m_xmlDoc.CreateAttribute(name);
+				xmlnode = m_xmlDoc.CreateAttribute(name);
 				curNode.Attributes.Append(xmlnode);
 			}
 			xmlnode.InnerText = strValue;
