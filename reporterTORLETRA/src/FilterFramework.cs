@@ -336,8 +336,7 @@ namespace reporterTORLETRA {
             }
             m_nIndexFilters = 0;
 
-            Filter filterObj = new Filter(m_xmlNodesFilters[0], m_xmlDoc);
-            return filterObj;
+            return new Filter(m_xmlNodesFilters[0], m_xmlDoc);
         }
         /// <summary>
         /// Implement GetNextChildFilter()
@@ -352,8 +351,7 @@ namespace reporterTORLETRA {
                 return null;
             }
 
-            Filter filterObj = new Filter(m_xmlNodesFilters[m_nIndexFilters], m_xmlDoc);
-            return filterObj;
+            return new Filter(m_xmlNodesFilters[m_nIndexFilters], m_xmlDoc);
         }
         /// <summary>
         /// Method to return the filter node in the Tool

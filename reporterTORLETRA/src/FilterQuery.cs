@@ -107,8 +107,7 @@ namespace reporterTORLETRA {
 				return null;
 			}
 			m_nIndexConditons = 0;
-			string strCondition = GetConditionProperty("Condition");
-			return strCondition;
+			return GetConditionProperty("Condition");
 		}
 		/// <summary>
 		/// 
@@ -123,8 +122,7 @@ namespace reporterTORLETRA {
 				return null;
 			}
 			m_nIndexConditons++;
-			string strCondition = GetConditionProperty("Condition");
-			return strCondition;
+			return GetConditionProperty("Condition");
 		}
 		/// <summary>
 		/// 
@@ -137,8 +135,7 @@ namespace reporterTORLETRA {
 				return null;
 			}
 			m_nIndexQuery = 0;
-			string strIQuery = GetQueryProperty("Name");
-			return strIQuery;
+			return GetQueryProperty("Name");
 		}
 		/// <summary>
 		/// 
@@ -151,8 +148,7 @@ namespace reporterTORLETRA {
 				return null;
 			}
 			m_nIndexQuery++;
-			string strIQuery = GetQueryProperty("Name");
-			return strIQuery;
+			return GetQueryProperty("Name");
 		}
 
 		/// <summary>

@@ -92,8 +92,7 @@ namespace reporterTORLETRA {
 			}
 			index = 0;
 			
-			FxTool toolObj = new FxTool(nodes[0], m_xmlDoc);
-			return toolObj;
+			return new FxTool(nodes[0], m_xmlDoc);
 		}
 		/// <summary>
 		/// Implement GetNextChildTool()
@@ -108,8 +107,7 @@ namespace reporterTORLETRA {
 				return null;
 			}
 			
-			FxTool toolObj = new FxTool(nodes[index], m_xmlDoc);
-			return toolObj;
+			return new FxTool(nodes[index], m_xmlDoc);
 		}
 
 		/// <summary>
@@ -121,8 +119,6 @@ namespace reporterTORLETRA {
 		{
 			// Tools are matched on their "id" attribute, while FilterFramework matches on
 			// "toolId"; a leading "fav" is stripped the same way.
-			FxTool fxToolObj = null;
-
 			//remove "fav" from the report id to find a match
 			if (p_strToolID.StartsWith("fav"))
 				p_strToolID = p_strToolID.Remove(0, 3);
@@ -144,8 +140,7 @@ namespace reporterTORLETRA {
 				return null;
 			}
 			
-			fxToolObj = new FxTool(nodes[nToolIndex], m_xmlDoc);
-			return fxToolObj;
+			return new FxTool(nodes[nToolIndex], m_xmlDoc);
 		}
         /// <summary>
         /// 
