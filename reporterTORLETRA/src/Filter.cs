@@ -432,7 +432,7 @@ namespace reporterTORLETRA {
             bool blnExistence = false;
             // Leaves the query cursor on the match, or one past the last query when nothing
             // matches.
-            for (bool exUdfilter = MoveFirstQuery(); exUdfilter; exUdfilter = MoveNextQuery()) {
+            for (bool blnContinue = MoveFirstQuery(); blnContinue; blnContinue = MoveNextQuery()) {
                 string strValue = GetQueryProperty(p_strAttribute);
                 // Comparison is exact and case-sensitive; a missing attribute reads as an empty
                 // string, so searching for "" matches it.
@@ -447,7 +447,7 @@ namespace reporterTORLETRA {
         public bool SubNodeExist(string p_strAttribute, string p_strValue, string ParentPath) {
             //query existence
             bool blnExistence = false;
-            for (bool exUdfilter = MoveFirstSubNode(ParentPath); exUdfilter; exUdfilter = MoveNextSubNode(ParentPath)) {
+            for (bool blnContinue = MoveFirstSubNode(ParentPath); blnContinue; blnContinue = MoveNextSubNode(ParentPath)) {
                 string strValue = GetSubNodeProperty(p_strAttribute, ParentPath);
                 if (strValue != null && strValue.Equals(p_strValue)) {
                     blnExistence = true;
