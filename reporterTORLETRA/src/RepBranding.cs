@@ -74,21 +74,21 @@ namespace reporterTORLETRA
         {
             {
                 // Throws when the branding section is missing, since m_nodeMain is null.
-                XmlNode nodeImg = m_nodeMain.SelectSingleNode(sName);
+                XmlNode nodeChild = m_nodeMain.SelectSingleNode(sName);
 
-                if (nodeImg == null)
+                if (nodeChild == null)
                 {
-                    nodeImg = m_xmlDoc.CreateNode(XmlNodeType.Element, sName, "");
+                    nodeChild = m_xmlDoc.CreateNode(XmlNodeType.Element, sName, "");
                 }
                 // Replaces the previous content, and any attributes, with a single CDATA section
                 // so markup in the value is stored literally.
-                nodeImg.RemoveAll();
+                nodeChild.RemoveAll();
 
                 XmlNode nodeData = m_xmlDoc.CreateCDataSection(sValue);
-                nodeImg.AppendChild(nodeData);
+                nodeChild.AppendChild(nodeData);
                 // Appending an existing child moves it to the end of the section, so existing
                 // entries change order but are not duplicated.
-                m_nodeMain.AppendChild(nodeImg);
+                m_nodeMain.AppendChild(nodeChild);
                 // Every call writes the whole file to disk immediately.
                 m_xmlDoc.Save(m_sBrandingFile);
             }
