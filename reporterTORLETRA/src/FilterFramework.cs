@@ -361,7 +361,7 @@ namespace reporterTORLETRA {
         {
             // Returns the first filter under "Filters"; with none, the Filter wraps a null node
             // and fails on first use.
-            return (new Filter(m_xmlCurrentTool.SelectSingleNode("Filters/filter"), m_xmlDoc)); ;
+            return (new Filter(m_xmlCurrentTool.SelectSingleNode("Filters/filter"), m_xmlDoc));
         }
         /// <summary>
         /// Method to add new filter
