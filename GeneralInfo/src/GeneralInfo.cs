@@ -402,7 +402,7 @@ namespace GeneralInfo
 		{ 
 			string sXmlData			= "";
             
-			string sResLocaleFile   = "";
+			string sPackTemplatesFolder   = "";
 			string sPluginKey		= sTag;
 
 
@@ -413,7 +413,7 @@ namespace GeneralInfo
 
             // Option pages are written to and read from the main plugin's templates folder, which
             // can differ from the folder given to this control.
-            sResLocaleFile = oPluginConfig.TemplatesFolder;
+            sPackTemplatesFolder = oPluginConfig.TemplatesFolder;
 
 			// The branches are tried in order. IMPEX is matched by suffix, so a tag that starts
 			// with an earlier prefix and ends in IMPEX takes the earlier branch. A tag matching
@@ -434,12 +434,12 @@ namespace GeneralInfo
 				XmlTextReader reader = new XmlTextReader(stream);
 					
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				// The option templates are loaded with default XSLT settings, unlike the report
 				// templates.
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -462,7 +462,7 @@ namespace GeneralInfo
 					myFileStream.Close();
 				}
 				//navigate browser to local file
-				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
+				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 
 			}
 			else if(sPluginKey.StartsWith("TREE_OPTIONS_LICENSING"))
@@ -475,10 +475,10 @@ namespace GeneralInfo
 					
 				docTemp.LoadXml(sXmlData);
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -550,10 +550,10 @@ namespace GeneralInfo
 					
 				docTemp.LoadXml(sXmlData);
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -574,7 +574,7 @@ namespace GeneralInfo
 					myFileStream.Close();
 				}
 				//navigate browser to local file
-				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
+				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 			}
 			else if(sPluginKey.EndsWith("IMPEX"))
 			{
@@ -585,10 +585,10 @@ namespace GeneralInfo
 					
 				docTemp.LoadXml(sXmlData);
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -609,7 +609,7 @@ namespace GeneralInfo
 					myFileStream.Close();
 				}
 				//navigate browser to local file
-				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
+				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 			}
 			else if(sPluginKey.StartsWith("TREE_OPTIONS_MAIN"))
 			{
