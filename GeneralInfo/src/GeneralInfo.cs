@@ -403,7 +403,6 @@ namespace GeneralInfo
 			string sXmlData			= "";
             
 			string sPackTemplatesFolder   = "";
-			string sPluginKey		= sTag;
 
 
 			//reporterCRM Objects
@@ -418,7 +417,7 @@ namespace GeneralInfo
 			// The branches are tried in order. IMPEX is matched by suffix, so a tag that starts
 			// with an earlier prefix and ends in IMPEX takes the earlier branch. A tag matching
 			// none of them leaves the browser unchanged.
-			if(sPluginKey.StartsWith("TREE_OPTIONS_DBSOURCE"))
+			if(sTag.StartsWith("TREE_OPTIONS_DBSOURCE"))
 			{
 				oResStrings.SetModule("database");
 
@@ -465,7 +464,7 @@ namespace GeneralInfo
 				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 
 			}
-			else if(sPluginKey.StartsWith("TREE_OPTIONS_LICENSING"))
+			else if(sTag.StartsWith("TREE_OPTIONS_LICENSING"))
 			{
 				oResStrings.SetModule("licensing");
 				
@@ -541,7 +540,7 @@ namespace GeneralInfo
 				webBrowser.Navigate(m_sTemplatesPath + "\\OptionsInfo_main.html");
 
 			}
-			else if(sPluginKey.StartsWith("TREE_OPTIONS_DEFSCHED"))
+			else if(sTag.StartsWith("TREE_OPTIONS_DEFSCHED"))
 			{
 				oResStrings.SetModule("defscheduling");
 				sXmlData = "<Root></Root>";
@@ -576,7 +575,7 @@ namespace GeneralInfo
 				//navigate browser to local file
 				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 			}
-			else if(sPluginKey.EndsWith("IMPEX"))
+			else if(sTag.EndsWith("IMPEX"))
 			{
 				oResStrings.SetModule("impex");
 				sXmlData = "<Root></Root>";
@@ -611,7 +610,7 @@ namespace GeneralInfo
 				//navigate browser to local file
 				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 			}
-			else if(sPluginKey.StartsWith("TREE_OPTIONS_MAIN"))
+			else if(sTag.StartsWith("TREE_OPTIONS_MAIN"))
 			{
 				webBrowser.Navigate(m_sTemplatesPath + "\\OptionsRoot_main.html");
 
