@@ -251,7 +251,6 @@ namespace GeneralInfo
 						argList.AddParam("PluginId", "", sPluginId);
 						
 						sMainPageFile = m_sTemplatesPath + "\\DefaultCategory_main.html";
-						PluginConfig mainPluginConfig;
 						XmlDocument parsedXmlFile = new XmlDocument();
 						XmlDocument outData = new XmlDocument();
 
@@ -679,7 +678,7 @@ namespace GeneralInfo
                 if (sUrl.EndsWith("/"))
                     sUrl = sUrl.Substring(0, sUrl.Length - 1);
 
-                string url = sUrl.Trim().ToString().ToLower();
+                string url = sUrl.Trim().ToLower();
 
                 LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, url);
                 if (url.StartsWith(sLinkPrefix))
