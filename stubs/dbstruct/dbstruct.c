@@ -11,7 +11,7 @@
  * tells apart a server that does not answer, a refused login, a missing database and missing
  * tables (table names compared without case, as SQL Server does).
  *
- * Return codes as in changingdbdlg.cs (ReturnValues).
+ * Return codes as in ChangingDbDlg.cs (ReturnValues).
  */
 #include <string.h>
 #include <strings.h>
