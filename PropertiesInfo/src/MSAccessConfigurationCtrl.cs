@@ -15,7 +15,7 @@ namespace PropertiesInfo
     /// </summary>
     public class MSAccessConfigurationCtrl : System.Windows.Forms.UserControl
     {
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblDbPath;
         /// <summary>
         /// Declared protected internal so the assembly and derived controls can read the path
         /// directly.
@@ -92,18 +92,18 @@ namespace PropertiesInfo
 		private void InitializeComponent()
 		{
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MSAccessConfigurationCtrl));
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblDbPath = new System.Windows.Forms.Label();
             this.edDbPath = new System.Windows.Forms.TextBox();
             this.btnBrowse = new System.Windows.Forms.Button();
             this.SuspendLayout();
             //
-            // label2
+            // lblDbPath
             //
-            this.label2.AccessibleDescription = null;
-            this.label2.AccessibleName = null;
-            resources.ApplyResources(this.label2, "label2");
-            this.label2.Font = null;
-            this.label2.Name = "label2";
+            this.lblDbPath.AccessibleDescription = null;
+            this.lblDbPath.AccessibleName = null;
+            resources.ApplyResources(this.lblDbPath, "lblDbPath");
+            this.lblDbPath.Font = null;
+            this.lblDbPath.Name = "lblDbPath";
             //
             // edDbPath
             //
@@ -134,7 +134,7 @@ namespace PropertiesInfo
             this.BackgroundImage = null;
             this.Controls.Add(this.btnBrowse);
             this.Controls.Add(this.edDbPath);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.lblDbPath);
             this.Font = null;
             this.Name = "MSAccessConfigurationCtrl";
             this.ResumeLayout(false);
