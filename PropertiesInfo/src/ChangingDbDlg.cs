@@ -46,9 +46,9 @@ namespace PropertiesInfo
 
 		#region DLLImports
 
-		const string CheckStructureSQLServerDLL = "dbstruct.dll";
+		const string DbStructureDLL = "dbstruct.dll";
 
-		[DllImport(CheckStructureSQLServerDLL,EntryPoint="CheckDbStructureSQLServer")]
+		[DllImport(DbStructureDLL,EntryPoint="CheckDbStructureSQLServer")]
 		private static extern int CheckDbStructureSQLServer(
 			string p_strServer,
 			string p_strUser,
@@ -56,7 +56,7 @@ namespace PropertiesInfo
 			string p_strTablesXML,
 			string p_strDbName);
 
-		[DllImport(CheckStructureSQLServerDLL,EntryPoint="CheckDbStructureAccess")]
+		[DllImport(DbStructureDLL,EntryPoint="CheckDbStructureAccess")]
 		private static extern int CheckDbStructureAccess(
 			string p_strConnStr,
 			string p_strTablesXML);
