@@ -251,7 +251,6 @@ namespace GeneralInfo
 						argList.AddParam("PluginId", "", sPluginId);
 						
 						sMainPageFile = m_sTemplatesPath + "\\DefaultCategory_main.html";
-						PluginConfig mainPluginConfig;
 						XmlDocument parsedXmlFile = new XmlDocument();
 						XmlDocument outData = new XmlDocument();
 
@@ -402,8 +401,7 @@ namespace GeneralInfo
 		{ 
 			string sXmlData			= "";
             
-			string sResLocaleFile   = "";
-			string sPluginKey		= sTag;
+			string sPackTemplatesFolder   = "";
 
 
 			//reporterCRM Objects
@@ -413,12 +411,12 @@ namespace GeneralInfo
 
             // Option pages are written to and read from the main plugin's templates folder, which
             // can differ from the folder given to this control.
-            sResLocaleFile = oPluginConfig.TemplatesFolder;
+            sPackTemplatesFolder = oPluginConfig.TemplatesFolder;
 
 			// The branches are tried in order. IMPEX is matched by suffix, so a tag that starts
 			// with an earlier prefix and ends in IMPEX takes the earlier branch. A tag matching
 			// none of them leaves the browser unchanged.
-			if(sPluginKey.StartsWith("TREE_OPTIONS_DBSOURCE"))
+			if(sTag.StartsWith("TREE_OPTIONS_DBSOURCE"))
 			{
 				oResStrings.SetModule("database");
 
@@ -434,12 +432,12 @@ namespace GeneralInfo
 				XmlTextReader reader = new XmlTextReader(stream);
 					
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				// The option templates are loaded with default XSLT settings, unlike the report
 				// templates.
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -462,10 +460,10 @@ namespace GeneralInfo
 					myFileStream.Close();
 				}
 				//navigate browser to local file
-				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
+				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 
 			}
-			else if(sPluginKey.StartsWith("TREE_OPTIONS_LICENSING"))
+			else if(sTag.StartsWith("TREE_OPTIONS_LICENSING"))
 			{
 				oResStrings.SetModule("licensing");
 				
@@ -475,10 +473,10 @@ namespace GeneralInfo
 					
 				docTemp.LoadXml(sXmlData);
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -541,7 +539,7 @@ namespace GeneralInfo
 				webBrowser.Navigate(m_sTemplatesPath + "\\OptionsInfo_main.html");
 
 			}
-			else if(sPluginKey.StartsWith("TREE_OPTIONS_DEFSCHED"))
+			else if(sTag.StartsWith("TREE_OPTIONS_DEFSCHED"))
 			{
 				oResStrings.SetModule("defscheduling");
 				sXmlData = "<Root></Root>";
@@ -550,10 +548,10 @@ namespace GeneralInfo
 					
 				docTemp.LoadXml(sXmlData);
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -574,9 +572,9 @@ namespace GeneralInfo
 					myFileStream.Close();
 				}
 				//navigate browser to local file
-				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
+				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 			}
-			else if(sPluginKey.EndsWith("IMPEX"))
+			else if(sTag.EndsWith("IMPEX"))
 			{
 				oResStrings.SetModule("impex");
 				sXmlData = "<Root></Root>";
@@ -585,10 +583,10 @@ namespace GeneralInfo
 					
 				docTemp.LoadXml(sXmlData);
 				//the file the transform writes
-				string sTargetFile = sResLocaleFile + "\\OptionsInfo.html";
+				string sTargetFile = sPackTemplatesFolder + "\\OptionsInfo.html";
 				XslCompiledTransform xslFile = new XslCompiledTransform();
 				//select correct xml-xslt files
-				xslFile.Load(sResLocaleFile + "\\OptionsInfo.xsl");
+				xslFile.Load(sPackTemplatesFolder + "\\OptionsInfo.xsl");
                													
 				XsltArgumentList argList = new XsltArgumentList();
 
@@ -609,9 +607,9 @@ namespace GeneralInfo
 					myFileStream.Close();
 				}
 				//navigate browser to local file
-				webBrowser.Navigate(sResLocaleFile + "\\OptionsInfo_main.html");
+				webBrowser.Navigate(sPackTemplatesFolder + "\\OptionsInfo_main.html");
 			}
-			else if(sPluginKey.StartsWith("TREE_OPTIONS_MAIN"))
+			else if(sTag.StartsWith("TREE_OPTIONS_MAIN"))
 			{
 				webBrowser.Navigate(m_sTemplatesPath + "\\OptionsRoot_main.html");
 
@@ -680,7 +678,7 @@ namespace GeneralInfo
                 if (sUrl.EndsWith("/"))
                     sUrl = sUrl.Substring(0, sUrl.Length - 1);
 
-                string url = sUrl.Trim().ToString().ToLower();
+                string url = sUrl.Trim().ToLower();
 
                 LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, url);
                 if (url.StartsWith(sLinkPrefix))
