@@ -212,8 +212,8 @@ namespace Framework
 		{
 			try
 			{
-				m_aRPSelectedNodes[GetMainPluginIndex(sMainPluginId), 0] = defaultNode;
-				m_aAllSelectedNodes[0] = defaultNode;
+				m_aRPSelectedNodes[GetMainPluginIndex(sMainPluginId), c_DefaultTree] = defaultNode;
+				m_aAllSelectedNodes[c_DefaultTree] = defaultNode;
 			}
 			catch (Exception ex)
 			{
@@ -1071,14 +1071,14 @@ namespace Framework
 				// A default node already set through SetDefaultSelectedNode for this pack is kept.
 				// Otherwise the pack root becomes the default pane's selection, and the other
 				// panes start at their own pack roots.
-				if (m_aRPSelectedNodes[iSelectedPluginId,0] == null) m_aRPSelectedNodes[iSelectedPluginId,0] = (TreeNode) m_hDefaultTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,1] = (TreeNode) m_hCustomTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,2] = (TreeNode) m_hFavoriteTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,3] = (TreeNode) m_hScheduledTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,4] = (TreeNode) m_hOptionsTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,5] = (TreeNode) m_hHelpTreeNodes[sObjectId];
+				if (m_aRPSelectedNodes[iSelectedPluginId,c_DefaultTree] == null) m_aRPSelectedNodes[iSelectedPluginId,c_DefaultTree] = (TreeNode) m_hDefaultTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_CustomTree] = (TreeNode) m_hCustomTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_FavoritesTree] = (TreeNode) m_hFavoriteTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_ScheduledTree] = (TreeNode) m_hScheduledTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_OptionsTree] = (TreeNode) m_hOptionsTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_HelpTree] = (TreeNode) m_hHelpTreeNodes[sObjectId];
 				// The default reports pane is shown the first time this pack is chosen.
-				m_iLastPaneSelected[iSelectedPluginId]  = 0;
+				m_iLastPaneSelected[iSelectedPluginId]  = c_DefaultTree;
 			}
 			catch (Exception ex)
 			{
@@ -1208,7 +1208,7 @@ namespace Framework
 				// recorded for history, and the custom pane is shown.
 				if (!m_bLoadingInAction)
 				{
-					SetSelectedNode(1, cmbProductSelection.SelectedIndex, node);
+					SetSelectedNode(c_CustomTree, cmbProductSelection.SelectedIndex, node);
 					currentTreeView			= toolsTreeCustom;
 					currentTreeView.SelectedNode = node;
 					barReports.SelectedPane = paneCustomReports;
@@ -1235,7 +1235,7 @@ namespace Framework
 				fav.ExpandAll();
 				if (!m_bLoadingInAction)
 				{
-					SetSelectedNode(2, cmbProductSelection.SelectedIndex, node);
+					SetSelectedNode(c_FavoritesTree, cmbProductSelection.SelectedIndex, node);
 					currentTreeView			= toolsTreeFavorite;
 					currentTreeView.SelectedNode = node;
 					barReports.SelectedPane = paneFavoriteReports;
@@ -1337,7 +1337,7 @@ namespace Framework
 				if (m_bToolEvent) return;
 				m_bToolEvent = true;
 				LoadOptionsNode(e.Node, null, null);
-				SetSelectedNode(4, cmbProductSelection.SelectedIndex, e.Node);
+				SetSelectedNode(c_OptionsTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent = false;
 			}
 			catch (Exception ex)
@@ -1355,7 +1355,7 @@ namespace Framework
 				if (tNode != null)
 				{
 					toolsTreeOptions.SelectedNode = tNode;
-					SetSelectedNode(4, cmbProductSelection.SelectedIndex, tNode);
+					SetSelectedNode(c_OptionsTree, cmbProductSelection.SelectedIndex, tNode);
 					LoadOptionsNode(tNode, e, null);
 				}
 				m_bToolEvent = false;
@@ -1378,7 +1378,7 @@ namespace Framework
 					if (tNode != null)
 					{
 						toolsTreeOptions.SelectedNode = tNode;
-						SetSelectedNode(4, cmbProductSelection.SelectedIndex, tNode);
+						SetSelectedNode(c_OptionsTree, cmbProductSelection.SelectedIndex, tNode);
 						LoadOptionsNode(tNode, null, e);
 					}
 					m_bToolEvent = false;
@@ -1554,7 +1554,7 @@ namespace Framework
 				if (m_bToolEvent) return;
 				m_bToolEvent = true;
 				LoadHelpNode(e.Node);
-				SetSelectedNode(5, cmbProductSelection.SelectedIndex, e.Node);
+				SetSelectedNode(c_HelpTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent = false;
 			}
 			catch (Exception ex)
@@ -1578,7 +1578,7 @@ namespace Framework
 					{
 						toolsTreeHelp.SelectedNode = tNode;
 						LoadHelpNode(tNode);
-						SetSelectedNode(5, cmbProductSelection.SelectedIndex, tNode);
+						SetSelectedNode(c_HelpTree, cmbProductSelection.SelectedIndex, tNode);
 					}
 					m_bToolEvent = false;
 				}
@@ -1714,7 +1714,7 @@ namespace Framework
 				if (m_bToolEvent) return;
 				m_bToolEvent = true;
 				LoadScheduledNode(e.Node);
-				SetSelectedNode(3, cmbProductSelection.SelectedIndex, e.Node);
+				SetSelectedNode(c_ScheduledTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent = false;
 			}
 			catch (Exception ex)
@@ -1736,7 +1736,7 @@ namespace Framework
 					{
 						toolsTreeScheduled.SelectedNode = tNode;
 						LoadScheduledNode(tNode);
-						SetSelectedNode(3, cmbProductSelection.SelectedIndex, tNode);
+						SetSelectedNode(c_ScheduledTree, cmbProductSelection.SelectedIndex, tNode);
 					}
 					m_bToolEvent = false;
 				}
@@ -2079,10 +2079,10 @@ namespace Framework
 				LoadNode(e.Node);
 				currentTreeView.SelectedNode= e.Node;
 				if (barReports.SelectedPane== paneDefaultReports)
-					SetSelectedNode(0, cmbProductSelection.SelectedIndex, e.Node);
+					SetSelectedNode(c_DefaultTree, cmbProductSelection.SelectedIndex, e.Node);
 				else if (barReports.SelectedPane== paneCustomReports)
-					SetSelectedNode(1, cmbProductSelection.SelectedIndex, e.Node);
-				else	SetSelectedNode(2, cmbProductSelection.SelectedIndex, e.Node);
+					SetSelectedNode(c_CustomTree, cmbProductSelection.SelectedIndex, e.Node);
+				else	SetSelectedNode(c_FavoritesTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent				= false;
 			}
 			catch (Exception ex)
