@@ -833,7 +833,7 @@ namespace Framework
 			try
 			{
 				#region Load top level menus
-				reporterTORLETRA.FxMenu topMenu = (reporterTORLETRA.FxMenu)torletraFramework.MainMenu.GetFirstChildMenu();
+				reporterTORLETRA.FxMenu topMenu = torletraFramework.MainMenu.GetFirstChildMenu();
 				
 				string strTrans = "";
 				string strText  = "";
@@ -854,7 +854,7 @@ namespace Framework
 					mb.Tag = strTrans;
 					menuBar.Items.Add(mb);
 					BuildMainMenu(topMenu, mb.Items);
-					topMenu = (reporterTORLETRA.FxMenu)torletraFramework.MainMenu.GetNextChildMenu();
+					topMenu = torletraFramework.MainMenu.GetNextChildMenu();
 				}
 				#endregion
 
@@ -879,7 +879,7 @@ namespace Framework
 						// positions in this array only while every pack adds a combo item.
 						m_saMainPluginIds[i] = ":" + m_saMainPluginIds[i];
 						reporterTORLETRA.Framework rpFramework	= new reporterTORLETRA.Framework(plconfig.PluginFramework);
-						topMenu					= (reporterTORLETRA.FxMenu) rpFramework.MainMenu.GetFirstChildMenu();
+						topMenu					= rpFramework.MainMenu.GetFirstChildMenu();
 						while (topMenu!=null)
 						{
 							string propertycaption=topMenu.GetProperty("caption");							
@@ -906,7 +906,7 @@ namespace Framework
 										BuildMainMenu(topMenu, rootMenuItem.Items);
 								}
 							}
-							topMenu = (reporterTORLETRA.FxMenu) rpFramework.MainMenu.GetNextChildMenu();
+							topMenu = rpFramework.MainMenu.GetNextChildMenu();
 						}
 					}
 					else 
@@ -2221,7 +2221,7 @@ namespace Framework
 			string strText = "";
 			ResStrings res = new ResStrings(true, this.languageId);
 			res.SetModule("Translations");
-			for (FxMenu childMenu = (FxMenu) menu.GetFirstChildMenu(); childMenu != null; childMenu=(FxMenu)menu.GetNextChildMenu())
+			for (FxMenu childMenu = menu.GetFirstChildMenu(); childMenu != null; childMenu=menu.GetNextChildMenu())
 			{
 				MenuButtonItem cm			= new MenuButtonItem();
 				strTrans = childMenu.GetProperty("translationId");
@@ -2788,9 +2788,9 @@ namespace Framework
 			if (menuButton.HasChildren)
 			{
 				MenuAction ma =
-					((MenuAction)((MenuButtonItem)menuButton).Tag);
+					((MenuAction)menuButton.Tag);
 				if (ma.TranslationId != "")
-					((MenuButtonItem)menuButton).Text = strings.GetString(ma.TranslationId);
+					menuButton.Text = strings.GetString(ma.TranslationId);
 				foreach (MenuButtonItem mm in menuButton.Items)
 				{
 					ChangeMenuItemText(mm, strings);
@@ -2798,9 +2798,9 @@ namespace Framework
 			}
 			else 
 			{
-				MenuAction ma = (MenuAction)((MenuButtonItem)menuButton).Tag;
+				MenuAction ma = (MenuAction)menuButton.Tag;
 				if (ma.TranslationId != "")
-					((MenuButtonItem)menuButton).Text = strings.GetString(ma.TranslationId);
+					menuButton.Text = strings.GetString(ma.TranslationId);
 			}
 		}
 
