@@ -862,10 +862,10 @@ namespace Framework
 
 				m_saMainPluginIds		= new string[reporterTORLETRA.Config.ReportPackIds.Length];
 				reporterTORLETRA.Config.ReportPackIds.CopyTo(m_saMainPluginIds, 0);
-				int 				cntproductIdCnt	= m_saMainPluginIds.Length;
+				int 				nProductIdCnt	= m_saMainPluginIds.Length;
 				int 				iSelectedPluginId= 0;
 				PluginConfig plconfig;
-				for (int i = 0; i < cntproductIdCnt; i++)
+				for (int i = 0; i < nProductIdCnt; i++)
 				{
 					if (sSelectedPluginId==m_saMainPluginIds[i]) iSelectedPluginId=i;
 					plconfig			= new PluginConfig(m_saMainPluginIds[i]);
@@ -892,17 +892,17 @@ namespace Framework
 								// menu do not duplicate it.
 								if(rootMenuItem.Text.Trim(new char[]{' ','&'})==propertycaption.Trim(new char[]{' ','&'}))
 								{
-									bool ajouter=false;
+									bool bAlreadyMerged=false;
 									for(int mm=0;mm<rootMenuItem.Items.Count;mm++)
 									{
 										string captionProp=topMenu.GetFirstChildMenu().GetProperty("caption").Trim(new char[]{' ','&'});
 										if(rootMenuItem.Items[mm].Text.Trim(new char[]{' ','&'})==captionProp)
 										{
-											ajouter=true;
+											bAlreadyMerged=true;
 											break;
 										}
 									}
-									if(!ajouter)
+									if(!bAlreadyMerged)
 										BuildMainMenu(topMenu, rootMenuItem.Items);
 								}
 							}
@@ -914,15 +914,15 @@ namespace Framework
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Product name NOT found for <" + m_saMainPluginIds[i] + "> reportpack.");
 					}
 				}
-				m_hDefaultTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_hCustomTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_hFavoriteTreeNodes			= new Hashtable(cntproductIdCnt);
-				m_hScheduledTreeNodes			= new Hashtable(cntproductIdCnt);
-				m_hOptionsTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_hHelpTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_aRPSelectedNodes				= new TreeNode[cntproductIdCnt, c_TotalPanes];
+				m_hDefaultTreeNodes				= new Hashtable(nProductIdCnt);
+				m_hCustomTreeNodes				= new Hashtable(nProductIdCnt);
+				m_hFavoriteTreeNodes			= new Hashtable(nProductIdCnt);
+				m_hScheduledTreeNodes			= new Hashtable(nProductIdCnt);
+				m_hOptionsTreeNodes				= new Hashtable(nProductIdCnt);
+				m_hHelpTreeNodes				= new Hashtable(nProductIdCnt);
+				m_aRPSelectedNodes				= new TreeNode[nProductIdCnt, c_TotalPanes];
 				// There is one slot per pack plus one for the "All products" combo index.
-				m_iLastPaneSelected				= new int[cntproductIdCnt+1];
+				m_iLastPaneSelected				= new int[nProductIdCnt+1];
 
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Loading selected ReportPack...");
 				// Only the selected pack is loaded at start. The others keep their ':' and load
