@@ -1106,7 +1106,7 @@ namespace Framework
 					if (sVisible != null && sVisible == "0") continue;
 
 					string sName						= treeTool.GetProperty("name");
-					string strOptionsId					= treeTool.GetProperty("id");
+					string strPluginId					= treeTool.GetProperty("id");
 					string sDLL							= (pc.PluginFolder + "\\" + treeTool.GetProperty("dll"));
 
 					// A missing name or DLL ends the whole loop, so later siblings are not loaded
@@ -1130,9 +1130,9 @@ namespace Framework
 					
 					// Children are loaded before this node's own plugin is added.
 					LoadAppPlugins(treeTool, treeNode.Nodes, sMainPluginId, pc);
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", strOptionsId, sDLL);
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", strPluginId, sDLL);
 
-					FrameworkPlugin fPlugin				= frameworkComm.AddPlugin(strOptionsId, sDLL, treeTool.GetProperty("parameters"));
+					FrameworkPlugin fPlugin				= frameworkComm.AddPlugin(strPluginId, sDLL, treeTool.GetProperty("parameters"));
 					fPlugin.HasMultipleInstances		= false;
 					fPlugin.TreeNode					= treeNode;
 					treeNode.Tag						= fPlugin;
@@ -1141,10 +1141,10 @@ namespace Framework
 						imageListMain.Images.Add(fPlugin.Instance.Icon);
 						treeNode.ImageIndex					= imageListMain.Images.Count-1;
 						treeNode.SelectedImageIndex			= treeNode.ImageIndex;
-						SetToolImage(strOptionsId, treeNode.ImageIndex);
+						SetToolImage(strPluginId, treeNode.ImageIndex);
 					}
 					// send common request to all plugins
-					frameworkComm.SendRequest(null, strOptionsId, "addSubNodes", false, sMainPluginId, sPluginImagesFolder);
+					frameworkComm.SendRequest(null, strPluginId, "addSubNodes", false, sMainPluginId, sPluginImagesFolder);
 				}
 				// expand the treenodes from inside the foreach loop in order to be shown properly
 				foreach (object oTreeNode in alNodesToExpand) ((TreeNode) oTreeNode).Expand();
