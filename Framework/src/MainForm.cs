@@ -1201,9 +1201,9 @@ namespace Framework
 		{
 			try
 			{
-				TreeNode fav				= (TreeNode)m_hCustomTreeNodes[sMainPluginId];
-				fav.Nodes.Add(node);
-				fav.ExpandAll();
+				TreeNode custommain				= (TreeNode)m_hCustomTreeNodes[sMainPluginId];
+				custommain.Nodes.Add(node);
+				custommain.ExpandAll();
 				// While a pack is loading, the node is only added. Otherwise it is selected,
 				// recorded for history, and the custom pane is shown.
 				if (!m_bLoadingInAction)
