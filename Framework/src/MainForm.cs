@@ -2520,9 +2520,9 @@ namespace Framework
 			if (_HistoryChange == true) return;
 			if (_HistoryPosition > -1)
 			{
-				HistoryEntry newhe			= _History[_HistoryPosition] as HistoryEntry;
-				if (newhe.TreeIndex == he.TreeIndex && newhe.PaneIndex == he.PaneIndex &&
-					newhe.ProductSelection == he.ProductSelection && newhe.Node == he.Node)
+				HistoryEntry curhe			= _History[_HistoryPosition] as HistoryEntry;
+				if (curhe.TreeIndex == he.TreeIndex && curhe.PaneIndex == he.PaneIndex &&
+					curhe.ProductSelection == he.ProductSelection && curhe.Node == he.Node)
 					return;
 			}
 			if (_HistoryPosition == -1 || _HistoryPosition == _History.Count - 1)
