@@ -745,24 +745,24 @@ namespace Framework
 			reporterTORLETRA.Config.ReportPackIds.CopyTo(rpIds, 0);
 			reporterTORLETRA.Framework	rcframework	= new reporterTORLETRA.Framework(reporterTORLETRA.Config.FrameConfigFile);
 
-			ArrayList				alratelist	= new ArrayList();
+			ArrayList				alIncompatibleRPs	= new ArrayList();
 
 			foreach(string productId in rpIds)
 			{
-				bool ratecompatible=CheckCompatibilityRP(rcframework,productId);
-				if(!ratecompatible)
-					alratelist.Add(productId);
+				bool bCompatible=CheckCompatibilityRP(rcframework,productId);
+				if(!bCompatible)
+					alIncompatibleRPs.Add(productId);
 			}
-			if(alratelist.Count>0)
+			if(alIncompatibleRPs.Count>0)
 			{
 				CompatibilityChecker compatibilitycheckers=new CompatibilityChecker();
 				// The warning flag is set only when every installed pack is incompatible.
-				compatibilitycheckers.ShowWarning=(alratelist.Count== reporterTORLETRA.Config.ReportPackIds.Length);
-				compatibilitycheckers.RpIdList=alratelist;
+				compatibilitycheckers.ShowWarning=(alIncompatibleRPs.Count== reporterTORLETRA.Config.ReportPackIds.Length);
+				compatibilitycheckers.RpIdList=alIncompatibleRPs;
 				compatibilitycheckers.ShowDialog();
 			}
 			
-			return alratelist;
+			return alIncompatibleRPs;
 		}
 
 		/// <summary>
@@ -774,7 +774,7 @@ namespace Framework
 		/// <returns></returns>
 		private bool CheckCompatibilityRP(reporterTORLETRA.Framework rcframework,string productId)
 		{
-			bool ratecompatible=true;
+			bool bCompatible=true;
 			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Start checking the compatibility for report pack :"+productId);
 
 			reporterTORLETRA.PluginConfig            pcRP			= new reporterTORLETRA.PluginConfig(productId);
@@ -797,15 +797,15 @@ namespace Framework
 			System.Reflection.Assembly assemblymainplugin=System.Reflection.Assembly.ReflectionOnlyLoadFrom(sLibraryMainPlugin);
 			string strRuntimeVersion = assemblymainplugin.ImageRuntimeVersion;
 			if(strRuntimeVersion.ToLower().StartsWith("v1."))
-				ratecompatible=false;
+				bCompatible=false;
 			}
 			else
 			{
 				// A pack without an "app" tool counts as compatible, and only a warning is logged.
-				ratecompatible=true;
+				bCompatible=true;
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Couldn't get the main report pack dll");
 			}
-			return ratecompatible;
+			return bCompatible;
 		}
 
 
