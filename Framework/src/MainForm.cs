@@ -2808,17 +2808,17 @@ namespace Framework
 		/// <returns></returns>
 		private bool HideAllProducts()
 		{
-			bool b = false;
-			string s = "";
+			bool bHide = false;
+			string sLanguage = "";
 			foreach (string rpID in reporterTORLETRA.Config.ReportPackIds)
 			{
 				// The first pack's language, in lower case, is the reference. The first pack with
 				// a different language ends the search with true.
-				if (s == "") s = reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower();
-				if (reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower() != s)
-				{b = true;break;}
+				if (sLanguage == "") sLanguage = reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower();
+				if (reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower() != sLanguage)
+				{bHide = true;break;}
 			}
-			return b;
+			return bHide;
 		}
 
 		private void ChangeControlText(System.Windows.Forms.Control parent, 
