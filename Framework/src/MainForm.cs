@@ -212,8 +212,8 @@ namespace Framework
 		{
 			try
 			{
-				m_aRPSelectedNodes[GetMainPluginIndex(sMainPluginId), 0] = defaultNode;
-				m_aAllSelectedNodes[0] = defaultNode;
+				m_aRPSelectedNodes[GetMainPluginIndex(sMainPluginId), c_DefaultTree] = defaultNode;
+				m_aAllSelectedNodes[c_DefaultTree] = defaultNode;
 			}
 			catch (Exception ex)
 			{
@@ -745,24 +745,24 @@ namespace Framework
 			reporterTORLETRA.Config.ReportPackIds.CopyTo(rpIds, 0);
 			reporterTORLETRA.Framework	rcframework	= new reporterTORLETRA.Framework(reporterTORLETRA.Config.FrameConfigFile);
 
-			ArrayList				alratelist	= new ArrayList();
+			ArrayList				alIncompatibleRPs	= new ArrayList();
 
 			foreach(string productId in rpIds)
 			{
-				bool ratecompatible=CheckCompatibilityRP(rcframework,productId);
-				if(!ratecompatible)
-					alratelist.Add(productId);
+				bool bCompatible=CheckCompatibilityRP(rcframework,productId);
+				if(!bCompatible)
+					alIncompatibleRPs.Add(productId);
 			}
-			if(alratelist.Count>0)
+			if(alIncompatibleRPs.Count>0)
 			{
 				CompatibilityChecker compatibilitycheckers=new CompatibilityChecker();
 				// The warning flag is set only when every installed pack is incompatible.
-				compatibilitycheckers.ShowWarning=(alratelist.Count== reporterTORLETRA.Config.ReportPackIds.Length);
-				compatibilitycheckers.RpIdList=alratelist;
+				compatibilitycheckers.ShowWarning=(alIncompatibleRPs.Count== reporterTORLETRA.Config.ReportPackIds.Length);
+				compatibilitycheckers.RpIdList=alIncompatibleRPs;
 				compatibilitycheckers.ShowDialog();
 			}
 			
-			return alratelist;
+			return alIncompatibleRPs;
 		}
 
 		/// <summary>
@@ -774,7 +774,7 @@ namespace Framework
 		/// <returns></returns>
 		private bool CheckCompatibilityRP(reporterTORLETRA.Framework rcframework,string productId)
 		{
-			bool ratecompatible=true;
+			bool bCompatible=true;
 			LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Start checking the compatibility for report pack :"+productId);
 
 			reporterTORLETRA.PluginConfig            pcRP			= new reporterTORLETRA.PluginConfig(productId);
@@ -797,15 +797,15 @@ namespace Framework
 			System.Reflection.Assembly assemblymainplugin=System.Reflection.Assembly.ReflectionOnlyLoadFrom(sLibraryMainPlugin);
 			string strRuntimeVersion = assemblymainplugin.ImageRuntimeVersion;
 			if(strRuntimeVersion.ToLower().StartsWith("v1."))
-				ratecompatible=false;
+				bCompatible=false;
 			}
 			else
 			{
 				// A pack without an "app" tool counts as compatible, and only a warning is logged.
-				ratecompatible=true;
+				bCompatible=true;
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogWarning, "Couldn't get the main report pack dll");
 			}
-			return ratecompatible;
+			return bCompatible;
 		}
 
 
@@ -833,7 +833,7 @@ namespace Framework
 			try
 			{
 				#region Load top level menus
-				reporterTORLETRA.FxMenu topMenu = (reporterTORLETRA.FxMenu)torletraFramework.MainMenu.GetFirstChildMenu();
+				reporterTORLETRA.FxMenu topMenu = torletraFramework.MainMenu.GetFirstChildMenu();
 				
 				string strTrans = "";
 				string strText  = "";
@@ -854,7 +854,7 @@ namespace Framework
 					mb.Tag = strTrans;
 					menuBar.Items.Add(mb);
 					BuildMainMenu(topMenu, mb.Items);
-					topMenu = (reporterTORLETRA.FxMenu)torletraFramework.MainMenu.GetNextChildMenu();
+					topMenu = torletraFramework.MainMenu.GetNextChildMenu();
 				}
 				#endregion
 
@@ -862,10 +862,10 @@ namespace Framework
 
 				m_saMainPluginIds		= new string[reporterTORLETRA.Config.ReportPackIds.Length];
 				reporterTORLETRA.Config.ReportPackIds.CopyTo(m_saMainPluginIds, 0);
-				int 				cntproductIdCnt	= m_saMainPluginIds.Length;
+				int 				nProductIdCnt	= m_saMainPluginIds.Length;
 				int 				iSelectedPluginId= 0;
 				PluginConfig plconfig;
-				for (int i = 0; i < cntproductIdCnt; i++)
+				for (int i = 0; i < nProductIdCnt; i++)
 				{
 					if (sSelectedPluginId==m_saMainPluginIds[i]) iSelectedPluginId=i;
 					plconfig			= new PluginConfig(m_saMainPluginIds[i]);
@@ -879,7 +879,7 @@ namespace Framework
 						// positions in this array only while every pack adds a combo item.
 						m_saMainPluginIds[i] = ":" + m_saMainPluginIds[i];
 						reporterTORLETRA.Framework rpFramework	= new reporterTORLETRA.Framework(plconfig.PluginFramework);
-						topMenu					= (reporterTORLETRA.FxMenu) rpFramework.MainMenu.GetFirstChildMenu();
+						topMenu					= rpFramework.MainMenu.GetFirstChildMenu();
 						while (topMenu!=null)
 						{
 							string propertycaption=topMenu.GetProperty("caption");							
@@ -892,21 +892,21 @@ namespace Framework
 								// menu do not duplicate it.
 								if(rootMenuItem.Text.Trim(new char[]{' ','&'})==propertycaption.Trim(new char[]{' ','&'}))
 								{
-									bool ajouter=false;
+									bool bAlreadyMerged=false;
 									for(int mm=0;mm<rootMenuItem.Items.Count;mm++)
 									{
 										string captionProp=topMenu.GetFirstChildMenu().GetProperty("caption").Trim(new char[]{' ','&'});
 										if(rootMenuItem.Items[mm].Text.Trim(new char[]{' ','&'})==captionProp)
 										{
-											ajouter=true;
+											bAlreadyMerged=true;
 											break;
 										}
 									}
-									if(!ajouter)
+									if(!bAlreadyMerged)
 										BuildMainMenu(topMenu, rootMenuItem.Items);
 								}
 							}
-							topMenu = (reporterTORLETRA.FxMenu) rpFramework.MainMenu.GetNextChildMenu();
+							topMenu = rpFramework.MainMenu.GetNextChildMenu();
 						}
 					}
 					else 
@@ -914,15 +914,15 @@ namespace Framework
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogError, "Product name NOT found for <" + m_saMainPluginIds[i] + "> reportpack.");
 					}
 				}
-				m_hDefaultTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_hCustomTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_hFavoriteTreeNodes			= new Hashtable(cntproductIdCnt);
-				m_hScheduledTreeNodes			= new Hashtable(cntproductIdCnt);
-				m_hOptionsTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_hHelpTreeNodes				= new Hashtable(cntproductIdCnt);
-				m_aRPSelectedNodes				= new TreeNode[cntproductIdCnt, c_TotalPanes];
+				m_hDefaultTreeNodes				= new Hashtable(nProductIdCnt);
+				m_hCustomTreeNodes				= new Hashtable(nProductIdCnt);
+				m_hFavoriteTreeNodes			= new Hashtable(nProductIdCnt);
+				m_hScheduledTreeNodes			= new Hashtable(nProductIdCnt);
+				m_hOptionsTreeNodes				= new Hashtable(nProductIdCnt);
+				m_hHelpTreeNodes				= new Hashtable(nProductIdCnt);
+				m_aRPSelectedNodes				= new TreeNode[nProductIdCnt, c_TotalPanes];
 				// There is one slot per pack plus one for the "All products" combo index.
-				m_iLastPaneSelected				= new int[cntproductIdCnt+1];
+				m_iLastPaneSelected				= new int[nProductIdCnt+1];
 
 				LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "<< Loading selected ReportPack...");
 				// Only the selected pack is loaded at start. The others keep their ':' and load
@@ -1071,14 +1071,14 @@ namespace Framework
 				// A default node already set through SetDefaultSelectedNode for this pack is kept.
 				// Otherwise the pack root becomes the default pane's selection, and the other
 				// panes start at their own pack roots.
-				if (m_aRPSelectedNodes[iSelectedPluginId,0] == null) m_aRPSelectedNodes[iSelectedPluginId,0] = (TreeNode) m_hDefaultTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,1] = (TreeNode) m_hCustomTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,2] = (TreeNode) m_hFavoriteTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,3] = (TreeNode) m_hScheduledTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,4] = (TreeNode) m_hOptionsTreeNodes[sObjectId];
-				m_aRPSelectedNodes[iSelectedPluginId,5] = (TreeNode) m_hHelpTreeNodes[sObjectId];
+				if (m_aRPSelectedNodes[iSelectedPluginId,c_DefaultTree] == null) m_aRPSelectedNodes[iSelectedPluginId,c_DefaultTree] = (TreeNode) m_hDefaultTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_CustomTree] = (TreeNode) m_hCustomTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_FavoritesTree] = (TreeNode) m_hFavoriteTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_ScheduledTree] = (TreeNode) m_hScheduledTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_OptionsTree] = (TreeNode) m_hOptionsTreeNodes[sObjectId];
+				m_aRPSelectedNodes[iSelectedPluginId,c_HelpTree] = (TreeNode) m_hHelpTreeNodes[sObjectId];
 				// The default reports pane is shown the first time this pack is chosen.
-				m_iLastPaneSelected[iSelectedPluginId]  = 0;
+				m_iLastPaneSelected[iSelectedPluginId]  = c_DefaultTree;
 			}
 			catch (Exception ex)
 			{
@@ -1106,7 +1106,7 @@ namespace Framework
 					if (sVisible != null && sVisible == "0") continue;
 
 					string sName						= treeTool.GetProperty("name");
-					string strOptionsId					= treeTool.GetProperty("id");
+					string strPluginId					= treeTool.GetProperty("id");
 					string sDLL							= (pc.PluginFolder + "\\" + treeTool.GetProperty("dll"));
 
 					// A missing name or DLL ends the whole loop, so later siblings are not loaded
@@ -1130,9 +1130,9 @@ namespace Framework
 					
 					// Children are loaded before this node's own plugin is added.
 					LoadAppPlugins(treeTool, treeNode.Nodes, sMainPluginId, pc);
-					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", strOptionsId, sDLL);
+					GarreNo.LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "Adding new plugin id={0} dll={1}", strPluginId, sDLL);
 
-					FrameworkPlugin fPlugin				= frameworkComm.AddPlugin(strOptionsId, sDLL, treeTool.GetProperty("parameters"));
+					FrameworkPlugin fPlugin				= frameworkComm.AddPlugin(strPluginId, sDLL, treeTool.GetProperty("parameters"));
 					fPlugin.HasMultipleInstances		= false;
 					fPlugin.TreeNode					= treeNode;
 					treeNode.Tag						= fPlugin;
@@ -1141,10 +1141,10 @@ namespace Framework
 						imageListMain.Images.Add(fPlugin.Instance.Icon);
 						treeNode.ImageIndex					= imageListMain.Images.Count-1;
 						treeNode.SelectedImageIndex			= treeNode.ImageIndex;
-						SetToolImage(strOptionsId, treeNode.ImageIndex);
+						SetToolImage(strPluginId, treeNode.ImageIndex);
 					}
 					// send common request to all plugins
-					frameworkComm.SendRequest(null, strOptionsId, "addSubNodes", false, sMainPluginId, sPluginImagesFolder);
+					frameworkComm.SendRequest(null, strPluginId, "addSubNodes", false, sMainPluginId, sPluginImagesFolder);
 				}
 				// expand the treenodes from inside the foreach loop in order to be shown properly
 				foreach (object oTreeNode in alNodesToExpand) ((TreeNode) oTreeNode).Expand();
@@ -1201,14 +1201,14 @@ namespace Framework
 		{
 			try
 			{
-				TreeNode fav				= (TreeNode)m_hCustomTreeNodes[sMainPluginId];
-				fav.Nodes.Add(node);
-				fav.ExpandAll();
+				TreeNode custommain				= (TreeNode)m_hCustomTreeNodes[sMainPluginId];
+				custommain.Nodes.Add(node);
+				custommain.ExpandAll();
 				// While a pack is loading, the node is only added. Otherwise it is selected,
 				// recorded for history, and the custom pane is shown.
 				if (!m_bLoadingInAction)
 				{
-					SetSelectedNode(1, cmbProductSelection.SelectedIndex, node);
+					SetSelectedNode(c_CustomTree, cmbProductSelection.SelectedIndex, node);
 					currentTreeView			= toolsTreeCustom;
 					currentTreeView.SelectedNode = node;
 					barReports.SelectedPane = paneCustomReports;
@@ -1235,7 +1235,7 @@ namespace Framework
 				fav.ExpandAll();
 				if (!m_bLoadingInAction)
 				{
-					SetSelectedNode(2, cmbProductSelection.SelectedIndex, node);
+					SetSelectedNode(c_FavoritesTree, cmbProductSelection.SelectedIndex, node);
 					currentTreeView			= toolsTreeFavorite;
 					currentTreeView.SelectedNode = node;
 					barReports.SelectedPane = paneFavoriteReports;
@@ -1337,7 +1337,7 @@ namespace Framework
 				if (m_bToolEvent) return;
 				m_bToolEvent = true;
 				LoadOptionsNode(e.Node, null, null);
-				SetSelectedNode(4, cmbProductSelection.SelectedIndex, e.Node);
+				SetSelectedNode(c_OptionsTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent = false;
 			}
 			catch (Exception ex)
@@ -1355,7 +1355,7 @@ namespace Framework
 				if (tNode != null)
 				{
 					toolsTreeOptions.SelectedNode = tNode;
-					SetSelectedNode(4, cmbProductSelection.SelectedIndex, tNode);
+					SetSelectedNode(c_OptionsTree, cmbProductSelection.SelectedIndex, tNode);
 					LoadOptionsNode(tNode, e, null);
 				}
 				m_bToolEvent = false;
@@ -1378,7 +1378,7 @@ namespace Framework
 					if (tNode != null)
 					{
 						toolsTreeOptions.SelectedNode = tNode;
-						SetSelectedNode(4, cmbProductSelection.SelectedIndex, tNode);
+						SetSelectedNode(c_OptionsTree, cmbProductSelection.SelectedIndex, tNode);
 						LoadOptionsNode(tNode, null, e);
 					}
 					m_bToolEvent = false;
@@ -1554,7 +1554,7 @@ namespace Framework
 				if (m_bToolEvent) return;
 				m_bToolEvent = true;
 				LoadHelpNode(e.Node);
-				SetSelectedNode(5, cmbProductSelection.SelectedIndex, e.Node);
+				SetSelectedNode(c_HelpTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent = false;
 			}
 			catch (Exception ex)
@@ -1578,7 +1578,7 @@ namespace Framework
 					{
 						toolsTreeHelp.SelectedNode = tNode;
 						LoadHelpNode(tNode);
-						SetSelectedNode(5, cmbProductSelection.SelectedIndex, tNode);
+						SetSelectedNode(c_HelpTree, cmbProductSelection.SelectedIndex, tNode);
 					}
 					m_bToolEvent = false;
 				}
@@ -1714,7 +1714,7 @@ namespace Framework
 				if (m_bToolEvent) return;
 				m_bToolEvent = true;
 				LoadScheduledNode(e.Node);
-				SetSelectedNode(3, cmbProductSelection.SelectedIndex, e.Node);
+				SetSelectedNode(c_ScheduledTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent = false;
 			}
 			catch (Exception ex)
@@ -1736,7 +1736,7 @@ namespace Framework
 					{
 						toolsTreeScheduled.SelectedNode = tNode;
 						LoadScheduledNode(tNode);
-						SetSelectedNode(3, cmbProductSelection.SelectedIndex, tNode);
+						SetSelectedNode(c_ScheduledTree, cmbProductSelection.SelectedIndex, tNode);
 					}
 					m_bToolEvent = false;
 				}
@@ -2079,10 +2079,10 @@ namespace Framework
 				LoadNode(e.Node);
 				currentTreeView.SelectedNode= e.Node;
 				if (barReports.SelectedPane== paneDefaultReports)
-					SetSelectedNode(0, cmbProductSelection.SelectedIndex, e.Node);
+					SetSelectedNode(c_DefaultTree, cmbProductSelection.SelectedIndex, e.Node);
 				else if (barReports.SelectedPane== paneCustomReports)
-					SetSelectedNode(1, cmbProductSelection.SelectedIndex, e.Node);
-				else	SetSelectedNode(2, cmbProductSelection.SelectedIndex, e.Node);
+					SetSelectedNode(c_CustomTree, cmbProductSelection.SelectedIndex, e.Node);
+				else	SetSelectedNode(c_FavoritesTree, cmbProductSelection.SelectedIndex, e.Node);
 				m_bToolEvent				= false;
 			}
 			catch (Exception ex)
@@ -2221,7 +2221,7 @@ namespace Framework
 			string strText = "";
 			ResStrings res = new ResStrings(true, this.languageId);
 			res.SetModule("Translations");
-			for (FxMenu childMenu = (FxMenu) menu.GetFirstChildMenu(); childMenu != null; childMenu=(FxMenu)menu.GetNextChildMenu())
+			for (FxMenu childMenu = menu.GetFirstChildMenu(); childMenu != null; childMenu=menu.GetNextChildMenu())
 			{
 				MenuButtonItem cm			= new MenuButtonItem();
 				strTrans = childMenu.GetProperty("translationId");
@@ -2520,9 +2520,9 @@ namespace Framework
 			if (_HistoryChange == true) return;
 			if (_HistoryPosition > -1)
 			{
-				HistoryEntry newhe			= _History[_HistoryPosition] as HistoryEntry;
-				if (newhe.TreeIndex == he.TreeIndex && newhe.PaneIndex == he.PaneIndex &&
-					newhe.ProductSelection == he.ProductSelection && newhe.Node == he.Node)
+				HistoryEntry curhe			= _History[_HistoryPosition] as HistoryEntry;
+				if (curhe.TreeIndex == he.TreeIndex && curhe.PaneIndex == he.PaneIndex &&
+					curhe.ProductSelection == he.ProductSelection && curhe.Node == he.Node)
 					return;
 			}
 			if (_HistoryPosition == -1 || _HistoryPosition == _History.Count - 1)
@@ -2788,9 +2788,9 @@ namespace Framework
 			if (menuButton.HasChildren)
 			{
 				MenuAction ma =
-					((MenuAction)((MenuButtonItem)menuButton).Tag);
+					((MenuAction)menuButton.Tag);
 				if (ma.TranslationId != "")
-					((MenuButtonItem)menuButton).Text = strings.GetString(ma.TranslationId);
+					menuButton.Text = strings.GetString(ma.TranslationId);
 				foreach (MenuButtonItem mm in menuButton.Items)
 				{
 					ChangeMenuItemText(mm, strings);
@@ -2798,9 +2798,9 @@ namespace Framework
 			}
 			else 
 			{
-				MenuAction ma = (MenuAction)((MenuButtonItem)menuButton).Tag;
+				MenuAction ma = (MenuAction)menuButton.Tag;
 				if (ma.TranslationId != "")
-					((MenuButtonItem)menuButton).Text = strings.GetString(ma.TranslationId);
+					menuButton.Text = strings.GetString(ma.TranslationId);
 			}
 		}
 
@@ -2808,17 +2808,17 @@ namespace Framework
 		/// <returns></returns>
 		private bool HideAllProducts()
 		{
-			bool b = false;
-			string s = "";
+			bool bHide = false;
+			string sLanguage = "";
 			foreach (string rpID in reporterTORLETRA.Config.ReportPackIds)
 			{
 				// The first pack's language, in lower case, is the reference. The first pack with
 				// a different language ends the search with true.
-				if (s == "") s = reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower();
-				if (reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower() != s)
-				{b = true;break;}
+				if (sLanguage == "") sLanguage = reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower();
+				if (reporterTORLETRA.Config.GetReportPackLanguage(rpID).ToLower() != sLanguage)
+				{bHide = true;break;}
 			}
-			return b;
+			return bHide;
 		}
 
 		private void ChangeControlText(System.Windows.Forms.Control parent, 
