@@ -65,13 +65,13 @@ namespace AppPlugin
 		string t_sRunCondition; 
 		string[] t_listparam;
     
-		private delegate void myWizardDelegate();
-		private myWizardDelegate m_msgDelegate;
+		private delegate void ShowMessageBoxDelegate();
+		private ShowMessageBoxDelegate m_msgDelegate;
 		/// <summary>
 		/// Adding and removing handlers lock on this instance, so concurrent subscribers cannot
 		/// lose each other's changes to m_msgDelegate.
 		/// </summary>
-		private event myWizardDelegate OnDelegateShowMessageBox {
+		private event ShowMessageBoxDelegate OnDelegateShowMessageBox {
 			add {
 				Monitor.Enter(this);
 				try {
@@ -116,7 +116,7 @@ namespace AppPlugin
 			m_schedulingService = new ServiceController(rb.GetProperty("ReporterServiceName"));
 			// MsgThread is subscribed here so that LoadReportThread can marshal its message box
 			// onto the UI thread through AppCtrl.Invoke.
-			m_msgDelegate += new myWizardDelegate(this.MsgThread);
+			m_msgDelegate += new ShowMessageBoxDelegate(this.MsgThread);
 		}
 
 		public enum MenuType 
