@@ -1022,8 +1022,6 @@ namespace AppPlugin
 					//get report parameters
 					string[,] fxParams = GetParametersArray();
 
-					string sqlParams = _Parameters;
-
 					ReportPlugInClass rpPlugIn = new ReportPlugInClass();
 					((IPlugin)rpPlugIn).PluginControl.Dock = DockStyle.Fill;
 					((IPlugin)rpPlugIn).Initialize();
@@ -1383,7 +1381,6 @@ namespace AppPlugin
 
 						string[,] rpParameters = GetScheduledParametersArray(defaultFilter);
 
-						string sqlParams = _Parameters;
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The parameters array was obtained.");
 
 						ReportPlugInClass rpPlugin = new ReportPlugInClass();
