@@ -514,7 +514,7 @@ namespace AppPlugin
                      // The interface name is matched case-insensitively by full name, not by type
                      // identity.
                      Type TheInterface = TestForInterfaceType.GetInterface("AppPlugin.ICustomPlugin", true);
-                     if ((object)TheInterface != null)
+                     if (TheInterface != null)
                      {
                         ICustomPlugin obj = (ICustomPlugin) Activator.CreateInstance( customPluginAssembly.GetType(TestForInterfaceType.ToString()) );
                         objParams[1] = obj.PluginControl.GetParametersValues(selectedFilter, t_sRunCondition);
@@ -698,7 +698,7 @@ namespace AppPlugin
 								if( TestForInterfaceType.IsPublic && !TestForInterfaceType.IsAbstract)
 								{
 									Type TheInterface = TestForInterfaceType.GetInterface("AppPlugin.ICustomPlugin", true);
-									if ((object)TheInterface != null)
+									if (TheInterface != null)
 									{
 										ICustomPlugin obj = (ICustomPlugin) Activator.CreateInstance( customPluginAssembly.GetType(TestForInterfaceType.ToString()) );
 										// The custom plug-in's value replaces index 1 of the
