@@ -877,20 +877,20 @@ namespace AppPlugin
 					m_LoadReportDialog = new LoadReportDialog(true);
 					
 					//create a thread for loadReport process ( LoadReportThread method )
-					Thread t = new Thread ( new ThreadStart (this.LoadReportThread));
+					Thread loadThread = new Thread ( new ThreadStart (this.LoadReportThread));
 					// The worker's UI culture follows the report pack language, so resource
 					// lookups inside it use that language.
-					t.CurrentUICulture = new CultureInfo( reporterTORLETRA.Config.GetReportPackLanguage(this.m_sMainPluginId ) );
-					t.Name = "LoadReportThread"; 
+					loadThread.CurrentUICulture = new CultureInfo( reporterTORLETRA.Config.GetReportPackLanguage(this.m_sMainPluginId ) );
+					loadThread.Name = "LoadReportThread"; 
 					// A foreground thread keeps the process alive until report generation ends.
-					t.IsBackground = false;
-					t.Start();
+					loadThread.IsBackground = false;
+					loadThread.Start();
 					
 					//open the progress dialog with the flow of the LoadReport   
 					m_LoadReportDialog.ShowDialog();
 					
 					//wait until the thread is done 
-					t.Join();
+					loadThread.Join();
 			} 
 			catch (System.Exception exc)
 			{
@@ -1045,11 +1045,11 @@ namespace AppPlugin
 					else
 					{
 						// clear memory actions required
-						foreach (String _tmp in m_hGeneratedReportPlugins.Keys)
+						foreach (String sID in m_hGeneratedReportPlugins.Keys)
 						{
-							ReportPlugInClass cache_tmp = (ReportPlugInClass)m_hGeneratedReportPlugins[_tmp];
-							cache_tmp.ClearResouces(); //clear the non-managed resources
-							cache_tmp = null;
+							ReportPlugInClass cachedPlugin = (ReportPlugInClass)m_hGeneratedReportPlugins[sID];
+							cachedPlugin.ClearResouces(); //clear the non-managed resources
+							cachedPlugin = null;
 						}
 
 						// clear cache
@@ -1136,9 +1136,9 @@ namespace AppPlugin
 				try
 				{
 					// clear the report cache
-					ReportPlugInClass cache_tmp = (ReportPlugInClass)m_hGeneratedReportPlugins[reportGenIds[0]];
-					cache_tmp.ClearResouces(); //clear the non-managed resources
-					cache_tmp = null;
+					ReportPlugInClass cachedPlugin = (ReportPlugInClass)m_hGeneratedReportPlugins[reportGenIds[0]];
+					cachedPlugin.ClearResouces(); //clear the non-managed resources
+					cachedPlugin = null;
 
 					m_hGeneratedReportPlugins.Remove(reportGenIds[0]);
 					reportGenIds.RemoveAt(0);
@@ -1159,9 +1159,9 @@ namespace AppPlugin
 					// clear the report cache
 					try
 					{
-						ReportPlugInClass cache_tmp = (ReportPlugInClass)m_hGeneratedReportPlugins[id];
-						cache_tmp.ClearResouces(); //clear the non-managed resources
-						cache_tmp = null;
+						ReportPlugInClass cachedPlugin = (ReportPlugInClass)m_hGeneratedReportPlugins[id];
+						cachedPlugin.ClearResouces(); //clear the non-managed resources
+						cachedPlugin = null;
 
 						m_hGeneratedReportPlugins[id] = rpPlugin;
 					}
@@ -1486,8 +1486,8 @@ namespace AppPlugin
 					}
 					return -1;
                 case "GetSQLForSubReport":
-                    ReportPlugInClass tmpPlugin = (ReportPlugInClass)(list[2]);
-                    tmpPlugin.SetSQLString(this.GetSQLForSubReport(list[0].ToString(), (string[])list[1]));
+                    ReportPlugInClass rpPlugIn = (ReportPlugInClass)(list[2]);
+                    rpPlugIn.SetSQLString(this.GetSQLForSubReport(list[0].ToString(), (string[])list[1]));
 					break;
 				case "ReplyConnectionString":
 
