@@ -20,7 +20,7 @@ namespace AutoCheck2
         /// <returns>The latest information</returns>
         public static string AutoCheckEx(string sProductCode, string sLanguageId, string sCurrentBuild, bool bIsEvaluation, string sLicenseKey)
         {
-            StringBuilder b = new StringBuilder();
+            StringBuilder sbResponse = new StringBuilder();
             byte[] data = new byte[8192];
             string strSend, strSendSerial;
             string str = "";
@@ -55,13 +55,13 @@ namespace AutoCheck2
                         tempString = Encoding.ASCII.GetString(data, 0, count);
 
                         //store in buffer
-                        b.Append(tempString);
+                        sbResponse.Append(tempString);
                     }
 
                 }
                 while (count > 0); // any more data to read?
 
-                str = b.ToString();
+                str = sbResponse.ToString();
             }
             catch (Exception e)
             {
