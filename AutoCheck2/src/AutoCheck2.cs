@@ -42,7 +42,6 @@ namespace AutoCheck2
                 response = (HttpWebResponse)request.GetResponse();
 
                 Stream stream = response.GetResponseStream();
-                string tempString = null;
                 int count = 0;
 
                 do
@@ -52,10 +51,8 @@ namespace AutoCheck2
 
                     if (count != 0)
                     {
-                        tempString = Encoding.ASCII.GetString(data, 0, count);
-
                         //store in buffer
-                        sbResponse.Append(tempString);
+                        sbResponse.Append(Encoding.ASCII.GetString(data, 0, count));
                     }
 
                 }
