@@ -127,7 +127,7 @@ namespace versionInfo
             {
                 uint nLastError = 0;
                 string sProduct;
-                string sLocale = "";
+                string sProductSignature = "";
                 // LCID as a decimal string, for example "1033" for en-US.
                 string sCurrLocaleID = Thread.CurrentThread.CurrentUICulture.LCID.ToString();
                 uint nBuildNo;
@@ -136,14 +136,14 @@ namespace versionInfo
                 // used.
                 if (m_bIsFramework == false)
                 {
-                    sLocale = m_branding.GetPluginProperty("ProductSignature");
+                    sProductSignature = m_branding.GetPluginProperty("ProductSignature");
                     // Throws on a non-numeric or negative build string; the outer catch then logs
                     // it and no event is raised. A null string converts to 0.
                     nBuildNo = Convert.ToUInt32(m_sBuildNumber);
                 }
                 else
                 {
-                    sLocale = m_branding.GetProperty("ProductSignature");
+                    sProductSignature = m_branding.GetProperty("ProductSignature");
                     nBuildNo = Convert.ToUInt32(reporterTORLETRA.Config.Build);
                 }
 
@@ -152,7 +152,7 @@ namespace versionInfo
                 uint nOldBuildNo = nBuildNo;
 
                 //Retrieve the product build currently on the AutoCheck page
-                sProduct = AutoCheck2.AutoCheck2.AutoCheckEx(sLocale, sCurrLocaleID, nOldBuildNo.ToString(), m_bIsEvaluation,"");
+                sProduct = AutoCheck2.AutoCheck2.AutoCheckEx(sProductSignature, sCurrLocaleID, nOldBuildNo.ToString(), m_bIsEvaluation,"");
 
                 try
                 {
