@@ -65,13 +65,13 @@ namespace AppPlugin
 		string t_sRunCondition; 
 		string[] t_listparam;
     
-		private delegate void myWizardDelegate();
-		private myWizardDelegate m_msgDelegate;
+		private delegate void ShowMessageBoxDelegate();
+		private ShowMessageBoxDelegate m_msgDelegate;
 		/// <summary>
 		/// Adding and removing handlers lock on this instance, so concurrent subscribers cannot
 		/// lose each other's changes to m_msgDelegate.
 		/// </summary>
-		private event myWizardDelegate OnDelegateShowMessageBox {
+		private event ShowMessageBoxDelegate OnDelegateShowMessageBox {
 			add {
 				Monitor.Enter(this);
 				try {
@@ -116,7 +116,7 @@ namespace AppPlugin
 			m_schedulingService = new ServiceController(rb.GetProperty("ReporterServiceName"));
 			// MsgThread is subscribed here so that LoadReportThread can marshal its message box
 			// onto the UI thread through AppCtrl.Invoke.
-			m_msgDelegate += new myWizardDelegate(this.MsgThread);
+			m_msgDelegate += new ShowMessageBoxDelegate(this.MsgThread);
 		}
 
 		public enum MenuType 
@@ -514,7 +514,7 @@ namespace AppPlugin
                      // The interface name is matched case-insensitively by full name, not by type
                      // identity.
                      Type TheInterface = TestForInterfaceType.GetInterface("AppPlugin.ICustomPlugin", true);
-                     if ((object)TheInterface != null)
+                     if (TheInterface != null)
                      {
                         ICustomPlugin obj = (ICustomPlugin) Activator.CreateInstance( customPluginAssembly.GetType(TestForInterfaceType.ToString()) );
                         objParams[1] = obj.PluginControl.GetParametersValues(selectedFilter, t_sRunCondition);
@@ -698,7 +698,7 @@ namespace AppPlugin
 								if( TestForInterfaceType.IsPublic && !TestForInterfaceType.IsAbstract)
 								{
 									Type TheInterface = TestForInterfaceType.GetInterface("AppPlugin.ICustomPlugin", true);
-									if ((object)TheInterface != null)
+									if (TheInterface != null)
 									{
 										ICustomPlugin obj = (ICustomPlugin) Activator.CreateInstance( customPluginAssembly.GetType(TestForInterfaceType.ToString()) );
 										// The custom plug-in's value replaces index 1 of the
@@ -877,20 +877,20 @@ namespace AppPlugin
 					m_LoadReportDialog = new LoadReportDialog(true);
 					
 					//create a thread for loadReport process ( LoadReportThread method )
-					Thread t = new Thread ( new ThreadStart (this.LoadReportThread));
+					Thread loadThread = new Thread ( new ThreadStart (this.LoadReportThread));
 					// The worker's UI culture follows the report pack language, so resource
 					// lookups inside it use that language.
-					t.CurrentUICulture = new CultureInfo( reporterTORLETRA.Config.GetReportPackLanguage(this.m_sMainPluginId ) );
-					t.Name = "LoadReportThread"; 
+					loadThread.CurrentUICulture = new CultureInfo( reporterTORLETRA.Config.GetReportPackLanguage(this.m_sMainPluginId ) );
+					loadThread.Name = "LoadReportThread"; 
 					// A foreground thread keeps the process alive until report generation ends.
-					t.IsBackground = false;
-					t.Start();
+					loadThread.IsBackground = false;
+					loadThread.Start();
 					
 					//open the progress dialog with the flow of the LoadReport   
 					m_LoadReportDialog.ShowDialog();
 					
 					//wait until the thread is done 
-					t.Join();
+					loadThread.Join();
 			} 
 			catch (System.Exception exc)
 			{
@@ -1022,8 +1022,6 @@ namespace AppPlugin
 					//get report parameters
 					string[,] fxParams = GetParametersArray();
 
-					string sqlParams = _Parameters;
-
 					ReportPlugInClass rpPlugIn = new ReportPlugInClass();
 					((IPlugin)rpPlugIn).PluginControl.Dock = DockStyle.Fill;
 					((IPlugin)rpPlugIn).Initialize();
@@ -1047,11 +1045,11 @@ namespace AppPlugin
 					else
 					{
 						// clear memory actions required
-						foreach (String _tmp in m_hGeneratedReportPlugins.Keys)
+						foreach (String sID in m_hGeneratedReportPlugins.Keys)
 						{
-							ReportPlugInClass cache_tmp = (ReportPlugInClass)m_hGeneratedReportPlugins[_tmp];
-							cache_tmp.ClearResouces(); //clear the non-managed resources
-							cache_tmp = null;
+							ReportPlugInClass cachedPlugin = (ReportPlugInClass)m_hGeneratedReportPlugins[sID];
+							cachedPlugin.ClearResouces(); //clear the non-managed resources
+							cachedPlugin = null;
 						}
 
 						// clear cache
@@ -1138,9 +1136,9 @@ namespace AppPlugin
 				try
 				{
 					// clear the report cache
-					ReportPlugInClass cache_tmp = (ReportPlugInClass)m_hGeneratedReportPlugins[reportGenIds[0]];
-					cache_tmp.ClearResouces(); //clear the non-managed resources
-					cache_tmp = null;
+					ReportPlugInClass cachedPlugin = (ReportPlugInClass)m_hGeneratedReportPlugins[reportGenIds[0]];
+					cachedPlugin.ClearResouces(); //clear the non-managed resources
+					cachedPlugin = null;
 
 					m_hGeneratedReportPlugins.Remove(reportGenIds[0]);
 					reportGenIds.RemoveAt(0);
@@ -1161,9 +1159,9 @@ namespace AppPlugin
 					// clear the report cache
 					try
 					{
-						ReportPlugInClass cache_tmp = (ReportPlugInClass)m_hGeneratedReportPlugins[id];
-						cache_tmp.ClearResouces(); //clear the non-managed resources
-						cache_tmp = null;
+						ReportPlugInClass cachedPlugin = (ReportPlugInClass)m_hGeneratedReportPlugins[id];
+						cachedPlugin.ClearResouces(); //clear the non-managed resources
+						cachedPlugin = null;
 
 						m_hGeneratedReportPlugins[id] = rpPlugin;
 					}
@@ -1383,7 +1381,6 @@ namespace AppPlugin
 
 						string[,] rpParameters = GetScheduledParametersArray(defaultFilter);
 
-						string sqlParams = _Parameters;
 						LANDETROLog.LogEntry(LANDETROLogType.gfilogInformation, "The parameters array was obtained.");
 
 						ReportPlugInClass rpPlugin = new ReportPlugInClass();
@@ -1489,8 +1486,8 @@ namespace AppPlugin
 					}
 					return -1;
                 case "GetSQLForSubReport":
-                    ReportPlugInClass tmpPlugin = (ReportPlugInClass)(list[2]);
-                    tmpPlugin.SetSQLString(this.GetSQLForSubReport(list[0].ToString(), (string[])list[1]));
+                    ReportPlugInClass rpPlugIn = (ReportPlugInClass)(list[2]);
+                    rpPlugIn.SetSQLString(this.GetSQLForSubReport(list[0].ToString(), (string[])list[1]));
 					break;
 				case "ReplyConnectionString":
 
